@@ -1,0 +1,9 @@
+namespace Addins.Excel
+{
+    public enum StatusLevel
+    {
+        Normal, Warning,
+        Error, Critical,
+        Unknown
+    }
+}

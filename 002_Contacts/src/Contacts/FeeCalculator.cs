@@ -1,0 +1,227 @@
+using A;
+using Addins.Excel;
+using System;
+using System.Collections.Generic;
+
+namespace Contacts
+{
+    /// <summary>
+    /// Tallies message counts by kind and turns them into fees against the user's balance; one
+    /// instance per calculation, since counters are never reset.
+    /// </summary>
+    class FeeCalculator
+    {
+        /// <summary>
+        /// Excel 테이블명
+        /// </summary>
+        internal readonly string Recipient;
+        /// <summary>
+        /// 메세지 타입 
+        /// </summary>
+        internal readonly int MessageType;
+        internal List<RequestData> Messages;
+
+        #region internal Calc 결과값
+        internal readonly int FreeQuota;
+        internal readonly int Balance;
+        internal int RemainingFree;
+        internal int TotalCount;
+        internal int FlaggedCount;
+        internal int ProcessedCount;
+        internal int ChargedSmsCount;
+        internal int FreeSmsCount;
+        internal int LongCount;
+        internal int MmsCount;
+        internal int BalanceAfterFees;
+        internal int TotalFee;
+        internal int SmsCharge;
+        internal int LmsCharge;
+        internal int MmsCharge;
+        internal bool IsColumnReplace
+        {
+            get => isColumnReplace;
+            set => isColumnReplace = value;
+        }
+        #endregion
+        private readonly RequestCallback callback;
+        /// <summary>
+        /// 결과값 Obj Insert 여부
+        /// </summary>
+        private readonly bool collectDetails;
+        /// <summary>
+        /// 결과값 Obj
+        /// </summary>
+        internal List<MessageRecord> Details;
+        /// <summary>
+        /// 결괏값
+        /// </summary>
+        private OptionFlags result;
+        private bool option3Raised;
+        private bool isColumnReplace;
+
+
+        /// <summary>
+        /// Free quota and balance are read once here, so a later login change does not affect this
+        /// instance.
+        /// </summary>
+        internal FeeCalculator(string Table, int Art, bool InsertMeta, List<RequestData> Lists, RequestCallback Calc)
+        {
+            Recipient = Table;
+            MessageType = Art;
+            Messages = Lists;
+            callback = Calc;
+            collectDetails = InsertMeta;
+            FreeQuota = A.AppContext.User.LoginData.FreeCount;
+            Balance = A.AppContext.User.LoginData.SaveMoney;
+            if (collectDetails)
+                Details = new List<MessageRecord>();
+        }
+
+        /// <summary>
+        /// 계산
+        /// </summary>
+        internal OptionFlags Calculate()
+        {
+            try
+            {
+                TotalCount = Messages.Count;
+                // The free allowance is consumed in list order, so earlier selected short messages
+                // get the free slots.
+                RemainingFree = FreeQuota;
+
+                foreach (var item in Messages)
+                {
+                    // Only selected items are converted and counted; flagged items are counted
+                    // whether selected or not.
+                    if (item.iD)
+                    {
+                        //count of select
+                        ProcessedCount++;
+                        var results = this.CalculateMessage(item);
+                        if (results != null && Details != null)
+                            Details.Add(results);
+                    }
+
+                    //해외 알 수 없는 번호
+                    if (item.ic)
+                        FlaggedCount++;
+                }
+
+                // Free short messages carry no charge; only those beyond the allowance are billed.
+                SmsCharge = ChargedSmsCount * A.AppContext.User.LoginData.SmsFee;
+                LmsCharge = LongCount * A.AppContext.User.LoginData.LmsFee;
+                // Any MessageType other than 1, 2 or 3 leaves MmsCharge at zero even when MmsCount
+                // is positive.
+                if (MessageType == 1)
+                    MmsCharge = MmsCount * A.AppContext.User.LoginData.MmsFee;
+                else if (MessageType == 2)
+                    MmsCharge = MmsCount * A.AppContext.User.LoginData.Mms2Fee;
+                else if (MessageType == 3)
+                    MmsCharge = MmsCount * A.AppContext.User.LoginData.Mms3Fee;
+
+                TotalFee = SmsCharge + LmsCharge + MmsCharge;
+                // Can go negative, e.g. balance 100 with fees 150 gives -50, which raises Option1.
+                BalanceAfterFees = Balance - TotalFee;
+
+                if (BalanceAfterFees < 0)
+                    result |= OptionFlags.Option1;
+
+                return result;
+            }
+            catch (Exception ex)
+            {
+                A.AppContext.b($"Calc : Exception : {ex}");
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// CutMSG
+        /// </summary>
+        /// <param name="request" />
+        private MessageRecord CalculateMessage(RequestData request)
+        {
+            ConvertedMessage converted = null;
+
+            try
+            {
+                // The current option3Raised value is passed in, so once one message sets it, every
+                // later callback sees true.
+                converted = callback(Recipient, request, option3Raised);
+
+                // A null conversion skips the message entirely: it is not counted in any kind or
+                // fee.
+                if (converted == null)
+                    return null;
+            }
+            catch (Exception ex)
+            {
+                A.AppContext.b($"CalcMessage : Exception : {ex}");
+                throw;
+            }
+
+            if (converted.iX)
+            {
+                option3Raised = true;
+                result |= OptionFlags.Option3;
+            }
+            //정렬
+            if (converted.ix)
+                IsColumnReplace = true;
+
+            var MSG = n.A(converted.iW).TrimEnd();
+            // The byte round trip makes DecodedText the text as the encoding can represent it;
+            // length limits are measured in these bytes, not characters.
+            var bytes = A.AppContext.aD.GetBytes(MSG);
+            var cutMSG = A.AppContext.aD.GetString(bytes);
+            var length = bytes.Length;
+            MessageKind kind;
+
+            // A nonzero MessageType forces multimedia for every message regardless of length; the
+            // 2000-byte limit still only raises a flag.
+            if (MessageType > 0)
+            {
+                if (length > 2000) //mms
+                    result |= OptionFlags.Option2;
+                MmsCount++;
+                kind = MessageKind.Mms;
+            }
+            else if (length > 90) //lms
+            {
+                if (length > 2000) //mms
+                    result |= OptionFlags.Option2;
+                LongCount++;
+                kind = MessageKind.Lms;
+            }
+            else
+            {
+                kind = MessageKind.Sms;
+                if ((RemainingFree > 0))
+                {
+                    FreeSmsCount++;
+                    RemainingFree--;
+                }
+                else
+                {
+                    ChargedSmsCount++;
+                }
+            }
+            if (collectDetails)
+            {
+                return new MessageRecord
+                {
+                    Text = MSG,
+                    DecodedText = cutMSG,
+                    Bytes = bytes,
+                    Number = request.iC,
+                    NormalizedNumber = request.iC.Replace("-", ""),
+                    Kind = kind
+                };
+            }
+            else
+            {
+                return null;
+            }
+        }
+    }
+}
