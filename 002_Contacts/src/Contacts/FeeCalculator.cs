@@ -71,8 +71,8 @@ namespace Contacts
             Messages = Lists;
             callback = Calc;
             collectDetails = InsertMeta;
-            FreeQuota = A.AppContext.User.LoginData.FreeCount;
-            Balance = A.AppContext.User.LoginData.SaveMoney;
+            FreeQuota = App.Client.AppState.User.LoginData.FreeCount;
+            Balance = App.Client.AppState.User.LoginData.SaveMoney;
             if (collectDetails)
                 Details = new List<MessageRecord>();
         }
@@ -108,16 +108,16 @@ namespace Contacts
                 }
 
                 // Free short messages carry no charge; only those beyond the allowance are billed.
-                SmsCharge = ChargedSmsCount * A.AppContext.User.LoginData.SmsFee;
-                LmsCharge = LongCount * A.AppContext.User.LoginData.LmsFee;
+                SmsCharge = ChargedSmsCount * App.Client.AppState.User.LoginData.SmsFee;
+                LmsCharge = LongCount * App.Client.AppState.User.LoginData.LmsFee;
                 // Any MessageType other than 1, 2 or 3 leaves MmsCharge at zero even when MmsCount
                 // is positive.
                 if (MessageType == 1)
-                    MmsCharge = MmsCount * A.AppContext.User.LoginData.MmsFee;
+                    MmsCharge = MmsCount * App.Client.AppState.User.LoginData.MmsFee;
                 else if (MessageType == 2)
-                    MmsCharge = MmsCount * A.AppContext.User.LoginData.Mms2Fee;
+                    MmsCharge = MmsCount * App.Client.AppState.User.LoginData.Mms2Fee;
                 else if (MessageType == 3)
-                    MmsCharge = MmsCount * A.AppContext.User.LoginData.Mms3Fee;
+                    MmsCharge = MmsCount * App.Client.AppState.User.LoginData.Mms3Fee;
 
                 TotalFee = SmsCharge + LmsCharge + MmsCharge;
                 // Can go negative, e.g. balance 100 with fees 150 gives -50, which raises Option1.
@@ -130,7 +130,7 @@ namespace Contacts
             }
             catch (Exception ex)
             {
-                A.AppContext.b($"Calc : Exception : {ex}");
+                App.Client.AppState.LogError($"Calc : Exception : {ex}");
                 throw;
             }
         }
@@ -156,7 +156,7 @@ namespace Contacts
             }
             catch (Exception ex)
             {
-                A.AppContext.b($"CalcMessage : Exception : {ex}");
+                App.Client.AppState.LogError($"CalcMessage : Exception : {ex}");
                 throw;
             }
 
@@ -169,11 +169,11 @@ namespace Contacts
             if (converted.ix)
                 IsColumnReplace = true;
 
-            var MSG = n.A(converted.iW).TrimEnd();
+            var MSG = TextFormatter.A(converted.Text).TrimEnd();
             // The byte round trip makes DecodedText the text as the encoding can represent it;
             // length limits are measured in these bytes, not characters.
-            var bytes = A.AppContext.aD.GetBytes(MSG);
-            var cutMSG = A.AppContext.aD.GetString(bytes);
+            var bytes = App.Client.AppState.Ksc5601Encoding.GetBytes(MSG);
+            var cutMSG = App.Client.AppState.Ksc5601Encoding.GetString(bytes);
             var length = bytes.Length;
             MessageKind kind;
 
@@ -213,8 +213,8 @@ namespace Contacts
                     Text = MSG,
                     DecodedText = cutMSG,
                     Bytes = bytes,
-                    Number = request.iC,
-                    NormalizedNumber = request.iC.Replace("-", ""),
+                    Number = request.PhoneNumber,
+                    NormalizedNumber = request.PhoneNumber.Replace("-", ""),
                     Kind = kind
                 };
             }

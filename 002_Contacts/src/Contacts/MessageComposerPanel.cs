@@ -14,6 +14,13 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
 using Bririnor;
+using AppState = App.Client.AppState;
+using BrowserLauncher = App.Client.BrowserLauncher;
+using ImageEditorForm = App.Responses.ImageEditorForm;
+using ImageUtil = App.Client.ImageUtil;
+using MultiColorLabel = App.Responses.MultiColorLabel;
+using TempImage = App.Client.TempImage;
+using TextHelper = App.Responses.TextHelper;
 
 namespace Contacts
 {
@@ -48,7 +55,7 @@ namespace Contacts
 		private SpecialCharForm specialCharForm;
 		private Int32 specialCharPage;
 		private PopupWindow savedMessageWindow;
-		private List<SendCharacters.SendCharacter> lastUnsupported = new List<SendCharacters.SendCharacter>();
+		private List<TextHelper.DiffChange> lastUnsupported = new List<TextHelper.DiffChange>();
 		private PopupWindow sampleWindow;
 		/// <summary>
 		/// Serializes CheckCharacters tasks.
@@ -80,7 +87,7 @@ namespace Contacts
 		private Button saveMsgButton;
 		private MsgPanel msgPanel;
 		private MsgEditBox msgEditBox;
-		private CharCountLabel charCountLabel;
+		private MultiColorLabel charCountLabel;
 		private TextCheckBox saveMsgCheckBox;
 		private ActionButton sampleButton;
 		private ActionButton specialCharButton;
@@ -133,20 +140,20 @@ namespace Contacts
 
 			LoadColumns();
 			ReloadSenderPhones();
-			this.saveMsgCheckBox.Checked = AppContext.aI.IsSaveMessage;
-			if (AppContext.aI.IsSaveMessage)
+			this.saveMsgCheckBox.Checked = AppState.ClientOptions.IsSaveMessage;
+			if (AppState.ClientOptions.IsSaveMessage)
 			{
-				if(!String.IsNullOrEmpty(AppContext.aI.SavedMessage))
+				if(!String.IsNullOrEmpty(AppState.ClientOptions.SavedMessage))
 				{
 					// Placeholders for columns missing from the current sheet are dropped, with a
 					// notice.
-					String text = RemoveUnknownAutoReplace(AppContext.aI.SavedMessage);
+					String text = RemoveUnknownAutoReplace(AppState.ClientOptions.SavedMessage);
 					msgEditBox.B(text);
 				}
 
-				if(AppContext.al.Count > 0)
+				if(AppState.ActivityLog.Count > 0)
 				{
-					LoadImages(AppContext.al);
+					LoadImages(AppState.ActivityLog);
 				}
 			}
 
@@ -168,18 +175,18 @@ namespace Contacts
 				textWorker = null;
 			}
 
-			AppContext.aI.IsSaveMessage = this.saveMsgCheckBox.Checked;
-			if (AppContext.aI.IsSaveMessage)
+			AppState.ClientOptions.IsSaveMessage = this.saveMsgCheckBox.Checked;
+			if (AppState.ClientOptions.IsSaveMessage)
 			{
-				AppContext.al.Clear();
-				List<ImageItem> images = GetImageTags();
-				AppContext.al.AddRange(images);
-				AppContext.aI.SavedMessage = currentText;
+				AppState.ActivityLog.Clear();
+				List<TempImage> images = GetImageTags();
+				AppState.ActivityLog.AddRange(images);
+				AppState.ClientOptions.SavedMessage = currentText;
 			}
 			else
 			{
-				AppContext.aI.SavedMessage = null;
-				AppContext.al.Clear();
+				AppState.ClientOptions.SavedMessage = null;
+				AppState.ActivityLog.Clear();
 				ClearImages(true);
 			}
 		}
@@ -283,12 +290,12 @@ namespace Contacts
 			{
 				for(Int32 i = 0; i < 3; i++)
 				{
-					if(pictureBoxes[i].Tag is ImageItem)
+					if(pictureBoxes[i].Tag is TempImage)
 					{
-						ImageItem item = (ImageItem)pictureBoxes[i].Tag;
-						if(File.Exists(item.BC))
+						TempImage item = (TempImage)pictureBoxes[i].Tag;
+						if(File.Exists(item.OriginalPath))
 						{
-							paths.Add(item.BC);
+							paths.Add(item.OriginalPath);
 						}
 					}
 				}
@@ -297,16 +304,16 @@ namespace Contacts
 			return paths;
 		}
 
-		public List<ImageItem> GetImageTags()
+		public List<TempImage> GetImageTags()
 		{
-			List<ImageItem> items = new List<ImageItem>();
+			List<TempImage> items = new List<TempImage>();
 			if (imageCount > 0)
 			{
 				for (Int32 i = 0; i < 3; i++)
 				{
-					if (pictureBoxes[i].Tag is ImageItem)
+					if (pictureBoxes[i].Tag is TempImage)
 					{
-						items.Add((ImageItem)pictureBoxes[i].Tag);
+						items.Add((TempImage)pictureBoxes[i].Tag);
 					}
 				}
 			}
@@ -347,20 +354,20 @@ namespace Contacts
 		/// Always returns three entries, with placeholders for empty slots, so list positions match
 		/// slot indices.
 		/// </summary>
-		private List<ImageItem> GetImageSlots()
+		private List<TempImage> GetImageSlots()
 		{
-			List<ImageItem> items = new List<ImageItem>();
+			List<TempImage> items = new List<TempImage>();
 			for(Int32 i = 0; i < 3; i++)
 			{
 				if(!pictureBoxes[i].IsEmpty)
 				{
-					if(pictureBoxes[i].Tag is ImageItem)
+					if(pictureBoxes[i].Tag is TempImage)
 					{
-						items.Add((ImageItem)pictureBoxes[i].Tag);
+						items.Add((TempImage)pictureBoxes[i].Tag);
 						continue;
 					}
 				}
-				items.Add(new ImageItem(null, false));
+				items.Add(new TempImage(null, false));
 			}
 
 			return items;
@@ -425,12 +432,12 @@ namespace Contacts
 
 		private void OnAdMsgInsertClick(Object sender, EventArgs e)
 		{
-			InsertOptOutText(AppContext.Guide.aU, AppContext.Guide.au, AppContext.Guide.at);
+			InsertOptOutText(AppState.Guide.AdTop, AppState.Guide.AdBottom, AppState.Guide.AdFree080);
 		}
 
 		private void OnVoteMsgInsertClick(Object sender, EventArgs e)
 		{
-			InsertOptOutText(AppContext.Guide.av, AppContext.Guide.aW, AppContext.Guide.aV, AppContext.Guide.aw, AppContext.Guide.aX);
+			InsertOptOutText(AppState.Guide.ElectionTop, AppState.Guide.ElectionBottom, AppState.Guide.ElectionFree080, AppState.Guide.ElectionBottom, null);
 		}
 
 		private void OnAutoReplaceSelected(Object sender, EventArgs e)
@@ -450,7 +457,7 @@ namespace Contacts
 
 		/// <summary>
 		/// Inserts the notice block. It needs a sender number of at least 8 characters once hyphens
-		/// are removed, and a true result from AppContext.e(). The open tag is prepended unless the
+		/// are removed, and a true result from AppState.LoadSmsGuideAsync(). The open tag is prepended unless the
 		/// text already starts with it. Tags, marker and suffix are appended only when not already
 		/// present. All indices are found in the original text and appended at the end of result.
 		/// </summary>
@@ -468,7 +475,7 @@ namespace Contacts
 				return;
 			}
 
-			Boolean ready = await AppContext.e();
+			Boolean ready = await AppState.LoadSmsGuideAsync();
 			if (!ready)
 			{
 				MessageBox.Show(this, "무료 080 번호를 받을 수 없습니다.\n인터넷 접속이 불안정하거나, 기타 오류일 수 있습니다.\n오류가 지속되면 큐브메시지로 문의하시기 바랍니다.", "오류", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -690,8 +697,8 @@ namespace Contacts
 			}
 
 			text = RemoveUnknownAutoReplace(text);
-			Byte[] bytes = AppContext.aD.GetBytes(text);
-			String roundTrip = AppContext.aD.GetString(bytes);
+			Byte[] bytes = AppState.Ksc5601Encoding.GetBytes(text);
+			String roundTrip = AppState.Ksc5601Encoding.GetString(bytes);
 			Boolean removed = false;
 
 			String removedChars = String.Empty;
@@ -749,7 +756,7 @@ namespace Contacts
 							return;
 						}
 
-						ImageItem item = ImageLoader.A(image, false);
+						TempImage item = ImageUtil.SaveToTempFileCompact(image, false);
 						if (item == null)
 						{
 							return;
@@ -786,12 +793,12 @@ namespace Contacts
 						if (File.Exists(file))
 						{
 							String extension = Path.GetExtension(file).ToUpperInvariant();
-							if (ImageLoader.BE.Contains(extension) || MimeMapping.GetMimeMapping(file).StartsWith("image/"))
+							if (ImageUtil.ImageExtensions.Contains(extension) || MimeMapping.GetMimeMapping(file).StartsWith("image/"))
 							{
 								Int32 count = GetImageCount();
 								if (count < 3)
 								{
-									ImageItem item = ImageLoader.A(file, false);
+									TempImage item = ImageUtil.LoadAsTempFile(file, false);
 									if(item != null)
 									{
 										this.SetImage(count, item);
@@ -811,7 +818,7 @@ namespace Contacts
 			}
 			catch (Exception err)
 			{
-				AppContext.B(String.Format("MunjaPanel : DropFiles Error : {0} : {1}", err.Message, err));
+				AppState.LogError(String.Format("MunjaPanel : DropFiles Error : {0} : {1}", err.Message, err));
 			}
 		}
 
@@ -825,7 +832,7 @@ namespace Contacts
 			{
 				if (editor.ShowDialog() == DialogResult.OK)
 				{
-					List<ImageItem> items = editor.fo;
+					List<TempImage> items = editor.SavedImages;
 					if(items != null)
 					{
 						LoadImages(items);
@@ -842,7 +849,7 @@ namespace Contacts
 		{
 			if (sendHistoryWindow == null)
 			{
-				String url = "https://" + AppContext.AppConfig.MainHostName + AppContext.AppConfig.BasePath + "/html/tms_sform.htm?menu=ssms&KEY=" + AppContext.User?.Key + "&UID=" + AppContext.User?.UserID;
+				String url = "https://" + AppState.AppConfig.MainHostName + AppState.AppConfig.BasePath + "/html/tms_sform.htm?menu=ssms&KEY=" + AppState.User?.Key + "&UID=" + AppState.User?.UserID;
 				Point location = PointToScreen(msgPhonePanel.Location);
 				location.X += msgPhonePanel.Width + 10;
 				location.Y -= 10;
@@ -913,7 +920,7 @@ namespace Contacts
 				specialCharForm.StartPosition = FormStartPosition.Manual;
 				specialCharForm.Location = specialCharButton.PointToScreen(Point.Empty);
 				specialCharForm.A(this.OnSpecialCharSelected);
-				specialCharForm.A(AppContext.aI.RecentSpecialChars);
+				specialCharForm.A(AppState.ClientOptions.RecentSpecialChars);
 				specialCharForm.CurrentPage = specialCharPage;
 
 				Boolean moved = false;
@@ -949,7 +956,7 @@ namespace Contacts
 			if (savedMessageWindow == null)
 			{
 				String tab = showImages ? "IMG" : "TXT";
-				String url = "https://" + AppContext.AppConfig.MainHostName + AppContext.AppConfig.BasePath + "/html/tms_save.htm?cate=save&tab=" + tab + "&KEY=" + AppContext.User?.Key + "&UID=" + AppContext.User?.UserID;
+				String url = "https://" + AppState.AppConfig.MainHostName + AppState.AppConfig.BasePath + "/html/tms_save.htm?cate=save&tab=" + tab + "&KEY=" + AppState.User?.Key + "&UID=" + AppState.User?.UserID;
 				Point location = PointToScreen(msgPhonePanel.Location);
 				location.X += msgPhonePanel.Width + 10;
 				location.Y -= 10;
@@ -965,7 +972,7 @@ namespace Contacts
 		{
 			if (sampleWindow == null)
 			{
-				String url = "https://" + AppContext.AppConfig.MainHostName + AppContext.AppConfig.BasePath + "/html/tms_eform.htm";
+				String url = "https://" + AppState.AppConfig.MainHostName + AppState.AppConfig.BasePath + "/html/tms_eform.htm";
 				Point location = PointToScreen(msgPhonePanel.Location);
 				location.X += msgPhonePanel.Width + 10;
 				location.Y -= 10;
@@ -991,7 +998,7 @@ namespace Contacts
 				return;
 			}
 
-			String message = SendCharacters.c(text);
+			String message = TextHelper.EscapeXml(text);
 
 			DialogResult answer = MessageBox.Show(this, "작성한 메시지 또는 사진을 저장합니다.", "저장확인", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
 			if (answer != DialogResult.OK)
@@ -1014,7 +1021,7 @@ namespace Contacts
 				{
 					try
 					{
-						saved = await AppContext.A(message, isLong);
+						saved = await AppState.UpdateFlagAsync(message, isLong);
 					}
 					catch(Exception err)
 					{
@@ -1038,19 +1045,19 @@ namespace Contacts
 								continue;
 							}
 
-							ImageItem item = pictureBoxes[i].Tag as ImageItem;
+							TempImage item = pictureBoxes[i].Tag as TempImage;
 							if (item == null)
 							{
 								continue;
 							}
 
-							String path = item.BC;
+							String path = item.OriginalPath;
 							if (!File.Exists(path))
 							{
 								continue;
 							}
 
-							if (!await AppContext.a(message, path))
+							if (!await AppState.UpdateTextAsync(message, path))
 							{
 								saved = false;
 								error = "저장에 실패하였습니다.\n잠시 후에 이용하시거나, 큐브메시지로 문의하시기 바랍니다.";
@@ -1083,15 +1090,15 @@ namespace Contacts
 
 		private void OnAutoReplaceHelpClick(Object sender, EventArgs e)
 		{
-			ShellLauncher.A(AppContext.aL, "http://www.smsvendor.example/PROGRAM/excel.htm?tab=2");
+			BrowserLauncher.Launch(AppState.SelectedBrowser, "http://www.smsvendor.example/PROGRAM/excel.htm?tab=2");
 		}
 
 		private void OnSaveMsgCheckedChanged(Object sender, EventArgs e)
 		{
-			AppContext.aI.IsSaveMessage = saveMsgCheckBox.Checked;
-			if (!AppContext.aI.IsSaveMessage)
+			AppState.ClientOptions.IsSaveMessage = saveMsgCheckBox.Checked;
+			if (!AppState.ClientOptions.IsSaveMessage)
 			{
-				AppContext.aI.SavedMessage = null;
+				AppState.ClientOptions.SavedMessage = null;
 			}
 		}
 
@@ -1160,7 +1167,7 @@ namespace Contacts
 		{
 			using (PopupWindow window = new PopupWindow())
 			{
-				String url = "https://" + AppContext.AppConfig.MainHostName + AppContext.AppConfig.BasePath + "/html/webMenu.htm?menu=favorite_edit&KEY=" + AppContext.User?.Key + "&UID=" + AppContext.User?.UserID;
+				String url = "https://" + AppState.AppConfig.MainHostName + AppState.AppConfig.BasePath + "/html/webMenu.htm?menu=favorite_edit&KEY=" + AppState.User?.Key + "&UID=" + AppState.User?.UserID;
 				window.A(622, 506);
 				window.A("발신번호", url, null);
 				window.ShowDialog();
@@ -1364,7 +1371,7 @@ namespace Contacts
 		/// failure. The count is updated before RefreshAfterImage, so the type label sees the new
 		/// picture.
 		/// </summary>
-		internal Boolean SetImage(Int32 index, ImageItem item)
+		internal Boolean SetImage(Int32 index, TempImage item)
 		{
 			if(index < 0)
 			{
@@ -1372,20 +1379,20 @@ namespace Contacts
 				return false;
 			}
 
-			if(!File.Exists(item.BC))
+			if(!File.Exists(item.OriginalPath))
 			{
-				MessageBox.Show(this, "이미지를 찾을 수 없습니다.\r\n" + item.BC, "확인", MessageBoxButtons.OK);
+				MessageBox.Show(this, "이미지를 찾을 수 없습니다.\r\n" + item.OriginalPath, "확인", MessageBoxButtons.OK);
 				return false;
 			}
 
 			Image image;
 			try
 			{
-				image = ImageLoader.A(item.BC);
+				image = ImageUtil.LoadImage(item.OriginalPath);
 			}
 			catch(Exception err)
 			{
-				MessageBox.Show(this, "이미지를 가져올 수 없습니다.\n" + item.BC + " : " + err.Message, "오류", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(this, "이미지를 가져올 수 없습니다.\n" + item.OriginalPath + " : " + err.Message, "오류", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				return false;
 			}
 
@@ -1467,13 +1474,13 @@ namespace Contacts
 		/// Entry i goes to slot i. Null or pathless entries leave their slot empty but still
 		/// advance the index. The first failed load stops the remaining entries.
 		/// </summary>
-		private void LoadImages(List<ImageItem> items)
+		private void LoadImages(List<TempImage> items)
 		{
 			ClearImages(false);
 			Int32 i = 0;
-			foreach (ImageItem item in items)
+			foreach (TempImage item in items)
 			{
-				if (item != null && !String.IsNullOrEmpty(item.BC))
+				if (item != null && !String.IsNullOrEmpty(item.OriginalPath))
 				{
 					if (!SetImage(i, item))
 					{
@@ -1486,7 +1493,7 @@ namespace Contacts
 			NotifyImagesChanged(true);
 		}
 
-		private ImageItem DownloadImageItem(String path)
+		private TempImage DownloadImageItem(String path)
 		{
 			try
 			{
@@ -1494,14 +1501,14 @@ namespace Contacts
 				String url;
 				if (decoded.StartsWith("/"))
 				{
-					url = "https://" + AppContext.AppConfig.MainHostName + decoded;
+					url = "https://" + AppState.AppConfig.MainHostName + decoded;
 				}
 				else
 				{
-					url = "https://" + AppContext.AppConfig.MainHostName + "/" + decoded;
+					url = "https://" + AppState.AppConfig.MainHostName + "/" + decoded;
 				}
 
-				return new ImageItem(DownloadImage(url), true);
+				return new TempImage(DownloadImage(url), true);
 			}
 			catch(Exception err)
 			{
@@ -1580,12 +1587,12 @@ namespace Contacts
 		}
 
 		/// <summary>
-		/// Blocks the caller until AppContext.E() finishes. Running GetResult inside Task.Run keeps
+		/// Blocks the caller until AppState.LoadFavoritePhonesAsync() finishes. Running GetResult inside Task.Run keeps
 		/// its continuations off the UI thread, so the wait cannot deadlock on it.
 		/// </summary>
 		private void ReloadSenderPhones()
 		{
-			Task.Run(() => AppContext.E().GetAwaiter().GetResult()).Wait();
+			Task.Run(() => AppState.LoadFavoritePhonesAsync().GetAwaiter().GetResult()).Wait();
 
 			Invoke(new Action(delegate
 			{
@@ -1597,7 +1604,7 @@ namespace Contacts
 		/// Compares position by position. The same characters in a different order count as a
 		/// change.
 		/// </summary>
-		private Boolean HasUnsupportedChanged(List<SendCharacters.SendCharacter> characters)
+		private Boolean HasUnsupportedChanged(List<TextHelper.DiffChange> characters)
 		{
 			if(lastUnsupported.Count != characters.Count)
 			{
@@ -1606,12 +1613,12 @@ namespace Contacts
 
 			for(Int32 i = 0; i < lastUnsupported.Count; i++)
 			{
-				if(characters[i].hi != lastUnsupported[i].hi)
+				if(characters[i].Index != lastUnsupported[i].Index)
 				{
 					return true;
 				}
 
-				if(characters[i].hJ != lastUnsupported[i].hJ)
+				if(characters[i].Text != lastUnsupported[i].Text)
 				{
 					return true;
 				}
@@ -1638,11 +1645,11 @@ namespace Contacts
 				{
 					if (checkEnabled)
 					{
-						List<SendCharacters.SendCharacter> characters = SendCharacters.A(text);
-						IEnumerable<String> unsupported = characters.Where(c => c.hI).Select(c => c.hJ).Distinct().ToArray();
+						List<TextHelper.DiffChange> characters = TextHelper.Diff(text);
+						IEnumerable<String> unsupported = characters.Where(c => c.IsInsertion).Select(c => c.Text).Distinct().ToArray();
 						// && binds tighter than ||. The warning shows for any entry with hI set,
 						// or for any entry at all unless AllowAllCharacters is on.
-						if (unsupported.Any() || characters.Count > 0 && !AppContext.aI.AllowAllCharacters)
+						if (unsupported.Any() || characters.Count > 0 && !AppState.ClientOptions.AllowAllCharacters)
 						{
 							// The tooltip is re-shown only when the list differs from the last one
 							// warned about, so repeated checks of the same text stay quiet.
@@ -1657,7 +1664,7 @@ namespace Contacts
 									warningTip.ToolTipIcon = ToolTipIcon.Warning;
 									warningTip.IsBalloon = false;
 
-									IEnumerable<String> partial = characters.Where(c => !c.hI).Select(c => c.hJ.ToString()).Distinct().ToArray();
+									IEnumerable<String> partial = characters.Where(c => !c.IsInsertion).Select(c => c.Text.ToString()).Distinct().ToArray();
 									String partialText = String.Join(",", partial);
 									String unsupportedText = String.Join(",", unsupported);
 									if (!String.IsNullOrEmpty(unsupportedText) && String.IsNullOrEmpty(partialText))
@@ -1713,12 +1720,12 @@ namespace Contacts
 						}));
 					}
 
-					// Bytes are counted on the formatted text with AppContext.aD, the same
+					// Bytes are counted on the formatted text with AppState.Ksc5601Encoding, the same
 					// encoding the paste filter uses. For example, 95 bytes and no pictures shows
 					// the long type with "/ 2000". 80 bytes with one picture shows the picture
 					// type.
 					String formatted = TextFormatter.A(text);
-					Int32 byteCount = AppContext.aD.GetBytes(formatted).Length;
+					Int32 byteCount = AppState.Ksc5601Encoding.GetBytes(formatted).Length;
 					if (byteCount > LongMessageLimit)
 					{
 						Invoke(new Action(delegate
@@ -1747,9 +1754,9 @@ namespace Contacts
 							{
 								messageTypeLabel.Text = "장문";
 							}
-							charCountLabel.A();
-							charCountLabel.A(byteCount.ToString(), true, Color.Red);
-							charCountLabel.A(String.Format("/ {0}", LongMessageLimit), false, Color.Black);
+							charCountLabel.ClearSegments();
+							charCountLabel.AddSegment(byteCount.ToString(), true, Color.Red);
+							charCountLabel.AddSegment(String.Format("/ {0}", LongMessageLimit), false, Color.Black);
 							charCountLabel.Invalidate();
 						}));
 					}
@@ -1758,9 +1765,9 @@ namespace Contacts
 						Invoke(new Action(delegate
 						{
 							messageTypeLabel.Text = "단문";
-							charCountLabel.A();
-							charCountLabel.A(byteCount.ToString(), true, Color.Red);
-							charCountLabel.A(String.Format("/ {0}", ShortMessageLimit), false, Color.Black);
+							charCountLabel.ClearSegments();
+							charCountLabel.AddSegment(byteCount.ToString(), true, Color.Red);
+							charCountLabel.AddSegment(String.Format("/ {0}", ShortMessageLimit), false, Color.Black);
 							charCountLabel.Invalidate();
 						}));
 					}
@@ -1772,19 +1779,19 @@ namespace Contacts
 
 		internal void ApplyFontSettings()
 		{
-			// Skipped at design time so the designer never reads AppContext.
+			// Skipped at design time so the designer never reads AppState.
 			if (DesignMode || LicenseManager.UsageMode == LicenseUsageMode.Designtime)
 			{
 				return;
 			}
 
-			toolTip.Active = AppContext.aI.ShowToolTip;
+			toolTip.Active = AppState.ClientOptions.ShowToolTip;
 			// FontSize 2 is large, 0 is small, and any other value is medium.
-			if (AppContext.aI.FontSize == 2)
+			if (AppState.ClientOptions.FontSize == 2)
 			{
 				msgEditBox.Font = new Font("굴림", 14.25F, FontStyle.Regular, GraphicsUnit.Point, 129);
 			}
-			else if (AppContext.aI.FontSize == 0)
+			else if (AppState.ClientOptions.FontSize == 0)
 			{
 				msgEditBox.Font = new Font("굴림", 9F, FontStyle.Regular, GraphicsUnit.Point, 129);
 			}
@@ -1874,11 +1881,11 @@ namespace Contacts
 			{
 				if (!String.IsNullOrEmpty(text))
 				{
-					// The text is URL-decoded twice with AppContext.aD, then converted through
+					// The text is URL-decoded twice with AppState.Ksc5601Encoding, then converted through
 					// Unicode before formatting.
-					text = HttpUtility.UrlDecode(text, AppContext.aD);
-					String decodedTwice = HttpUtility.UrlDecode(text, AppContext.aD);
-					Byte[] unicode = Encoding.Convert(AppContext.aD, Encoding.Unicode, AppContext.aD.GetBytes(decodedTwice));
+					text = HttpUtility.UrlDecode(text, AppState.Ksc5601Encoding);
+					String decodedTwice = HttpUtility.UrlDecode(text, AppState.Ksc5601Encoding);
+					Byte[] unicode = Encoding.Convert(AppState.Ksc5601Encoding, Encoding.Unicode, AppState.Ksc5601Encoding.GetBytes(decodedTwice));
 					String decoded = Encoding.Unicode.GetString(unicode);
 					decoded = TextFormatter.a(decoded);
 					Invoke(new Action(delegate
@@ -1904,7 +1911,7 @@ namespace Contacts
 						return handled;
 					}
 
-					ImageItem item = DownloadImageItem(imagePath);
+					TempImage item = DownloadImageItem(imagePath);
 					if (item != null)
 					{
 						SetImage(slot, item);
@@ -2115,7 +2122,7 @@ namespace Contacts
 			this.msgPhonePanel = new MsgPhonePanel();
 			this.msgPanel = new MsgPanel();
 			this.msgEditBox = new MsgEditBox();
-			this.charCountLabel = new CharCountLabel();
+			this.charCountLabel = new MultiColorLabel();
 			this.messageTypeLabel = new Label();
 			this.msgPhonePanel.SuspendLayout();
 			this.msgPanel.SuspendLayout();
@@ -2697,7 +2704,7 @@ namespace Contacts
 		/// </summary>
 		private void OnSpecialCharFormClosed()
 		{
-			AppContext.aI.RecentSpecialChars = specialCharForm.a();
+			AppState.ClientOptions.RecentSpecialChars = specialCharForm.a();
 			specialCharPage = specialCharForm.CurrentPage;
 			specialCharForm = null;
 		}
@@ -2728,7 +2735,7 @@ namespace Contacts
 			senderComboBox.Items.Clear();
 			Int32 selected = -1;
 			Int32 priority = 999;
-			foreach (FavoritePhoneInfo info in AppContext.FavoritePhones.Y)
+			foreach (FavoritePhoneInfo info in AppState.FavoritePhones.Phones)
 			{
 				String phone = info.Phone;
 				if (PhoneNormalizer.A(ref phone))

@@ -265,18 +265,18 @@ namespace Contacts
             {
                 return;
             }
-            if (global::AppContext.Settings.ShowToolTip != this.toolTip.Active)
+            if (App.Client.AppState.ClientOptions.ShowToolTip != this.toolTip.Active)
             {
-                this.toolTip.Active = global::AppContext.Settings.ShowToolTip;
+                this.toolTip.Active = App.Client.AppState.ClientOptions.ShowToolTip;
             }
             // FontSize 2 gives large text, 0 gives small, and any other value gives the medium
             // size.
-            if (global::AppContext.Settings.FontSize == 2)
+            if (App.Client.AppState.ClientOptions.FontSize == 2)
             {
                 this.messageViewer.Font = new Font("굴림", 14.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)129));
                 return;
             }
-            if (global::AppContext.Settings.FontSize == 0)
+            if (App.Client.AppState.ClientOptions.FontSize == 0)
             {
                 this.messageViewer.Font = new Font("굴림", 9f, FontStyle.Regular, GraphicsUnit.Point, ((byte)129));
                 return;
@@ -510,7 +510,7 @@ namespace Contacts
                         // CRLF is folded to LF only for counting, so each line break is counted
                         // once. The viewer still gets the original text.
                         replace = replace.Replace("\r\n", "\n");
-                        int byteCount = global::AppContext.Encoding.GetByteCount(replace);
+                        int byteCount = App.Client.AppState.Ksc5601Encoding.GetByteCount(replace);
                         // Any picture makes it a picture message with a 2000 limit. Otherwise more
                         // than 90 bytes is a long message (2000 limit), else a short one (90
                         // limit). For example, 91 bytes shows "91/2000".
@@ -541,12 +541,12 @@ namespace Contacts
             }
             catch (InvalidCastException ex)
             {
-                global::AppContext.Log($"ShowMessage : {ex}");
+                App.Client.AppState.LogError($"ShowMessage : {ex}");
                 this.Invoke(new Action(this.ShowReplaceError));
             }
             catch (Exception ex)
             {
-                global::AppContext.Log($"ShowMessage : {ex}");
+                App.Client.AppState.LogError($"ShowMessage : {ex}");
                 this.Invoke(new Action(() =>
                 {
                     this.infoLabel.Text = string.Empty;

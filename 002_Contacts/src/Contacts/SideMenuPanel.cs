@@ -33,7 +33,7 @@ namespace Contacts
         }
         internal void ApplyToolTipSettings()
         {
-            ToolTips.Active = A.AppContext.aI.ShowToolTip;
+            ToolTips.Active = App.Client.AppState.ClientOptions.ShowToolTip;
         }
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
@@ -52,10 +52,10 @@ namespace Contacts
         }
         private void LoadUserInfo()
         {
-            Bririnor.LoginResponseData user_info = A.AppContext.d();
+            Bririnor.LoginResponseData user_info = App.Client.AppState.GetLoginData();
             if (user_info != null)
             {
-                UserNameLabel.Text = A.AppContext.User.UserID;
+                UserNameLabel.Text = App.Client.AppState.User.UserID;
                 MoneyLabel.Text = user_info.SaveMoney.ToString("N0");
                 PointLabel.Text = user_info.Point.ToString("N0");
                 return;
@@ -87,13 +87,13 @@ namespace Contacts
         }
         private void LHomepageBtn_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
-            A.ShellLauncher.A(A.AppContext.aL, A.AppContext.AppConfig.HomePage);
+            App.Client.BrowserLauncher.Launch(App.Client.AppState.SelectedBrowser, App.Client.AppState.AppConfig.HomePage);
         }
         internal void ShowDepositWindow()
         {
-            string userid = A.AppContext.User?.UserID;
-            string key = A.AppContext.User?.Key;
-            string url = "https://" + A.AppContext.AppConfig.MainHostName + A.AppContext.AppConfig.BasePath + $"/html/webMenu.htm?menu=deposit&KEY={key}&UID={userid}";
+            string userid = App.Client.AppState.User?.UserID;
+            string key = App.Client.AppState.User?.Key;
+            string url = "https://" + App.Client.AppState.AppConfig.MainHostName + App.Client.AppState.AppConfig.BasePath + $"/html/webMenu.htm?menu=deposit&KEY={key}&UID={userid}";
             using (Addins.Excel.WebPopupForm form = new Addins.Excel.WebPopupForm(false))
             {
                 form.A("", url);
@@ -106,9 +106,9 @@ namespace Contacts
         }
         private void LRejectManBtn_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
-            string userid = A.AppContext.User?.UserID;
-            string key = A.AppContext.User?.Key;
-            string url = "https://" + A.AppContext.AppConfig.MainHostName + A.AppContext.AppConfig.BasePath + $"/html/editrejectphone.htm?KEY={key}&UID={userid}";
+            string userid = App.Client.AppState.User?.UserID;
+            string key = App.Client.AppState.User?.Key;
+            string url = "https://" + App.Client.AppState.AppConfig.MainHostName + App.Client.AppState.AppConfig.BasePath + $"/html/editrejectphone.htm?KEY={key}&UID={userid}";
             using (Addins.Excel.WebPopupForm form = new Addins.Excel.WebPopupForm(false))
             {
                 form.A("", url);
@@ -117,14 +117,14 @@ namespace Contacts
         }
         private void LHelpBtn_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
-            A.ShellLauncher.A(A.AppContext.aL, A.AppContext.AppConfig.HelpUrl);
+            App.Client.BrowserLauncher.Launch(App.Client.AppState.SelectedBrowser, App.Client.AppState.AppConfig.HelpUrl);
         }
         private void LNoticeBtn_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
             using (Addins.Excel.WebPopupForm form = new Addins.Excel.WebPopupForm(false))
             {
                 form.A(form.Size.Width, form.Size.Height + 40);
-                form.A("공지사항", A.AppContext.AppConfig.NoticeUrl);
+                form.A("공지사항", App.Client.AppState.AppConfig.NoticeUrl);
                 form.ShowDialog();
             }
         }

@@ -37,7 +37,7 @@ namespace App.Client
 
         public static string MyVersion { get => myVersion; set => myVersion = value; }
 
-        public static Encoding EucKrEncoding = Encoding.GetEncoding(0xc0bd);
+        public static Encoding EucKrEncoding = Encoding.GetEncoding(51949);
         public static Encoding Ksc5601Encoding = Encoding.GetEncoding("ksc_5601");
         private static IAppInfo appConfig = null;
         static LoginSession user = new LoginSession();
@@ -236,7 +236,7 @@ namespace App.Client
             }
             StartupOptions = options;
 
-            ClientOptions = SecureRegistry.LoadEncrypted<BririnorOptions>(RegistryKeyPath, "OPTIONS");
+            ClientOptions = SecureRegistry.LoadEncrypted<BririnorOptions>(RegistryKeyPath, "Options");
             if (ClientOptions == null)
             {
                 ClientOptions = new BririnorOptions();
@@ -271,7 +271,7 @@ namespace App.Client
 
         public static void SaveOptions()
         {
-            // The name "Options" differs in case from "OPTIONS" used when loading.
+            // Saved under "Options", the value name LoadOptions reads (Mono's registry is case-sensitive).
             if (ClientOptions != null)
                 SecureRegistry.SaveEncrypted<BririnorOptions>(RegistryKeyPath, "Options", ClientOptions);
         }

@@ -189,7 +189,7 @@ namespace App.Client {
                 CancelToken = cts.Token,
             };
 
-            return await ApiClient.DownloadAsync(httpClient, conn, urlEncodedBody);
+            return await ApiClient.PostAsync(httpClient, conn, new StringContent(urlEncodedBody, Encoding.UTF8, "application/x-www-form-urlencoded"));
         }
 
         public async Task<StringResponse> PostMultipartAsync(string url, MultipartFormDataContent coCnt) {

@@ -248,6 +248,10 @@ namespace App.Client
         {
             lock (this.syncRoot)
             {
+                // libgdiplus ignores a pure flip on a bitmap that has been drawn; a fresh copy flips.
+                Image fresh = (Image)this.workingImage.Clone();
+                this.workingImage.Dispose();
+                this.workingImage = fresh;
                 this.workingImage.RotateFlip(RotateFlipType.RotateNoneFlipX);
                 this.ScaleImage(0);
                 this.UpdateImageBoxSize();
@@ -259,6 +263,10 @@ namespace App.Client
             lock (this.syncRoot)
             {
                 // Rotate180FlipX gives the same pixels as RotateNoneFlipY, a vertical flip.
+                // libgdiplus ignores a pure flip on a bitmap that has been drawn; a fresh copy flips.
+                Image fresh = (Image)this.workingImage.Clone();
+                this.workingImage.Dispose();
+                this.workingImage = fresh;
                 this.workingImage.RotateFlip(RotateFlipType.Rotate180FlipX);
                 this.ScaleImage(0);
                 this.UpdateImageBoxSize();

@@ -117,9 +117,9 @@ namespace App.Responses
 				this.phoneTextBox.Text = App.Client.AppState.User.PhoneNumber;
 				return;
 			}
-			if (App.Client.AppState.FavoritePhones != null && App.Client.AppState.FavoritePhones.Items != null && App.Client.AppState.FavoritePhones.Items.Count > 0)
+			if (App.Client.AppState.FavoritePhones != null && App.Client.AppState.FavoritePhones.Phones != null && App.Client.AppState.FavoritePhones.Phones.Count > 0)
 			{
-				this.phoneTextBox.Text = App.Client.AppState.FavoritePhones.Items[0].Phone;
+				this.phoneTextBox.Text = App.Client.AppState.FavoritePhones.Phones[0].Phone;
 			}
 		}
 

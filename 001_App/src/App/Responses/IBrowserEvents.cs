@@ -7,6 +7,7 @@ namespace App.Responses
     /// BeforeNavigate2.
     /// </summary>
     [ComImport]
+    [Guid("34A715A0-6587-11D0-924A-0020AFC7AC4D")]
     [ComEventInterface(typeof(DWebBrowserEvents2), typeof(DWebBrowserEvents2))]
     [TypeIdentifier("eab22ac0-30c1-11cf-a7eb-0000c05bae0b", "SHDocVw.DWebBrowserEvents2_Event")]
     public interface IBrowserEvents

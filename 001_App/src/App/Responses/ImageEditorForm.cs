@@ -184,6 +184,7 @@ namespace App.Responses
 
         private void Initialize()
         {
+            for (var i = 0; i < 3; i++) images[i] = new TempImage(null, false);
             if (AppState.ClientOptions.SaveAllWindowsPosition)
             {
                 var s_Point = AppState.ClientOptions.GetPosition(Text);
@@ -244,8 +245,8 @@ namespace App.Responses
             // buttons are disabled.
             SelectImage(-1);
 
-            PicturePanel.SetRegionCallback(new Callback(OnRegionSelected));
-            PicturePanel.SetZoomCallback(new Action(OnZoomChanged));
+            PicturePanel.SetScaleChangedCallback(new Callback(OnRegionSelected));
+            PicturePanel.SetMouseWheelHandler(new Action(OnZoomChanged));
 
             label1.AddSegment("최대 3장", true, Color.Black);
             label1.AddSegment("까지 추가해서 한번에 전송할 수 있습니다", false, Color.Black);
@@ -293,7 +294,7 @@ namespace App.Responses
             // clones, so those are disposed separately.
             CleanupRollback();
 
-            PicturePanel.Cleanup();
+            PicturePanel.ClearImages();
 
             for (var i = 0; i < 3; i++)
             {
@@ -354,7 +355,7 @@ namespace App.Responses
             if (e.Button == MouseButtons.Left)
             {
                 // Lets the borderless form be dragged by its background.
-                WindowDragger.ReleaseCapture(Handle);
+                WindowDragger.StartDrag(Handle);
             }
         }
 
@@ -362,7 +363,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
@@ -370,7 +371,7 @@ namespace App.Responses
             // Zoom-in steps are 1 below 10%, 5 up to 50%, 10 up to 150%, and 50 above that. Each
             // step rounds to the next multiple, capped at 300. For example, 37 goes to 40, 40 to
             // 45, 120 to 130, and 150 to 200.
-            var currSize = PicturePanel.GetZoomRate();
+            var currSize = PicturePanel.GetZoomLevel();
             var s_Size = currSize;
 
             if (s_Size < 10)
@@ -401,7 +402,7 @@ namespace App.Responses
                 return;
             }
 
-            PicturePanel.SetZoonRate(s_Size);
+            PicturePanel.SetZoom(s_Size);
 
             SynchroUI();
         }
@@ -410,14 +411,14 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
 
             // The same bands are used going down. For example, 37 goes to 30, 160 to 100, and 200
             // to 150. The result is floored at 10, so 10 stays 10.
-            var currSize = PicturePanel.GetZoomRate();
+            var currSize = PicturePanel.GetZoomLevel();
             var s_Size = currSize;
 
             if (s_Size <= 10)
@@ -447,7 +448,7 @@ namespace App.Responses
                 return;
             }
 
-            PicturePanel.SetZoonRate(s_Size);
+            PicturePanel.SetZoom(s_Size);
 
             SynchroUI();
         }
@@ -459,7 +460,7 @@ namespace App.Responses
         /// </summary>
         private void SynchroUI()
         {
-            var s_Zoom = PicturePanel.GetZoomRate();
+            var s_Zoom = PicturePanel.GetZoomLevel();
             var s_ZoomUI = s_Zoom;
 
             if (s_ZoomUI <= 50)
@@ -484,7 +485,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
@@ -495,9 +496,9 @@ namespace App.Responses
             {
                 if (ZoomCombo.SelectedItem is ZoomItem s_Item)
                 {
-                    PicturePanel.SetZoonRate(s_Item.Percent);
+                    PicturePanel.SetZoom(s_Item.Percent);
 
-                    PercentLabel.Text = $"{PicturePanel.GetZoomRate()}%";
+                    PercentLabel.Text = $"{PicturePanel.GetZoomLevel()}%";
                 }
             }
         }
@@ -507,7 +508,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
@@ -556,72 +557,72 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
 
             // The pre-edit state is saved first, so Ctrl+Z restores the picture as it was before
             // this rotation.
-            ReinforceRollback(PicturePanel.GetImage());
+            ReinforceRollback(PicturePanel.GetWorkingImage());
 
             PicturePanel.RotateLeft();
 
             // The preview and the slot both take the panel's result, so the thumbnail, the saved
             // picture and the view stay in step. Passing true marks the picture as edited.
-            UpdatePreview(selectedIndex, PicturePanel.GetImage());
-            images[selectedIndex].SetPicture(PicturePanel.GetImage(), true);
+            UpdatePreview(selectedIndex, PicturePanel.GetWorkingImage());
+            images[selectedIndex].SetPicture(PicturePanel.GetWorkingImage(), true);
         }
 
         private void RotateRightPB_Click(object sender, EventArgs e)
         {
             StopEditing();
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
 
-            ReinforceRollback(PicturePanel.GetImage());
+            ReinforceRollback(PicturePanel.GetWorkingImage());
 
             PicturePanel.RotateRight();
 
-            UpdatePreview(selectedIndex, PicturePanel.GetImage());
-            images[selectedIndex].SetPicture(PicturePanel.GetImage(), true);
+            UpdatePreview(selectedIndex, PicturePanel.GetWorkingImage());
+            images[selectedIndex].SetPicture(PicturePanel.GetWorkingImage(), true);
         }
 
         private void FlipHorizontalBtn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
 
-            ReinforceRollback(PicturePanel.GetImage());
+            ReinforceRollback(PicturePanel.GetWorkingImage());
 
-            PicturePanel.Horizontal();
+            PicturePanel.FlipHorizontal();
 
-            UpdatePreview(selectedIndex, PicturePanel.GetImage());
-            images[selectedIndex].SetPicture(PicturePanel.GetImage(), true);
+            UpdatePreview(selectedIndex, PicturePanel.GetWorkingImage());
+            images[selectedIndex].SetPicture(PicturePanel.GetWorkingImage(), true);
         }
 
         private void FlipVerticalBtn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
 
-            ReinforceRollback(PicturePanel.GetImage());
+            ReinforceRollback(PicturePanel.GetWorkingImage());
 
-            PicturePanel.Vertical();
+            PicturePanel.FlipVertical();
 
-            UpdatePreview(selectedIndex, PicturePanel.GetImage());
-            images[selectedIndex].SetPicture(PicturePanel.GetImage(), true);
+            UpdatePreview(selectedIndex, PicturePanel.GetWorkingImage());
+            images[selectedIndex].SetPicture(PicturePanel.GetWorkingImage(), true);
         }
 
         /// <summary>
@@ -630,18 +631,18 @@ namespace App.Responses
         /// </summary>
         private void RegionBtn_Click(object sender, EventArgs e)
         {
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
 
             // A snapshot is pushed even if the selection is later cancelled, so one undo may
             // restore an unchanged picture.
-            ReinforceRollback(PicturePanel.GetImage());
+            ReinforceRollback(PicturePanel.GetWorkingImage());
 
             SetUIBusy(true);
 
-            PicturePanel.RegionSelect();
+            PicturePanel.BindImageBoxPaint();
         }
 
         /// <summary>
@@ -657,12 +658,13 @@ namespace App.Responses
                 return;
             }
 
-            if (PicturePanel.Before() == false)
+            if (PicturePanel.IsPanning() == false)
             {
                 return;
             }
 
             var s_m = images[selectedIndex];
+            if (string.IsNullOrEmpty(s_m.Path)) return;
 
             Image back;
 
@@ -948,7 +950,7 @@ namespace App.Responses
 
         /// <summary>
         /// Disables everything while a region is being selected. When enabling, the edit and
-        /// reorder buttons also require the panel's Before() check and enough pictures.
+        /// reorder buttons also require the panel's IsPanning() check and enough pictures.
         /// DeleteButtonEnabled may override the reorder buttons afterwards.
         /// </summary>
         private void SetUIBusy(bool flag)
@@ -958,30 +960,30 @@ namespace App.Responses
             OKBtn.Enabled = enabled;
             CancelBtn.Enabled = enabled;
             PercentLabel.Enabled = enabled;
-            ZoomInBtn.Enabled = enabled && PicturePanel.Before();
-            ZoomOutBtn.Enabled = enabled && PicturePanel.Before();
-            ZoomCombo.Enabled = enabled && PicturePanel.Before();
+            ZoomInBtn.Enabled = enabled && PicturePanel.IsPanning();
+            ZoomOutBtn.Enabled = enabled && PicturePanel.IsPanning();
+            ZoomCombo.Enabled = enabled && PicturePanel.IsPanning();
             PictureInfoLabel.Enabled = enabled;
-            Down1Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 1);
-            Up1Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 2);
-            Delete1Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 0);
-            Down2Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 2);
-            Up2Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 1);
-            Delete2Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 1);
-            Down3Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 2);
-            Up3Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 2);
-            Delete3Btn.Enabled = enabled && PicturePanel.Before() && (imageCount > 2);
+            Down1Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 1);
+            Up1Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
+            Delete1Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 0);
+            Down2Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
+            Up2Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 1);
+            Delete2Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 1);
+            Down3Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
+            Up3Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
+            Delete3Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
             SetControlEnable(PictureBox1, enabled);
             SetControlEnable(PictureBox2, enabled);
             SetControlEnable(PictureBox3, enabled);
             SetControlEnable(ImageLoadPB, enabled);
             ImageLoadPB.Enabled = enabled;
-            ImageRotateLeftPB.Enabled = enabled && PicturePanel.Before();
-            ImageRotateRightPB.Enabled = enabled && PicturePanel.Before();
-            ImageFlipHorizontalPB.Enabled = enabled && PicturePanel.Before();
-            ImageFlipVerticalPB.Enabled = enabled && PicturePanel.Before();
-            ImageRegionPB.Enabled = enabled && PicturePanel.Before();
-            ImageRollbackPB.Enabled = enabled && PicturePanel.Before();
+            ImageRotateLeftPB.Enabled = enabled && PicturePanel.IsPanning();
+            ImageRotateRightPB.Enabled = enabled && PicturePanel.IsPanning();
+            ImageFlipHorizontalPB.Enabled = enabled && PicturePanel.IsPanning();
+            ImageFlipVerticalPB.Enabled = enabled && PicturePanel.IsPanning();
+            ImageRegionPB.Enabled = enabled && PicturePanel.IsPanning();
+            ImageRollbackPB.Enabled = enabled && PicturePanel.IsPanning();
         }
 
         private void SetControlEnable(Control control, bool enabled)
@@ -1016,7 +1018,7 @@ namespace App.Responses
             SetUIBusy(false);
 
             // Any half-finished region drag is abandoned whenever another command runs.
-            PicturePanel.CancelRegionSelect();
+            PicturePanel.SuspendImageBox();
         }
 
         private void OnRegionSelected()
@@ -1193,10 +1195,10 @@ namespace App.Responses
                 }
                 else
                 {
-                    PicturePanel.SetImage(item.OriginalPath);
+                    PicturePanel.LoadImageFile(item.OriginalPath);
                 }
 
-                PercentLabel.Text = $"{PicturePanel.GetZoomRate()}%";
+                PercentLabel.Text = $"{PicturePanel.GetZoomLevel()}%";
 
                 // -1 selects the "fit" combo entry.
                 SetComboBoxIndexValue(-1);
@@ -1262,8 +1264,8 @@ namespace App.Responses
                 // With nothing selected, the panel is cleared and the label shows whatever rate
                 // the empty panel reports.
                 PicturePanel.SetImage((Image)null);
-                PicturePanel.GetZoomRate();
-                PercentLabel.Text = $"{PicturePanel.GetZoomRate()}%";
+                PicturePanel.GetZoomLevel();
+                PercentLabel.Text = $"{PicturePanel.GetZoomLevel()}%";
             }
 
             // StopEditing re-enables the UI before DeleteButtonEnabled narrows the reorder and
@@ -1376,7 +1378,7 @@ namespace App.Responses
             images[selectedIndex].SetPicture(s_image, true);
 
             PicturePanel.SetImage(s_image);
-            PercentLabel.Text = $"{PicturePanel.GetZoomRate()}%";
+            PercentLabel.Text = $"{PicturePanel.GetZoomLevel()}%";
 
             SetComboBoxIndexValue(-1);
         }
@@ -2054,10 +2056,10 @@ namespace App.Responses
         /// </summary>
         private void Complete()
         {
-            UpdatePreview(selectedIndex, PicturePanel.GetImage());
-            images[selectedIndex].SetPicture(PicturePanel.GetImage(), true);
+            UpdatePreview(selectedIndex, PicturePanel.GetWorkingImage());
+            images[selectedIndex].SetPicture(PicturePanel.GetWorkingImage(), true);
 
-            PercentLabel.Text = $"{PicturePanel.GetZoomRate()}%";
+            PercentLabel.Text = $"{PicturePanel.GetZoomLevel()}%";
 
             SetComboBoxIndexValue(-1);
 

@@ -58,7 +58,7 @@ namespace Addins.Excel
                 var version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                 // Initialization errors are shown but not rethrown, so the module still loads and
                 // the keep-alive still starts.
-                global::A.AppContext.A(appState, version);
+                global::App.Client.AppState.Initialize(appState, version);
             }
             catch (Exception ex)
             {
@@ -71,7 +71,7 @@ namespace Addins.Excel
 
         static void Application_ThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
         {
-            global::A.AppContext.b(string.Format("Application_ThreadException : {0}", e.Exception));
+            global::App.Client.AppState.LogError(string.Format("Application_ThreadException : {0}", e.Exception));
             var errMsg = string.Format("[{0}]", e.Exception?.Message ?? "Unknown Error");
             if ((e.Exception != null) && (e.Exception.InnerException != null))
                 errMsg += string.Format("\n[Inner : {0}]", e.Exception.InnerException.Message);
@@ -80,7 +80,7 @@ namespace Addins.Excel
 
         static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            global::A.AppContext.b(string.Format("CurrentDomain_UnhandledException : {0}", e.ExceptionObject));
+            global::App.Client.AppState.LogError(string.Format("CurrentDomain_UnhandledException : {0}", e.ExceptionObject));
             // ExceptionObject need not be an Exception, for example when non-CLR code throws, so a
             // second branch prints the raw object.
             if (e.ExceptionObject is Exception ex)
@@ -196,8 +196,8 @@ namespace Addins.Excel
 
         private void LoadOptions()
         {
-            global::A.AppContext.A();
-            global::A.AppContext.A(global::A.AppContext.a<Bririnor.AppOptions>(appState.AppName) ?? new Bririnor.AppOptions());
+            global::App.Client.AppState.LoadBrowsers();
+            global::App.Client.AppState.LoadOptions(global::App.Client.AppState.LoadSetting<Bririnor.AppOptions>(appState.AppName) ?? new Bririnor.AppOptions());
         }
 
         void ShowSendMessage(StatusLevel iWhich, bool isUpload)
@@ -209,22 +209,22 @@ namespace Addins.Excel
             }
             try
             {
-                global::A.AppContext.A();
+                global::App.Client.AppState.LoadBrowsers();
                 var loop = true;
                 // The form is reopened for as long as ShowSendForm returns true (the form closed
                 // with Abort). Options are reloaded and login is rechecked before every pass, and
                 // saved again after each one.
                 while (loop)
                 {
-                    var appOptions = global::A.AppContext.a<Bririnor.AppOptions>(appState.AppName) ?? new Bririnor.AppOptions();
-                    global::A.AppContext.A(appOptions);
+                    var appOptions = global::App.Client.AppState.LoadSetting<Bririnor.AppOptions>(appState.AppName) ?? new Bririnor.AppOptions();
+                    global::App.Client.AppState.LoadOptions(appOptions);
                     if (!EnsureLoggedIn())
                         break;
                     // ShowSendForm releases the sheet COM object itself, so a new ActiveSheet
                     // reference is taken on each pass.
                     loop = ShowSendForm(false, iWhich, isUpload);
-                    global::A.AppContext.b();
-                    global::A.AppContext.A<Bririnor.AppOptions>(appState.AppName, appOptions);
+                    global::App.Client.AppState.SaveOptions();
+                    global::App.Client.AppState.SaveSetting<Bririnor.AppOptions>(appState.AppName, appOptions);
                 }
             }
             catch (Exception ex)
@@ -235,37 +235,38 @@ namespace Addins.Excel
 
         public bool EnsureLoggedIn()
         {
-            if (global::A.AppContext.IsLogin)
+            if (global::App.Client.AppState.IsLogin)
             {
                 // Idle time is measured from lastActivityTime, which only ShowSendForm updates. It
                 // starts at DateTime.MinValue, so with a positive limit the first check after a
                 // login always counts as idle.
-                if ((global::A.AppContext.aI.IdleLogoutTime > 0) &&
-                    ((System.DateTime.Now - lastActivityTime).TotalMinutes > global::A.AppContext.aI.IdleLogoutTime))
+                if ((global::App.Client.AppState.ClientOptions.IdleLogoutTime > 0) &&
+                    ((System.DateTime.Now - lastActivityTime).TotalMinutes > global::App.Client.AppState.ClientOptions.IdleLogoutTime))
                 {
-                    global::A.AppContext.a("Idle Logout");
+                    global::App.Client.AppState.LogWarning("Idle Logout");
                     // The async call is blocked on synchronously from the UI thread;
                     // ConfigureAwait(false) keeps its continuation off this thread so the wait
                     // does not deadlock on the Excel message loop.
-                    global::A.AppContext.D().ConfigureAwait(false).GetAwaiter().GetResult();
+                    global::App.Client.AppState.LogoutAsync().ConfigureAwait(false).GetAwaiter().GetResult();
                     System.Windows.Forms.MessageBox.Show("자동 로그아웃 되었습니다.");
                 }
                 else
                 {
-                    if (global::A.AppContext.c().ConfigureAwait(false).GetAwaiter().GetResult())
+                    if (global::App.Client.AppState.CheckLoginState().ConfigureAwait(false).GetAwaiter().GetResult())
                     {
-                        global::A.AppContext.a("Already Login");
+                        global::App.Client.AppState.LogWarning("Already Login");
                         return true;
                     }
                     else
                     {
+                        global::App.Client.AppState.LogoutAsync().ConfigureAwait(false).GetAwaiter().GetResult();
                         System.Windows.Forms.MessageBox.Show("자동 로그아웃 되었습니다.", "로그아웃");
                     }
                 }
             }
             // Reached again after an idle or failed-session logout above, so the user is taken
             // straight to the login form rather than returned to.
-            if (!global::A.AppContext.IsLogin)
+            if (!global::App.Client.AppState.IsLogin)
             {
                 var result = false;
                 try
@@ -280,7 +281,7 @@ namespace Addins.Excel
                     }
                     else if (res == System.Windows.Forms.DialogResult.OK)
                     {
-                        global::A.AppContext.a("User Login Success");
+                        global::App.Client.AppState.LogWarning("User Login Success");
                         result = true;
                     }
                 }
@@ -312,7 +313,7 @@ namespace Addins.Excel
                 }
                 catch (Exception ex)
                 {
-                    global::A.AppContext.b(string.Format("ShowForm : Error : {0}", ex));
+                    global::App.Client.AppState.LogError(string.Format("ShowForm : Error : {0}", ex));
                     System.Windows.Forms.MessageBox.Show(string.Format("오류 : {0}", ex));
                 }
                 finally
@@ -325,8 +326,8 @@ namespace Addins.Excel
             }
             // With no usable worksheet the session is ended, and false stops the reopen loop in
             // ShowSendMessage.
-            if (global::A.AppContext.IsLogin)
-                global::A.AppContext.D().ConfigureAwait(false).GetAwaiter().GetResult();
+            if (global::App.Client.AppState.IsLogin)
+                global::App.Client.AppState.LogoutAsync().ConfigureAwait(false).GetAwaiter().GetResult();
             System.Windows.Forms.MessageBox.Show("유효한 시트가 없습니다.\r\n제한된 보기이거나, 시트가 사용 중일 수 있습니다.\r\n편집 중인지 확인하시기 바랍니다.", "엑셀 시트 오류", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             return false;
         }
@@ -343,8 +344,8 @@ namespace Addins.Excel
             var sheet = ExcelApp.ActiveSheet as Worksheet;
             if (sheet != null)
             {
-                global::A.AppContext.A();
-                global::A.AppContext.A(global::A.AppContext.a<Bririnor.AppOptions>(appState.AppName) ?? new Bririnor.AppOptions());
+                global::App.Client.AppState.LoadBrowsers();
+                global::App.Client.AppState.LoadOptions(global::App.Client.AppState.LoadSetting<Bririnor.AppOptions>(appState.AppName) ?? new Bririnor.AppOptions());
                 try
                 {
                     // Unlike the send path, this path does no login check; any error from the form
@@ -363,7 +364,7 @@ namespace Addins.Excel
         private void HomePageButton_OnClick(object sender, global::AddinExpress.MSO.IRibbonControl control, bool pressed)
         {
             LoadOptions();
-            global::A.ShellLauncher.A(global::A.AppContext.aL, global::A.AppContext.AppConfig.HomePage);
+            global::App.Client.BrowserLauncher.Launch(global::App.Client.AppState.SelectedBrowser, global::App.Client.AppState.AppConfig.HomePage);
         }
 
         private void AccountButton_OnClick(object sender, global::AddinExpress.MSO.IRibbonControl control, bool pressed)
@@ -374,7 +375,7 @@ namespace Addins.Excel
         private void HelpButton_OnClick(object sender, global::AddinExpress.MSO.IRibbonControl control, bool pressed)
         {
             LoadOptions();
-            global::A.ShellLauncher.A(global::A.AppContext.aL, global::A.AppContext.AppConfig.HelpUrl);
+            global::App.Client.BrowserLauncher.Launch(global::App.Client.AppState.SelectedBrowser, global::App.Client.AppState.AppConfig.HelpUrl);
         }
 
         private void ExcelAppEvents_WorkbookBeforeClose(object sender, global::AddinExpress.MSO.ADXHostBeforeActionEventArgs e)
@@ -421,8 +422,8 @@ namespace Addins.Excel
                 // The keep-alive is stopped before the context is torn down so the loop cannot use
                 // it during cleanup; the signal is disposed last because the loop waits on it.
                 StopKeepLogin();
-                global::A.AppContext.a();
-                global::A.AppContext.B();
+                global::App.Client.AppState.Shutdown();
+                global::App.Client.AppState.ResetSession();
                 components.Dispose();
                 keepLoginSignal?.Dispose();
                 keepLoginSignal = null;
@@ -444,10 +445,10 @@ namespace Addins.Excel
                 // The keep-alive only runs when idle logout is off (IdleLogoutTime is 0); with
                 // idle logout on, the session is instead checked when the user next sends, in
                 // EnsureLoggedIn.
-                if (global::A.AppContext.IsLogin &&
-                    (global::A.AppContext.aI.IdleLogoutTime == 0))
+                if (global::App.Client.AppState.IsLogin &&
+                    (global::App.Client.AppState.ClientOptions.IdleLogoutTime == 0))
                 {
-                    if (!global::A.AppContext.c().ConfigureAwait(false).GetAwaiter().GetResult())
+                    if (!global::App.Client.AppState.CheckLoginState().ConfigureAwait(false).GetAwaiter().GetResult())
                     {
                         // Up to three failed pings in a row are tolerated; the fourth consecutive
                         // failure logs out and ends the task. Any success resets the count, so
@@ -456,8 +457,8 @@ namespace Addins.Excel
                         if (fail <= 3)
                             continue;
                         stopKeepLogin = true;
-                        global::A.AppContext.D().ConfigureAwait(false).GetAwaiter().GetResult();
-                        global::A.AppContext.b("Keep Login : Failed");
+                        global::App.Client.AppState.LogoutAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+                        global::App.Client.AppState.LogError("Keep Login : Failed");
                         break;
                     }
                     fail = 0;

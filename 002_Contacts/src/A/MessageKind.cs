@@ -1,0 +1,12 @@
+namespace A
+{
+    /// <summary>
+    /// 단문 / 장문 / 멀티
+    /// </summary>
+    internal enum MessageKind
+    {
+        Sms,
+        Lms,
+        Mms
+    }
+}
