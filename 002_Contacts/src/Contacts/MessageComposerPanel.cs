@@ -1172,6 +1172,7 @@ namespace Contacts
 				window.A("발신번호", url, null);
 				window.ShowDialog();
 
+				AppState.FavoritePhones.IsLoaded = false;
 				ReloadSenderPhones();
 			}
 		}

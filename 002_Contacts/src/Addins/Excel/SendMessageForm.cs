@@ -1,3 +1,4 @@
+using A;
 using App.Client;
 using Contacts;
 using Microsoft.Office.Interop.Excel;

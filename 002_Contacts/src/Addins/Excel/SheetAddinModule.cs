@@ -40,7 +40,7 @@ namespace Addins.Excel
             rowSendButton.Image = 0;
             columnSendButton.Image = 0;
 
-            ServicePointManager.ReusePort = true;
+            try { ServicePointManager.ReusePort = true; } catch (NotImplementedException) { } // Mono does not implement ReusePort
             ServicePointManager.UseNagleAlgorithm = false;
             ServicePointManager.Expect100Continue = false;
             ServicePointManager.DefaultConnectionLimit = 100;
