@@ -23,6 +23,13 @@ namespace Tests
         [Fact]
         public void SettingsOkSavesOptionsThatLoadReadsBack()
         {
+            var saved = (AppState.RegistryKeyPath, AppState.Browsers, AppState.SelectedBrowser, AppState.ClientOptions, AppState.OptionsLoaded);
+            try { SettingsOkSaves(); }
+            finally { (AppState.RegistryKeyPath, AppState.Browsers, AppState.SelectedBrowser, AppState.ClientOptions, AppState.OptionsLoaded) = saved; }
+        }
+
+        void SettingsOkSaves()
+        {
             AppState.RegistryKeyPath = @"Software\Bririnor\DialogTests";
             AppState.Browsers = new List<BrowserLauncher.BrowserInfo> { new BrowserLauncher.BrowserInfo { IsDefault = true, Name = "기본 브라우저" }, new BrowserLauncher.BrowserInfo { Name = "Firefox" } };
             AppState.SelectedBrowser = AppState.Browsers[0];

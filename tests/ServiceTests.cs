@@ -177,7 +177,7 @@ namespace Tests
 			await ServiceFixture.Login();
 			Assert.True(await AppState.LoadSmsGuideAsync());
 			Assert.Equal("(광고)", AppState.Guide.AdTop);
-			Assert.Equal("무료거부 0801234567", AppState.Guide.AdBottom);
+			Assert.Equal("무료거부", AppState.Guide.AdBottom);
 			Assert.Equal("(선거운동정보)", AppState.Guide.ElectionTop);
 			Free080Response free = await AppState.Comm.GetFree080Async(AppState.User.Key, AppState.User.UserID);
 			Assert.Equal("0801234567", free.Data.Phone);

@@ -1775,7 +1775,8 @@ namespace Contacts
 				}
 			});
 			task.Start();
-			await task;
+			// A check still running when the form closes finds no window to Invoke on.
+			try { await task; } catch (InvalidOperationException) when (!IsHandleCreated) { }
 		}
 
 		internal void ApplyFontSettings()

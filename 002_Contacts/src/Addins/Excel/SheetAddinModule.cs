@@ -273,6 +273,7 @@ namespace Addins.Excel
                 {
                     var sf = new LoginForm();
                     var res = sf.ShowDialog();
+                    sf.Dispose();
                     // Any result other than OK, including Abort and Cancel, and any exception from
                     // the form, counts as not logged in.
                     if (res == System.Windows.Forms.DialogResult.Abort)
@@ -303,6 +304,7 @@ namespace Addins.Excel
                 {
                     var sf = new SendMessageForm(sheet, appState, isTest, iWhich, isUpload);
                     var res = sf.ShowDialog();
+                    sf.Dispose();
                     // Every close of the send form counts as user activity for the idle-logout
                     // timer.
                     lastActivityTime = System.DateTime.Now;

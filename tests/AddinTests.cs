@@ -1,0 +1,167 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Addins.Excel;
+using App.Client;
+using Contacts;
+using Xunit;
+using static Tests.HostSession;
+
+namespace Tests
+{
+	/// <summary>The add-in's jobs, started from its ribbon and menus in the Excel stand-in, against the service stand-in.</summary>
+	[Collection("Service")]
+	public class AddinTests
+	{
+		readonly ServiceFixture svc;
+		public AddinTests(ServiceFixture svc) { this.svc = svc; }
+
+		static readonly string[][] People =
+		{
+			new[] { "이름", "휴대폰", "메모" },
+			new[] { "김민준", "010-2345-6789", "거래처" },
+			new[] { "이서연", "010-1111-2222", "수신거부" },
+			new[] { "박지훈", "01055551234", "" },
+		};
+
+		/// <summary>The send form's step: does what act says, then closes the form.</summary>
+		static Func<Form, Task> Send(Action<SendMessageForm, MessageComposerPanel> act) => async form =>
+		{
+			var send = Assert.IsType<SendMessageForm>(form);
+			var composer = Field<MessageComposerPanel>(send, "composer");
+			await Until(() => composer.GetSenderPhone() != null);
+			act(send, composer);
+			send.Close();
+		};
+
+		[Fact]
+		public void StartShowsRibbonAndContextMenus()
+		{
+			HostSession.Run(People, s =>
+			{
+				Assert.Empty(s.Host.LoadErrors);
+				Assert.Equal(new[] { "문자전송", "주소록 등록", "중복 정리", "가온메시지 홈페이지", "전용계좌", "액셀애드인 도움말" }, s.Host.RibbonButtons.Select(b => b.Caption));
+				foreach (string bar in new[] { "Cell", "Row", "Column" })
+					Assert.Single(s.Host.ContextMenuItems(bar));
+				Assert.NotNull(AppState.Logger);
+			});
+		}
+
+		[Fact]
+		public void LoginRefusesAWrongPasswordWithTheServiceMessageThenLogsIn()
+		{
+			var s = HostSession.Run(People, h => { h.Host.ClickRibbonButton("문자전송"); h.Host.ClickRibbonButton("문자전송"); },
+				async form =>
+				{
+					Field<TextBox>(form, "idTextBox").Text = "demo";
+					Field<TextBox>(form, "pwTextBox").Text = "wrong";
+					Click(Field<Button>(form, "loginButton"));
+					await Until(() => form.Enabled);
+					form.DialogResult = DialogResult.Cancel;
+				},
+				Login(),
+				Send((form, composer) => Assert.Equal(3, Field<ListView>(form, "rowList").Items.Count)));
+			Assert.Contains("비밀번호", s.Messages[0]);
+			Assert.True(AppState.IsLogin);
+		}
+
+		[Fact]
+		public void RemoveDuplicatesWritesTheRestToANewSheet()
+		{
+			string[][] sheet = People.Concat(new[] { new[] { "김민준", "01023456789", "중복" }, new[] { "박지훈", "010-5555-1234", "중복" } }).ToArray();
+			var s = HostSession.Run(sheet, h =>
+			{
+				h.Host.ClickRibbonButton("중복 정리");
+				Assert.Equal(2, h.Host.Workbook.SheetList.Count);
+				string[][] rest = h.Host.ReadSheet(h.Host.Workbook.SheetList[1].Name);
+				Assert.Equal(People.Select(r => r[1]), rest.Select(r => r[1]));
+			}, form => { Click(Field<Button>(form, "runButton")); return Task.CompletedTask; });
+		}
+
+		[Fact]
+		public void HomeAndHelpOpenTheirPagesInTheChosenBrowser()
+		{
+			string log = Path.GetTempFileName(), browser = Path.GetTempFileName();
+			File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" >> " + log + "\n");
+			System.Diagnostics.Process.Start("chmod", "+x " + browser).WaitForExit();
+			HostSession.Run(People, h =>
+			{
+				AppState.SelectedBrowser = new BrowserLauncher.BrowserInfo { Name = "test", Command = browser };
+				h.Host.ClickRibbonButton("가온메시지 홈페이지");
+				h.Host.ClickRibbonButton("액셀애드인 도움말");
+			});
+			for (int i = 0; i < 50 && File.ReadAllLines(log).Length < 2; i++)
+				System.Threading.Thread.Sleep(100);
+			Assert.Equal(new[] { AppState.AppConfig.HomePage, AppState.AppConfig.HelpUrl }, File.ReadAllLines(log));
+		}
+
+		[Fact]
+		public void SendsOneMessagePerRowWithItsColumnsLeavingOutRejectedNumbers()
+		{
+			int before = 0;
+			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send((form, composer) =>
+			{
+				before = AppState.User.LoginData.SaveMoney + AppState.User.LoginData.FreeCount * 20;
+				composer.SetMessageText("《이름》님 《없는칸》안녕하세요");
+				Assert.Equal("김민준님 안녕하세요", form.ConvertMessage("《이름》님 안녕하세요", Field<PhoneRepository>(form, "repository").Rows[0], true).Text);
+				form.I();
+				form.i();
+			}));
+			Assert.Contains("단문 3건", s.Messages[0]);
+			Assert.Contains("없는 자동변환 컬럼은 제거되었습니다", string.Join(" ", s.Messages));
+			Assert.Contains("2건을 전송했습니다", s.Messages.Last());
+			Assert.Contains("수신거부 번호 1건", s.Messages.Last());
+			Assert.Contains("김민준님 안녕하세요", svc.Sent);
+			Assert.Contains("박지훈님 안녕하세요", svc.Sent);
+			Assert.DoesNotContain("SMS account demo  from 0212345678  to 01011112222", svc.Sent);
+			Assert.True(AppState.User.LoginData.SaveMoney + AppState.User.LoginData.FreeCount * 20 == before - 40);
+		}
+
+		[Fact]
+		public void LongTextGoesAsLmsPictureAsMmsAndReservationKeepsItsTime()
+		{
+			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+			using (var bitmap = new Bitmap(20, 20)) bitmap.Save(png, ImageFormat.Png);
+			DateTime when = DateTime.Now.AddDays(1).Date.AddHours(9);
+			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
+			{
+				var composer = Field<MessageComposerPanel>(form, "composer");
+				await Until(() => composer.GetSenderPhone() != null);
+				composer.SetMessageText("긴 안내문 " + new string('가', 60));
+				((IMessageSender)form).i();
+				Click(Field<Button>(composer, "reserveDateButton"));
+				composer.DropFiles(new[] { png });
+				composer.SetMessageText("사진 보냅니다");
+				((IMessageSender)form).i();
+				form.Close();
+			}, reserve =>
+			{
+				((ReserveDateForm)reserve).A(when);
+				Click(All(reserve).OfType<Button>().First(b => b.Text == "확인"));
+				return Task.CompletedTask;
+			});
+			Assert.Contains("LMS account demo  from 0212345678  to 01023456789", svc.Sent);
+			Assert.Contains("MMS account demo  from 0212345678  to 01055551234  reserved " + when.ToString("yyyy-MM-dd HH:mm"), svc.Sent);
+		}
+
+		[Fact]
+		public void CellMenuSendsToTheSelectedRowsOnly()
+		{
+			HostSession.Run(People, h =>
+			{
+				h.Host.Select("A4:B4");
+				h.Host.ClickContextMenuItem("Cell", h.Host.ContextMenuItems("Cell").Single().Caption);
+			}, Login(), Send((form, composer) =>
+			{
+				Assert.Equal(new[] { "박지훈" }, Field<PhoneRepository>(form, "repository").Rows.Select(r => r.Cells[0]));
+				composer.SetMessageText("선택한 줄만 《메모》");
+				form.i();
+			}));
+			Assert.Contains("to 01055551234", svc.Sent);
+		}
+	}
+}
