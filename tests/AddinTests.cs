@@ -163,5 +163,6 @@ namespace Tests
 			}));
 			Assert.Contains("to 01055551234", svc.Sent);
 		}
+
 	}
 }
