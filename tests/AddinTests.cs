@@ -163,6 +163,5 @@ namespace Tests
 			}));
 			Assert.Contains("to 01055551234", svc.Sent);
 		}
-
 	}
 }
