@@ -163,5 +163,40 @@ namespace Tests
 			}));
 			Assert.Contains("to 01055551234", svc.Sent);
 		}
+
+		[Fact]
+		public void AddressBookRegistersTheRowsAndRefusesATakenGroupName()
+		{
+			string group = "모임" + Guid.NewGuid().ToString("N").Substring(0, 6);
+			Func<Form, Task> register = form =>
+			{
+				Assert.IsType<SendMessageForm>(form);
+				Field<TextBox>(form, "groupNameBox").Text = group;
+				Click(All(form).OfType<Button>().First(b => b.Text == "주소록 등록"));
+				form.Close();
+				return Task.CompletedTask;
+			};
+			var s = HostSession.Run(People, h => { h.Host.ClickRibbonButton("주소록 등록"); h.Host.ClickRibbonButton("주소록 등록"); }, Login(), register, register);
+			Assert.Contains("3건을 등록했습니다", s.Messages[0]);
+			Assert.Contains("이미 있는 그룹명입니다", s.Messages[1]);
+			Assert.Contains(group, svc.State);
+		}
+
+		[Fact]
+		public void AccountOpensTheDepositPageAndLogoutReturnsToLogin()
+		{
+			bool opened = false;
+			HostSession.Run(People, h => h.Host.ClickRibbonButton("전용계좌"), Login(), async form =>
+			{
+				await Until(() => opened);
+				Click(Field<Button>(Field<SideMenuPanel>(form, "sideMenu"), "LogoutBtn"));
+			}, popup =>
+			{
+				opened = popup is WebPopupForm;
+				popup.Close();
+				return Task.CompletedTask;
+			}, form => { Assert.IsType<LoginForm>(form); form.Close(); return Task.CompletedTask; });
+			Assert.False(AppState.IsLogin);
+		}
 	}
 }

@@ -203,7 +203,7 @@ namespace Addins.Excel
             switch (action)
             {
                 case MenuAction.Logout:
-                    AppState.LogoutAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+                    System.Threading.Tasks.Task.Run(AppState.LogoutAsync).GetAwaiter().GetResult();
                     DialogResult = DialogResult.Abort;
                     Close();
                     break;

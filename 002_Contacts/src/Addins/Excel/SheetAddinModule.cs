@@ -245,21 +245,21 @@ namespace Addins.Excel
                 {
                     global::App.Client.AppState.LogWarning("Idle Logout");
                     // The async call is blocked on synchronously from the UI thread;
-                    // ConfigureAwait(false) keeps its continuation off this thread so the wait
-                    // does not deadlock on the Excel message loop.
-                    global::App.Client.AppState.LogoutAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+                    // Task.Run keeps every continuation of the call off this thread, so the
+                    // wait does not deadlock on the Excel message loop.
+                    System.Threading.Tasks.Task.Run(global::App.Client.AppState.LogoutAsync).GetAwaiter().GetResult();
                     System.Windows.Forms.MessageBox.Show("자동 로그아웃 되었습니다.");
                 }
                 else
                 {
-                    if (global::App.Client.AppState.CheckLoginState().ConfigureAwait(false).GetAwaiter().GetResult())
+                    if (System.Threading.Tasks.Task.Run(global::App.Client.AppState.CheckLoginState).GetAwaiter().GetResult())
                     {
                         global::App.Client.AppState.LogWarning("Already Login");
                         return true;
                     }
                     else
                     {
-                        global::App.Client.AppState.LogoutAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+                        System.Threading.Tasks.Task.Run(global::App.Client.AppState.LogoutAsync).GetAwaiter().GetResult();
                         System.Windows.Forms.MessageBox.Show("자동 로그아웃 되었습니다.", "로그아웃");
                     }
                 }
@@ -329,7 +329,7 @@ namespace Addins.Excel
             // With no usable worksheet the session is ended, and false stops the reopen loop in
             // ShowSendMessage.
             if (global::App.Client.AppState.IsLogin)
-                global::App.Client.AppState.LogoutAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+                System.Threading.Tasks.Task.Run(global::App.Client.AppState.LogoutAsync).GetAwaiter().GetResult();
             System.Windows.Forms.MessageBox.Show("유효한 시트가 없습니다.\r\n제한된 보기이거나, 시트가 사용 중일 수 있습니다.\r\n편집 중인지 확인하시기 바랍니다.", "엑셀 시트 오류", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             return false;
         }
