@@ -198,5 +198,25 @@ namespace Tests
 			}, form => { Assert.IsType<LoginForm>(form); form.Close(); return Task.CompletedTask; });
 			Assert.False(AppState.IsLogin);
 		}
+
+		[Fact]
+		public void ErrorReportFromTheSendFormReachesTheService()
+		{
+			string content = "미리보기가 멈춥니다 " + Guid.NewGuid().ToString("N").Substring(0, 6);
+			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send((form, composer) =>
+			{
+				var link = All(form).OfType<LinkLabel>().First(l => l.Text == "오류 보고");
+				typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+			}), report =>
+			{
+				Field<CheckBox>(report, "inputErrorCheckBox").Checked = true;
+				Field<TextBox>(report, "errorContentTextBox").Text = content;
+				Click(Field<Button>(report, "okButton"));
+				return Task.CompletedTask;
+			});
+			Assert.Contains("오류 보고를 보냈습니다.", s.Messages);
+			Assert.Contains(content, svc.State);
+		}
 	}
 }
