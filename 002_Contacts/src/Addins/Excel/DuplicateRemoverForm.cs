@@ -11,9 +11,8 @@ namespace Addins.Excel
     /// Copies the sheet's used range into a new sheet, leaving out every row whose phone number
     /// (compared without '-') already appeared in an earlier row.
     /// </summary>
-    public class DuplicateRemoverForm : Form, IDisposable
+    public class DuplicateRemoverForm : TitledForm, IDisposable
     {
-        private static readonly Color TitleColor = Color.FromArgb(117, 143, 201);
         private readonly Worksheet sheet;
         private readonly object[,] cells;
         private readonly int firstRow, firstColumn;
@@ -173,23 +172,6 @@ namespace Addins.Excel
                 AppState.LogError("DuplicateRemoverForm : " + ex);
                 MessageBox.Show(this, "새 시트에 저장하지 못하였습니다.\r\n" + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-        }
-
-        protected override void OnMouseDown(MouseEventArgs e)
-        {
-            base.OnMouseDown(e);
-            if (e.Button == MouseButtons.Left)
-                WindowDragger.StartDrag(Handle);
-        }
-
-        protected override void OnPaint(PaintEventArgs e)
-        {
-            base.OnPaint(e);
-            using (var brush = new SolidBrush(TitleColor))
-                e.Graphics.FillRectangle(brush, 0, 0, ClientRectangle.Width, 30);
-            using (var font = new Font("굴림", 9F, FontStyle.Bold))
-                TextRenderer.DrawText(e.Graphics, Text, font, new Rectangle(10, 0, ClientRectangle.Width - 40, 30), Color.White, TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
-            ControlPaint.DrawBorder(e.Graphics, ClientRectangle, TitleColor, ButtonBorderStyle.Solid);
         }
     }
 }

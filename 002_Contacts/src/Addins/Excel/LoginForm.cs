@@ -8,9 +8,8 @@ namespace Addins.Excel
     /// <summary>
     /// Logs in through AppState.LoginAsync; closes with OK once logged in, Cancel otherwise.
     /// </summary>
-    public class LoginForm : Form
+    public class LoginForm : TitledForm
     {
-        private static readonly Color TitleColor = Color.FromArgb(117, 143, 201);
         private readonly TextBox idTextBox = new TextBox { Name = "idTextBox" };
         private readonly TextBox pwTextBox = new TextBox { Name = "pwTextBox", UseSystemPasswordChar = true };
         private readonly CheckBox savePwCheck = new CheckBox { Name = "savePwCheck", Text = "비밀번호 저장", AutoSize = true };
@@ -105,23 +104,6 @@ namespace Addins.Excel
         {
             base.OnShown(e);
             (idTextBox.TextLength == 0 ? idTextBox : pwTextBox).Focus();
-        }
-
-        protected override void OnMouseDown(MouseEventArgs e)
-        {
-            base.OnMouseDown(e);
-            if (e.Button == MouseButtons.Left)
-                WindowDragger.StartDrag(Handle);
-        }
-
-        protected override void OnPaint(PaintEventArgs e)
-        {
-            base.OnPaint(e);
-            using (var brush = new SolidBrush(TitleColor))
-                e.Graphics.FillRectangle(brush, 0, 0, ClientRectangle.Width, 30);
-            using (var font = new Font("굴림", 9F, FontStyle.Bold))
-                TextRenderer.DrawText(e.Graphics, Text, font, new Rectangle(10, 0, ClientRectangle.Width - 40, 30), Color.White, TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
-            ControlPaint.DrawBorder(e.Graphics, ClientRectangle, TitleColor, ButtonBorderStyle.Solid);
         }
     }
 }
