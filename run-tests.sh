@@ -11,9 +11,13 @@ results=$(mktemp -d)
 classes=$(grep -ohP 'public class \K\w+Tests\b' tests/*.cs | sort -u)
 for class in $classes; do
   [ $# -gt 0 ] && [[ " $* " != *" $class "* ]] && continue
-  HOME="$results" MONO_IOMAP=all timeout 600 xvfb-run -a -s "-screen 0 1280x1024x24" \
-    mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none -class "Tests.$class" -xml "$results/$class.xml" \
-    2>&1 | grep -vE "^\s*(at |0x)|^#[0-9]|GLib-WARNING|out of sync|cant resolve internal call"
+  # A run whose runner dies before writing its results (seen: an abort while it sorts them) is tried once more.
+  for try in 1 2; do
+    HOME="$results" MONO_IOMAP=all timeout 600 xvfb-run -a -s "-screen 0 1280x1024x24" \
+      mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none -class "Tests.$class" -xml "$results/$class.xml" \
+      2>&1 | grep -vE "^\s*(at |0x)|^#[0-9]|GLib-WARNING|out of sync|cant resolve internal call"
+    [ -s "$results/$class.xml" ] && break
+  done
   [ -s "$results/$class.xml" ] || echo "$class: no results (the run did not finish)" | tee "$results/$class.missing"
 done
 python3 - "$results" <<'PY'
