@@ -165,6 +165,36 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ComposerAddsTheAdNoticeOnceSavesTheTextAndTakesBackAPageText()
+		{
+			string saved = "할인 안내 " + Guid.NewGuid().ToString("N").Substring(0, 6);
+			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
+			{
+				var composer = Field<MessageComposerPanel>(form, "composer");
+				await Until(() => composer.GetSenderPhone() != null);
+				composer.SetMessageText(saved);
+				Click(Field<Button>(composer, "adMsgInsertButton"));
+				await Until(() => composer.GetMessageText(true).Contains("0801234567"));
+				Click(Field<Button>(composer, "adMsgInsertButton"));
+				await Task.Delay(300);
+				Assert.Equal("(광고)" + saved + "\n무료거부0801234567", composer.GetMessageText(true).Replace("\r\n", "\n"));
+				Click(Field<Button>(composer, "saveMsgButton"));
+				await Until(() => Application.OpenForms.OfType<PopupWindow>().Any());
+				var page = Application.OpenForms.OfType<PopupWindow>().Single();
+				Assert.Equal("저장문자", page.Text);
+				string back = System.Web.HttpUtility.UrlEncode(System.Web.HttpUtility.UrlEncode("샘플 문구", AppState.Ksc5601Encoding), AppState.Ksc5601Encoding);
+				var navigating = new WebBrowserNavigatingEventArgs(new Uri("http://127.0.0.1/?_EXCEL_SE=" + back), "");
+				page.GetType().GetMethod("OnNavigating", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { null, navigating });
+				Assert.True(navigating.Cancel);
+				Assert.Equal("샘플 문구", composer.GetMessageText(true));
+				page.Close();
+				form.Close();
+			});
+			Assert.Contains("문자를 저장했습니다.", s.Messages);
+			Assert.Contains(saved, svc.State);
+		}
+
+		[Fact]
 		public void AddressBookRegistersTheRowsAndRefusesATakenGroupName()
 		{
 			string group = "모임" + Guid.NewGuid().ToString("N").Substring(0, 6);

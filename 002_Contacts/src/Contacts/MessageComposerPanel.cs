@@ -430,13 +430,16 @@ namespace Contacts
 			ClearImages(false);
 		}
 
-		private void OnAdMsgInsertClick(Object sender, EventArgs e)
+		private async void OnAdMsgInsertClick(Object sender, EventArgs e)
 		{
+			// The guide's texts are read as arguments, so they are loaded first.
+			await AppState.LoadSmsGuideAsync();
 			InsertOptOutText(AppState.Guide.AdTop, AppState.Guide.AdBottom, AppState.Guide.AdFree080);
 		}
 
-		private void OnVoteMsgInsertClick(Object sender, EventArgs e)
+		private async void OnVoteMsgInsertClick(Object sender, EventArgs e)
 		{
+			await AppState.LoadSmsGuideAsync();
 			InsertOptOutText(AppState.Guide.ElectionTop, AppState.Guide.ElectionBottom, AppState.Guide.ElectionFree080, AppState.Guide.ElectionBottom, null);
 		}
 
