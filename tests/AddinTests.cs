@@ -195,6 +195,42 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ComposerToolsInsertAndRememberedTextAndPictureReturnAtTheNextOpening()
+		{
+			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+			using (var bitmap = new Bitmap(20, 20)) bitmap.Save(png, ImageFormat.Png);
+			string written = null;
+			HostSession.Run(People, h => { h.Host.ClickRibbonButton("문자전송"); h.Host.ClickRibbonButton("문자전송"); }, Login(), async form =>
+			{
+				var composer = Field<MessageComposerPanel>(form, "composer");
+				await Until(() => composer.GetSenderPhone() != null);
+				Field<CheckBox>(composer, "saveMsgCheckBox").Checked = true;
+				composer.SetMessageText("안녕하세요 ");
+				composer.SetCursorPosition(6);
+				Click(Field<ActionButton>(composer, "specialCharButton"));
+				await Until(() => Application.OpenForms.OfType<SpecialCharForm>().Any());
+				var chars = Application.OpenForms.OfType<SpecialCharForm>().Single();
+				Click(chars.Controls.OfType<Button>().First(b => b.Text == "★"));
+				chars.Close();
+				Assert.StartsWith("★", AppState.ClientOptions.RecentSpecialChars);
+				var columns = Field<ColumnComboBox>(composer, "autoReplaceComboBox");
+				columns.SelectedItem = columns.Items.OfType<ColumnInfo>().First(c => c.Iw == "이름");
+				composer.DropFiles(new[] { png });
+				written = composer.GetMessageText(true);
+				Assert.Equal(new[] { "★", "《이름》" }, new[] { "★", "《이름》" }.Where(written.Contains));
+				Assert.Equal(0, columns.SelectedIndex);
+				form.Close();
+			}, async form =>
+			{
+				var composer = Field<MessageComposerPanel>(form, "composer");
+				await Until(() => composer.GetSenderPhone() != null);
+				Assert.Equal(written, composer.GetMessageText(true));
+				Assert.Equal(1, composer.GetImageCount());
+				form.Close();
+			});
+		}
+
+		[Fact]
 		public void AddressBookRegistersTheRowsAndRefusesATakenGroupName()
 		{
 			string group = "모임" + Guid.NewGuid().ToString("N").Substring(0, 6);
