@@ -132,7 +132,9 @@ namespace Tests
 				var composer = Field<MessageComposerPanel>(form, "composer");
 				await Until(() => composer.GetSenderPhone() != null);
 				composer.SetMessageText("긴 안내문 " + new string('가', 60));
+				int money = AppState.User.LoginData.SaveMoney;
 				((IMessageSender)form).i();
+				Assert.Equal((money - 150).ToString("N0"), Field<Label>(Field<SideMenuPanel>(form, "sideMenu"), "MoneyLabel").Text);
 				Click(Field<Button>(composer, "reserveDateButton"));
 				composer.DropFiles(new[] { png });
 				composer.SetMessageText("사진 보냅니다");
