@@ -268,14 +268,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SettingsFromTheSideMenuApplyToTheComposerAndOutlastARestart()
+		{
+			HostSession.Run(People, h =>
+			{
+				h.Host.ClickRibbonButton("문자전송");
+				AppState.ClientOptions = null; // a restart of the host drops the options held in memory
+				AppState.OptionsLoaded = false;
+				h.Host.ClickRibbonButton("문자전송");
+			}, Login(), Send((form, composer) =>
+			{
+				ClickLink(Field<LinkLabel>(Field<SideMenuPanel>(form, "sideMenu"), "OptionsBtn"));
+				Assert.Equal(14.25F, Field<MsgEditBox>(composer, "msgEditBox").Font.Size);
+			}), settings =>
+			{
+				Field<ComboBox>(settings, "fontSizeCombo").SelectedIndex = 2;
+				Click(All(settings).OfType<Button>().First(b => b.Text == "확인"));
+				return Task.CompletedTask;
+			}, Send((form, composer) => Assert.Equal(14.25F, Field<MsgEditBox>(composer, "msgEditBox").Font.Size)));
+		}
+
+		[Fact]
 		public void ErrorReportFromTheSendFormReachesTheService()
 		{
 			string content = "미리보기가 멈춥니다 " + Guid.NewGuid().ToString("N").Substring(0, 6);
 			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send((form, composer) =>
 			{
-				var link = All(form).OfType<LinkLabel>().First(l => l.Text == "오류 보고");
-				typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-					.Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+				ClickLink(All(form).OfType<LinkLabel>().First(l => l.Text == "오류 보고"));
 			}), report =>
 			{
 				Field<CheckBox>(report, "inputErrorCheckBox").Checked = true;

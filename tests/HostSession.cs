@@ -149,6 +149,13 @@ namespace Tests
 			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
 		}
 
+		/// <summary>A click on a link label's first link.</summary>
+		public static void ClickLink(LinkLabel link)
+		{
+			Assert.True(link.Enabled && link.Visible, link.Name + " is not clickable");
+			typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+		}
+
 		public static async Task Until(Func<bool> condition)
 		{
 			for (int i = 0; i < 200 && !condition(); i++)
