@@ -233,6 +233,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PicturesEditedAndDeletedInTheComposerFollowInThePreview()
+		{
+			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+			using (var bitmap = new Bitmap(40, 20)) bitmap.Save(png, ImageFormat.Png);
+			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send((form, composer) =>
+			{
+				var slot = Field<PlaceholderPictureBox[]>(composer, "pictureBoxes")[0];
+				var shown = Field<PlaceholderPictureBox[]>(Field<MessagePreviewPanel>(form, "preview"), "pictureBoxes")[0];
+				composer.DropFiles(new[] { png });
+				Assert.Equal(new Size(40, 20), shown.Image.Size);
+				typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.Invoke(slot, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+				Assert.Equal(new Size(20, 40), shown.Image.Size);
+				// Right-click: the menu's source is the slot (Show would hold the UI thread in its own loop).
+				typeof(ContextMenu).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Single(f => f.Name == "src_control" || f.Name == "sourceControl").SetValue(slot.ContextMenu, slot);
+				slot.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "삭제").PerformClick();
+				Assert.Equal(0, composer.GetImageCount());
+				Assert.False(shown.Visible);
+			}), editor =>
+			{
+				Click(Field<Control>(editor, "ImageRotateRightPB"));
+				Field<Button>(editor, "OKBtn").PerformClick();
+				return Task.CompletedTask;
+			});
+		}
+
+		[Fact]
 		public void AddressBookRegistersTheRowsAndRefusesATakenGroupName()
 		{
 			string group = "모임" + Guid.NewGuid().ToString("N").Substring(0, 6);

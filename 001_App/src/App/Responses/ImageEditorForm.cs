@@ -946,6 +946,10 @@ namespace App.Responses
                 MessageBox.Show(this, $"이미지 저장에 실패하였습니다.\n{ex}", "저장 오류", MessageBoxButtons.OK,
                     MessageBoxIcon.Error);
             }
+
+            // Set after the pictures are taken: Mono closes a modal form, and FormClosed disposes
+            // them, as soon as DialogResult is set.
+            DialogResult = DialogResult.OK;
         }
 
         /// <summary>
@@ -1590,7 +1594,6 @@ namespace App.Responses
             // OKBtn
             // 
             OKBtn.BackColor = Color.FromArgb(231, 98, 98);
-            OKBtn.DialogResult = DialogResult.OK;
             OKBtn.FlatAppearance.BorderSize = 0;
             OKBtn.FlatStyle = FlatStyle.Flat;
             OKBtn.ForeColor = Color.White;
