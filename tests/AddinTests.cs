@@ -322,13 +322,17 @@ namespace Tests
 			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send((form, composer) =>
 			{
 				ClickLink(All(form).OfType<LinkLabel>().First(l => l.Text == "오류 보고"));
-			}), report =>
+			}), async report =>
 			{
+				Field<CheckBox>(report, "includeLogCheckBox").Checked = false;
+				Click(Field<Button>(report, "okButton"));
+				await Task.Delay(300);
+				Assert.True(report.Visible, "closed with nothing to report");
 				Field<CheckBox>(report, "inputErrorCheckBox").Checked = true;
 				Field<TextBox>(report, "errorContentTextBox").Text = content;
 				Click(Field<Button>(report, "okButton"));
-				return Task.CompletedTask;
 			});
+			Assert.Contains("오류를 보고할 항목이 없습니다", s.Messages[0]);
 			Assert.Contains("오류 보고를 보냈습니다.", s.Messages);
 			Assert.Contains(content, svc.State);
 		}

@@ -142,9 +142,9 @@ namespace App.Responses
 		}
 
 		/// <summary>
-		/// The OK button's DialogResult is OK, so the dialog closes after this handler unless a
-		/// failed check sets DialogResult to None. Every early return below does that, so the form
-		/// stays open for correction.
+		/// The dialog closes with OK only when every check passes: the result is set at the end,
+		/// since Mono closes a modal form as soon as a button's DialogResult sets it. Every early
+		/// return below leaves it None, so the form stays open for correction.
 		/// </summary>
 		private void OkButton_Click(object sender, System.EventArgs e)
 		{
@@ -236,6 +236,7 @@ namespace App.Responses
 			this.reporterId = text;
 			this.reporterPhone = text2;
 			this.includeLog = this.includeLogCheckBox.Checked;
+			base.DialogResult = System.Windows.Forms.DialogResult.OK;
 		}
 
 		private void CancelButton_Click(object sender, System.EventArgs e)
@@ -529,7 +530,6 @@ namespace App.Responses
 			this.includeLogCheckBox.Text = "로그 파일을 첨부합니다.";
 			this.includeLogCheckBox.UseVisualStyleBackColor = true;
 			this.okButton.BackColor = System.Drawing.Color.White;
-			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.FlatAppearance.BorderColor = System.Drawing.Color.Silver;
 			this.okButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.okButton.Location = new System.Drawing.Point(294, 334);
