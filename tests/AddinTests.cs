@@ -180,6 +180,11 @@ namespace Tests
 				Click(Field<Button>(composer, "adMsgInsertButton"));
 				await Task.Delay(300);
 				Assert.Equal("(광고)" + saved + "\n무료거부0801234567", composer.GetMessageText(true).Replace("\r\n", "\n"));
+				composer.SetMessageText("투표 안내\r\n수신거부0801234567");
+				Click(Field<Button>(composer, "voteMsgInsertButton"));
+				await Until(() => composer.GetMessageText(true).StartsWith("(선거운동정보)"));
+				Assert.Equal("(선거운동정보)투표 안내\n수신거부0801234567", composer.GetMessageText(true).Replace("\r\n", "\n"));
+				composer.SetMessageText(saved);
 				Click(Field<Button>(composer, "saveMsgButton"));
 				await Until(() => Application.OpenForms.OfType<PopupWindow>().Any());
 				var page = Application.OpenForms.OfType<PopupWindow>().Single();
