@@ -283,19 +283,25 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AccountOpensTheDepositPageAndLogoutReturnsToLogin()
+		public void AccountRejectAndNoticePagesOpenAndLogoutReturnsToLogin()
 		{
-			bool opened = false;
-			HostSession.Run(People, h => h.Host.ClickRibbonButton("전용계좌"), Login(), async form =>
+			var pages = new System.Collections.Generic.List<string>();
+			Func<Form, Task> page = popup =>
 			{
-				await Until(() => opened);
-				Click(Field<Button>(Field<SideMenuPanel>(form, "sideMenu"), "LogoutBtn"));
-			}, popup =>
-			{
-				opened = popup is WebPopupForm;
+				pages.Add(Assert.IsType<WebPopupForm>(popup).Text);
 				popup.Close();
 				return Task.CompletedTask;
-			}, form => { Assert.IsType<LoginForm>(form); form.Close(); return Task.CompletedTask; });
+			};
+			HostSession.Run(People, h => h.Host.ClickRibbonButton("전용계좌"), Login(), async form =>
+			{
+				await Until(() => pages.Count == 1);
+				var sideMenu = Field<SideMenuPanel>(form, "sideMenu");
+				ClickLink(Field<LinkLabel>(sideMenu, "RejectManBtn"));
+				ClickLink(Field<LinkLabel>(sideMenu, "NoticeBtn"));
+				Click(Field<Button>(sideMenu, "LogoutBtn"));
+			}, page, page, page, form => { Assert.IsType<LoginForm>(form); form.Close(); return Task.CompletedTask; });
+			Assert.Equal(3, pages.Count);
+			Assert.Equal("공지사항", pages[2]);
 			Assert.False(AppState.IsLogin);
 		}
 
