@@ -202,6 +202,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ComposerFlagsCharactersPhonesCannotShowUnknownColumnsAndTheMessageKind()
+		{
+			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
+			{
+				var composer = Field<MessageComposerPanel>(form, "composer");
+				await Until(() => composer.GetSenderPhone() != null);
+				var tip = Field<ToolTip>(composer, "warningTip");
+				var kind = Field<Label>(composer, "messageTypeLabel");
+				composer.SetMessageText("Café 안내");
+				await Until(() => tip.ToolTipTitle == "표기할 수 없는 문자" && kind.Text == "단문");
+				composer.SetMessageText("《주소》님 " + new string('가', 50));
+				await Until(() => tip.ToolTipTitle == "현재 엑셀 시트에 없는 칼럼" && kind.Text == "장문");
+				form.Close();
+			});
+		}
+
+		[Fact]
 		public void ComposerToolsInsertAndRememberedTextAndPictureReturnAtTheNextOpening()
 		{
 			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
