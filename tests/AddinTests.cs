@@ -344,6 +344,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AfterTheIdleMinutesTheNextOpeningLogsOutAndAsksForLogin()
+		{
+			var s = HostSession.Run(People, h =>
+			{
+				h.Host.ClickRibbonButton("문자전송");
+				AppState.ClientOptions.IdleLogoutTime = 1;
+				var module = h.Host.Modules.OfType<SheetAddinModule>().Single();
+				typeof(SheetAddinModule).GetField("lastActivityTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(module, DateTime.Now.AddMinutes(-2));
+				try { h.Host.ClickRibbonButton("문자전송"); }
+				finally { AppState.ClientOptions.IdleLogoutTime = 0; }
+			}, Login(), Send((form, composer) => { }), form => { Assert.IsType<LoginForm>(form); form.Close(); return Task.CompletedTask; });
+			Assert.Equal(new[] { "자동 로그아웃 되었습니다." }, s.Messages);
+			Assert.False(AppState.IsLogin);
+		}
+
+		[Fact]
 		public void ErrorReportFromTheSendFormReachesTheService()
 		{
 			string content = "미리보기가 멈춥니다 " + Guid.NewGuid().ToString("N").Substring(0, 6);
