@@ -202,6 +202,29 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ComposerPagesOpenOnceEachAndTheSenderPageReloadsTheNumbers()
+		{
+			string page = null;
+			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send((form, composer) =>
+			{
+				foreach (string button in new[] { "sentResultButton", "savedMsgButton", "sampleButton", "sampleButton" })
+					Click(Field<Button>(composer, button));
+				var pages = Application.OpenForms.OfType<PopupWindow>().ToList();
+				Assert.Equal(new[] { "전송내역", "저장문자", "문자샘플" }, pages.Select(p => p.Text));
+				pages.ForEach(p => p.Close());
+				Click(Field<Button>(composer, "senderAuthButton"));
+				Assert.True(AppState.FavoritePhones.IsLoaded);
+				Assert.Equal("0212345678", composer.GetSenderPhone());
+			}), popup =>
+			{
+				page = popup.Text;
+				popup.Close();
+				return Task.CompletedTask;
+			});
+			Assert.Equal("발신번호", page);
+		}
+
+		[Fact]
 		public void ComposerFlagsCharactersPhonesCannotShowUnknownColumnsAndTheMessageKind()
 		{
 			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
