@@ -180,6 +180,10 @@ namespace Tests
 				Click(Field<Button>(composer, "adMsgInsertButton"));
 				await Task.Delay(300);
 				Assert.Equal("(광고)" + saved + "\n무료거부0801234567", composer.GetMessageText(true).Replace("\r\n", "\n"));
+				var senders = Field<ColumnComboBox>(composer, "senderComboBox");
+				senders.SelectedIndex = -1; // an account with no sender number
+				Click(Field<Button>(composer, "voteMsgInsertButton"));
+				senders.SelectedIndex = 0;
 				composer.SetMessageText("투표 안내\r\n수신거부0801234567");
 				Click(Field<Button>(composer, "voteMsgInsertButton"));
 				await Until(() => composer.GetMessageText(true).StartsWith("(선거운동정보)"));
@@ -197,7 +201,7 @@ namespace Tests
 				page.Close();
 				form.Close();
 			});
-			Assert.Contains("문자를 저장했습니다.", s.Messages);
+			Assert.Equal(new[] { "보내는 분의 전화번호가 잘못되었습니다.", "문자를 저장했습니다." }, s.Messages.Where(m => !m.StartsWith("작성한")));
 			Assert.Contains(saved, svc.State);
 		}
 
