@@ -282,12 +282,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PicturesEditedAndDeletedInTheComposerFollowInThePreview()
+		public void PicturesEditedSavedAndDeletedInTheComposerFollowInThePreview()
 		{
+			string saved = "사진 저장 " + Guid.NewGuid().ToString("N").Substring(0, 6);
 			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
 			using (var bitmap = new Bitmap(40, 20)) bitmap.Save(png, ImageFormat.Png);
-			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send((form, composer) =>
+			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
 			{
+				var composer = Field<MessageComposerPanel>(form, "composer");
+				await Until(() => composer.GetSenderPhone() != null);
 				var slot = Field<PlaceholderPictureBox[]>(composer, "pictureBoxes")[0];
 				var shown = Field<PlaceholderPictureBox[]>(Field<MessagePreviewPanel>(form, "preview"), "pictureBoxes")[0];
 				composer.DropFiles(new[] { png });
@@ -295,17 +298,24 @@ namespace Tests
 				typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 					.Invoke(slot, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
 				Assert.Equal(new Size(20, 40), shown.Image.Size);
+				composer.SetMessageText(saved);
+				Click(Field<Button>(composer, "saveMsgButton"));
+				await Until(() => Application.OpenForms.OfType<PopupWindow>().Any());
+				Application.OpenForms.OfType<PopupWindow>().Single(p => p.Text == "저장문자").Close();
 				// Right-click: the menu's source is the slot (Show would hold the UI thread in its own loop).
 				typeof(ContextMenu).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Single(f => f.Name == "src_control" || f.Name == "sourceControl").SetValue(slot.ContextMenu, slot);
 				slot.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "삭제").PerformClick();
 				Assert.Equal(0, composer.GetImageCount());
 				Assert.False(shown.Visible);
-			}), editor =>
+				form.Close();
+			}, editor =>
 			{
 				Click(Field<Control>(editor, "ImageRotateRightPB"));
 				Field<Button>(editor, "OKBtn").PerformClick();
 				return Task.CompletedTask;
 			});
+			Assert.Contains("문자를 저장했습니다.", s.Messages);
+			Assert.Contains(saved, svc.State);
 		}
 
 		[Fact]
