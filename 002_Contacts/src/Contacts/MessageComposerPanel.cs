@@ -430,17 +430,14 @@ namespace Contacts
 			ClearImages(false);
 		}
 
-		private async void OnAdMsgInsertClick(Object sender, EventArgs e)
+		private void OnAdMsgInsertClick(Object sender, EventArgs e)
 		{
-			// The guide's texts are read as arguments, so they are loaded first.
-			await AppState.LoadSmsGuideAsync();
-			InsertOptOutText(AppState.Guide.AdTop, AppState.Guide.AdBottom, AppState.Guide.AdFree080);
+			InsertOptOutText(false);
 		}
 
-		private async void OnVoteMsgInsertClick(Object sender, EventArgs e)
+		private void OnVoteMsgInsertClick(Object sender, EventArgs e)
 		{
-			await AppState.LoadSmsGuideAsync();
-			InsertOptOutText(AppState.Guide.ElectionTop, AppState.Guide.ElectionBottom, AppState.Guide.ElectionFree080, AppState.Guide.ElectionBottom, null);
+			InsertOptOutText(true);
 		}
 
 		private void OnAutoReplaceSelected(Object sender, EventArgs e)
@@ -463,8 +460,9 @@ namespace Contacts
 		/// are removed, and a true result from AppState.LoadSmsGuideAsync(). The open tag is prepended unless the
 		/// text already starts with it. Tags, marker and suffix are appended only when not already
 		/// present. All indices are found in the original text and appended at the end of result.
+		/// The guide's texts (the ad notice's, or the election notice's) are read once it is loaded.
 		/// </summary>
-		private async void InsertOptOutText(String openTag, String marker, String suffix, String closeTag = null, String closeSuffix = null)
+		private async void InsertOptOutText(Boolean election)
 		{
 			String senderPhone = null;
 			if (senderComboBox.SelectedIndex >= 0)
@@ -484,6 +482,12 @@ namespace Contacts
 				MessageBox.Show(this, "무료 080 번호를 받을 수 없습니다.\n인터넷 접속이 불안정하거나, 기타 오류일 수 있습니다.\n오류가 지속되면 큐브메시지로 문의하시기 바랍니다.", "오류", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				return;
 			}
+
+			String openTag = election ? AppState.Guide.ElectionTop : AppState.Guide.AdTop;
+			String marker = election ? AppState.Guide.ElectionBottom : AppState.Guide.AdBottom;
+			String suffix = election ? AppState.Guide.ElectionFree080 : AppState.Guide.AdFree080;
+			String closeTag = election ? AppState.Guide.ElectionBottom : null;
+			String closeSuffix = null;
 
 			String text = msgEditBox.a();
 			String result = String.Empty;
