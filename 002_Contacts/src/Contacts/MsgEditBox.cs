@@ -152,6 +152,14 @@ namespace Contacts
                     PasteUrlEvent?.Invoke(html);
                 return;
             }
+            PasteText(text);
+        }
+
+        /// <summary>
+        /// Pasted or dropped text goes to PasteTextEvent, or in at the caret when nothing takes it.
+        /// </summary>
+        private void PasteText(string text)
+        {
             if (string.IsNullOrEmpty(text))
                 return;
             if (PasteTextEvent != null)
@@ -181,12 +189,7 @@ namespace Contacts
                 return;
             }
             string text = (e.Data.GetData(DataFormats.UnicodeText) ?? e.Data.GetData(DataFormats.Text)) as string;
-            if (string.IsNullOrEmpty(text))
-                return;
-            if (PasteTextEvent != null)
-                PasteTextEvent(text);
-            else
-                A(text);
+            PasteText(text);
         }
     }
 }
