@@ -28,15 +28,17 @@ namespace Tests
 			new[] { "박지훈", "01055551234", "" },
 		};
 
-		/// <summary>The send form's step: does what act says, then closes the form.</summary>
-		static Func<Form, Task> Send(Action<SendMessageForm, MessageComposerPanel> act) => async form =>
+		/// <summary>The send form's step: waits for its sender numbers, does what act says, then closes the form.</summary>
+		static Func<Form, Task> Send(Func<SendMessageForm, MessageComposerPanel, Task> act) => async form =>
 		{
 			var send = Assert.IsType<SendMessageForm>(form);
 			var composer = Field<MessageComposerPanel>(send, "composer");
 			await Until(() => composer.GetSenderPhone() != null);
-			act(send, composer);
+			await act(send, composer);
 			send.Close();
 		};
+
+		static Func<Form, Task> Send(Action<SendMessageForm, MessageComposerPanel> act) => Send((form, composer) => { act(form, composer); return Task.CompletedTask; });
 
 		[Fact]
 		public void StartShowsRibbonAndContextMenus()
@@ -127,10 +129,8 @@ namespace Tests
 			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
 			using (var bitmap = new Bitmap(20, 20)) bitmap.Save(png, ImageFormat.Png);
 			DateTime when = DateTime.Now.AddDays(1).Date.AddHours(9);
-			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
+			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send(async (form, composer) =>
 			{
-				var composer = Field<MessageComposerPanel>(form, "composer");
-				await Until(() => composer.GetSenderPhone() != null);
 				composer.SetMessageText("긴 안내문 " + new string('가', 60));
 				int money = AppState.User.LoginData.SaveMoney;
 				((IMessageSender)form).i();
@@ -139,8 +139,7 @@ namespace Tests
 				composer.DropFiles(new[] { png });
 				composer.SetMessageText("사진 보냅니다");
 				((IMessageSender)form).i();
-				form.Close();
-			}, reserve =>
+			}), reserve =>
 			{
 				((ReserveDateForm)reserve).A(when);
 				Click(All(reserve).OfType<Button>().First(b => b.Text == "확인"));
@@ -170,10 +169,8 @@ namespace Tests
 		public void ComposerAddsTheAdNoticeOnceSavesTheTextAndTakesBackAPageText()
 		{
 			string saved = "할인 안내 " + Guid.NewGuid().ToString("N").Substring(0, 6);
-			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
+			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send(async (form, composer) =>
 			{
-				var composer = Field<MessageComposerPanel>(form, "composer");
-				await Until(() => composer.GetSenderPhone() != null);
 				composer.SetMessageText(saved);
 				Click(Field<Button>(composer, "adMsgInsertButton"));
 				await Until(() => composer.GetMessageText(true).Contains("0801234567"));
@@ -199,8 +196,7 @@ namespace Tests
 				Assert.True(navigating.Cancel);
 				Assert.Equal("샘플 문구", composer.GetMessageText(true));
 				page.Close();
-				form.Close();
-			});
+			}));
 			Assert.Equal(new[] { "보내는 분의 전화번호가 잘못되었습니다.", "문자를 저장했습니다." }, s.Messages.Where(m => !m.StartsWith("작성한")));
 			Assert.Contains(saved, svc.State);
 		}
@@ -231,18 +227,15 @@ namespace Tests
 		[Fact]
 		public void ComposerFlagsCharactersPhonesCannotShowUnknownColumnsAndTheMessageKind()
 		{
-			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
+			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send(async (form, composer) =>
 			{
-				var composer = Field<MessageComposerPanel>(form, "composer");
-				await Until(() => composer.GetSenderPhone() != null);
 				var tip = Field<ToolTip>(composer, "warningTip");
 				var kind = Field<Label>(composer, "messageTypeLabel");
 				composer.SetMessageText("Café 안내");
 				await Until(() => tip.ToolTipTitle == "표기할 수 없는 문자" && kind.Text == "단문");
 				composer.SetMessageText("《주소》님 " + new string('가', 50));
 				await Until(() => tip.ToolTipTitle == "현재 엑셀 시트에 없는 칼럼" && kind.Text == "장문");
-				form.Close();
-			});
+			}));
 		}
 
 		[Fact]
@@ -251,10 +244,8 @@ namespace Tests
 			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
 			using (var bitmap = new Bitmap(20, 20)) bitmap.Save(png, ImageFormat.Png);
 			string written = null;
-			HostSession.Run(People, h => { h.Host.ClickRibbonButton("문자전송"); h.Host.ClickRibbonButton("문자전송"); }, Login(), async form =>
+			HostSession.Run(People, h => { h.Host.ClickRibbonButton("문자전송"); h.Host.ClickRibbonButton("문자전송"); }, Login(), Send(async (form, composer) =>
 			{
-				var composer = Field<MessageComposerPanel>(form, "composer");
-				await Until(() => composer.GetSenderPhone() != null);
 				Field<CheckBox>(composer, "saveMsgCheckBox").Checked = true;
 				composer.SetMessageText("안녕하세요 ");
 				composer.SetCursorPosition(6);
@@ -270,15 +261,11 @@ namespace Tests
 				written = composer.GetMessageText(true);
 				Assert.Equal(new[] { "★", "《이름》" }, new[] { "★", "《이름》" }.Where(written.Contains));
 				Assert.Equal(0, columns.SelectedIndex);
-				form.Close();
-			}, async form =>
+			}), Send(async (form, composer) =>
 			{
-				var composer = Field<MessageComposerPanel>(form, "composer");
-				await Until(() => composer.GetSenderPhone() != null);
 				Assert.Equal(written, composer.GetMessageText(true));
 				Assert.Equal(1, composer.GetImageCount());
-				form.Close();
-			});
+			}));
 		}
 
 		[Fact]
@@ -287,10 +274,8 @@ namespace Tests
 			string saved = "사진 저장 " + Guid.NewGuid().ToString("N").Substring(0, 6);
 			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
 			using (var bitmap = new Bitmap(40, 20)) bitmap.Save(png, ImageFormat.Png);
-			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), async form =>
+			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send(async (form, composer) =>
 			{
-				var composer = Field<MessageComposerPanel>(form, "composer");
-				await Until(() => composer.GetSenderPhone() != null);
 				var slot = Field<PlaceholderPictureBox[]>(composer, "pictureBoxes")[0];
 				var shown = Field<PlaceholderPictureBox[]>(Field<MessagePreviewPanel>(form, "preview"), "pictureBoxes")[0];
 				composer.DropFiles(new[] { png });
@@ -307,8 +292,7 @@ namespace Tests
 				slot.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "삭제").PerformClick();
 				Assert.Equal(0, composer.GetImageCount());
 				Assert.False(shown.Visible);
-				form.Close();
-			}, editor =>
+			}), editor =>
 			{
 				Click(Field<Control>(editor, "ImageRotateRightPB"));
 				Field<Button>(editor, "OKBtn").PerformClick();
