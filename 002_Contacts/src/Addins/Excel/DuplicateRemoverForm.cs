@@ -24,11 +24,6 @@ namespace Addins.Excel
         {
             this.sheet = sheet;
             Text = "중복 정리";
-            Font = new Font("굴림", 9F, FontStyle.Regular, GraphicsUnit.Point, 129);
-            FormBorderStyle = FormBorderStyle.None;
-            BackColor = Color.White;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new Size(340, 190);
 
             columnCombo.SetBounds(100, 47, 220, 20);

@@ -18,11 +18,6 @@ namespace Addins.Excel
         public LoginForm()
         {
             Text = "로그인";
-            Font = new Font("굴림", 9F, FontStyle.Regular, GraphicsUnit.Point, 129);
-            FormBorderStyle = FormBorderStyle.None;
-            BackColor = Color.White;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new Size(300, 215);
 
             idTextBox.SetBounds(90, 47, 190, 21);

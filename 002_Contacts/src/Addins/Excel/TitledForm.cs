@@ -11,6 +11,15 @@ namespace Addins.Excel
     {
         protected static readonly Color TitleColor = Color.FromArgb(117, 143, 201);
 
+        public TitledForm()
+        {
+            Font = new Font("굴림", 9F, FontStyle.Regular, GraphicsUnit.Point, 129);
+            FormBorderStyle = FormBorderStyle.None;
+            BackColor = Color.White;
+            ShowInTaskbar = false;
+            StartPosition = FormStartPosition.CenterScreen;
+        }
+
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
