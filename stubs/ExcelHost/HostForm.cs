@@ -44,7 +44,7 @@ namespace ExcelHost
         private readonly List<ADXAddinModule> modules = new List<ADXAddinModule>();
         private readonly List<string> loadErrors = new List<string>();
         private readonly TabControl ribbon = new TabControl();
-        private readonly DataGridView grid = new DataGridView();
+        private readonly DataGridView grid = new SheetGrid();
         private readonly ToolStrip sheetTabs = new ToolStrip();
         private readonly ToolStripLabel addressLabel = new ToolStripLabel { Alignment = ToolStripItemAlignment.Right };
         private readonly ToolTip toolTip = new ToolTip();
@@ -240,8 +240,7 @@ namespace ExcelHost
             grid.CellValueNeeded += (s, e) => e.Value = shownSheet?.GetCell(e.RowIndex + 1, e.ColumnIndex + 1);
             grid.CellValuePushed += (s, e) => shownSheet?.SetCell(e.RowIndex + 1, e.ColumnIndex + 1, Convert.ToString(e.Value));
             grid.SelectionChanged += (s, e) => StoreGridSelection();
-            grid.RowHeaderMouseClick += (s, e) => Select((e.RowIndex + 1).ToString());
-            grid.ColumnHeaderMouseClick += (s, e) => Select(CellAddress.ColumnName(e.ColumnIndex + 1));
+            grid.MouseDown += Grid_MouseDown;
             grid.MouseUp += Grid_MouseUp;
             Controls.Add(grid);
             Controls.Add(sheetTabs);
@@ -360,6 +359,19 @@ namespace ExcelHost
             return bitmap;
         }
 
+        /// <summary>A left click on a row or column header selects it; with Shift, from the selection's first row or column to it.</summary>
+        private void Grid_MouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left || shownSheet == null)
+                return;
+            var hit = grid.HitTest(e.X, e.Y);
+            var from = (ModifierKeys & Keys.Shift) != 0 ? shownSheet.Selection : null;
+            if (hit.Type == DataGridViewHitTestType.RowHeader)
+                Select((from?.Row ?? hit.RowIndex + 1) + ":" + (hit.RowIndex + 1));
+            else if (hit.Type == DataGridViewHitTestType.ColumnHeader)
+                Select(CellAddress.ColumnName(from?.Column ?? hit.ColumnIndex + 1) + ":" + CellAddress.ColumnName(hit.ColumnIndex + 1));
+        }
+
         private void Grid_MouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button != MouseButtons.Right || shownSheet == null)
@@ -400,6 +412,16 @@ namespace ExcelHost
             }
             if (menu.Items.Count > 0)
                 menu.Show(grid, e.Location);
+        }
+
+        /// <summary>The sheet's grid. A right-click leaves the selection to Grid_MouseUp, which keeps it when the click falls inside, as Excel does (Mono's grid would move it to the clicked cell).</summary>
+        private sealed class SheetGrid : DataGridView
+        {
+            protected override void OnMouseDown(MouseEventArgs e)
+            {
+                if (e.Button != MouseButtons.Right)
+                    base.OnMouseDown(e);
+            }
         }
 
         private static Image ItemImage(ADXCommandBarButton item)
