@@ -241,6 +241,7 @@ namespace ExcelHost
             grid.CellValuePushed += (s, e) => shownSheet?.SetCell(e.RowIndex + 1, e.ColumnIndex + 1, Convert.ToString(e.Value));
             grid.SelectionChanged += (s, e) => StoreGridSelection();
             grid.MouseDown += Grid_MouseDown;
+            grid.ColumnHeaderMouseClick += (s, e) => { if (e.Button == MouseButtons.Left) SelectHeaders(0, e.ColumnIndex + 1); };
             grid.MouseUp += Grid_MouseUp;
             Controls.Add(grid);
             Controls.Add(sheetTabs);
@@ -359,17 +360,22 @@ namespace ExcelHost
             return bitmap;
         }
 
-        /// <summary>A left click on a row or column header selects it; with Shift, from the selection's first row or column to it.</summary>
+        /// <summary>A left press on a row header selects the row: Mono's grid raises no RowHeaderMouseClick (and rows can't be resized here).</summary>
         private void Grid_MouseDown(object sender, MouseEventArgs e)
         {
-            if (e.Button != MouseButtons.Left || shownSheet == null)
-                return;
             var hit = grid.HitTest(e.X, e.Y);
-            var from = (ModifierKeys & Keys.Shift) != 0 ? shownSheet.Selection : null;
-            if (hit.Type == DataGridViewHitTestType.RowHeader)
-                Select((from?.Row ?? hit.RowIndex + 1) + ":" + (hit.RowIndex + 1));
-            else if (hit.Type == DataGridViewHitTestType.ColumnHeader)
-                Select(CellAddress.ColumnName(from?.Column ?? hit.ColumnIndex + 1) + ":" + CellAddress.ColumnName(hit.ColumnIndex + 1));
+            if (e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.RowHeader)
+                SelectHeaders(hit.RowIndex + 1, 0);
+        }
+
+        /// <summary>Selects the clicked row (or column); with Shift, from the selection's first row (or column) to it.</summary>
+        private void SelectHeaders(int row, int column)
+        {
+            var from = (ModifierKeys & Keys.Shift) != 0 ? shownSheet?.Selection : null;
+            if (row > 0)
+                Select((from?.Row ?? row) + ":" + row);
+            else
+                Select(CellAddress.ColumnName(from?.Column ?? column) + ":" + CellAddress.ColumnName(column));
         }
 
         private void Grid_MouseUp(object sender, MouseEventArgs e)
