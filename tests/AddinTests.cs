@@ -108,7 +108,7 @@ namespace Tests
 			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send((form, composer) =>
 			{
 				before = AppState.User.LoginData.SaveMoney + AppState.User.LoginData.FreeCount * 20;
-				composer.SetMessageText("《이름》님 《없는칸》안녕하세요");
+				composer.SetMessageText("《이름》님 《없는칸》안녕하세요 <R&D>");
 				Assert.Equal("김민준님 안녕하세요", form.ConvertMessage("《이름》님 안녕하세요", Field<PhoneRepository>(form, "repository").Rows[0], true).Text);
 				form.I();
 				form.i();
@@ -117,8 +117,8 @@ namespace Tests
 			Assert.Contains("없는 자동변환 컬럼은 제거되었습니다", string.Join(" ", s.Messages));
 			Assert.Contains("2건을 전송했습니다", s.Messages.Last());
 			Assert.Contains("수신거부 번호 1건", s.Messages.Last());
-			Assert.Contains("김민준님 안녕하세요", svc.Sent);
-			Assert.Contains("박지훈님 안녕하세요", svc.Sent);
+			Assert.Contains("김민준님 안녕하세요 <R&D>", svc.Sent);
+			Assert.Contains("박지훈님 안녕하세요 <R&D>", svc.Sent);
 			Assert.DoesNotContain("SMS account demo  from 0212345678  to 01011112222", svc.Sent);
 			Assert.True(AppState.User.LoginData.SaveMoney + AppState.User.LoginData.FreeCount * 20 == before - 40);
 		}

@@ -162,12 +162,12 @@ namespace Tests
                 listener.Start();
                 Task server = Task.Run(async () =>
                 {
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < 4; i++)
                     {
                         HttpListenerContext ctx = await listener.GetContextAsync();
                         string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
                         byte[] reply = Encoding.UTF8.GetBytes(ctx.Request.HttpMethod + ":" + ctx.Request.ContentType + ":" + body);
-                        ctx.Response.ContentType = "text/plain";
+                        if (i < 2) ctx.Response.ContentType = "text/plain"; // the last two replies carry no Content-Type
                         ctx.Response.OutputStream.Write(reply, 0, reply.Length);
                         ctx.Response.Close();
                     }
@@ -180,7 +180,21 @@ namespace Tests
                     Assert.StartsWith("POST:application/x-www-form-urlencoded", r.ResponseResult);
                     Assert.EndsWith(":munja=a%3Cb", r.ResponseResult);
                     Assert.False(File.Exists("munja=a%3Cb"));
+
+                    // Cancelling the session's requests leaves it usable for the next ones.
+                    session.CancelRequests();
+                    r = await session.PostFormAsync("/form.php", "munja=again");
+                    Assert.True(r.Success, r.HttpException?.ToString());
+                    Assert.EndsWith(":munja=again", r.ResponseResult);
                 }
+                string file = Path.GetTempFileName();
+                using (var client = new System.Net.Http.HttpClient())
+                {
+                    StringResponse d = await ApiClient.DownloadAsync(client, new HttpRequestOptions("GET", url + "/file", "T/1"), file);
+                    Assert.True(d.Success, d.ErrorBody);
+                    Assert.Equal("GET::", File.ReadAllText(file));
+                }
+                File.Delete(file);
                 await server;
             }
         }

@@ -106,21 +106,35 @@ namespace Tests
         }
 
         [Fact]
-        public void UnreadablePictureIsRefusedAndTheRestMoveUp()
+        public void UnreadablePictureIsRefusedAndTheOthersKeepTheirSlots()
         {
             string bad = Path.Combine(dir, "bad.png");
             File.WriteAllText(bad, "not a picture");
             string good = Picture("good.png", 8, 8, (x, y) => Color.Lime);
+            Func<string, DragEventArgs> drop = file => new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
             RunUi(() =>
             {
-                var form = new ImageEditorForm(-1, new List<TempImage> { new TempImage(bad, false), new TempImage(good, false), new TempImage(null, false) });
+                // The second picture was clicked; the first can no longer be read.
+                var form = new ImageEditorForm(1, new List<TempImage> { new TempImage(bad, false), new TempImage(good, false), new TempImage(null, false) });
                 Assert.StartsWith("원본 이미지를 가져오지 못했습니다.\n" + bad, dialogs[0]);
                 var images = Get<TempImage[]>(form, "images");
-                Assert.Equal(good, images[0].OriginalPath); // pictures stay packed from the front
+                Assert.True(string.IsNullOrEmpty(images[0].OriginalPath));
+                Assert.Equal(good, images[1].OriginalPath);
                 form.Show();
-                Click(form, "Delete1Btn");
-                Assert.All(images, i => Assert.True(string.IsNullOrEmpty(i.OriginalPath)));
+                Assert.Equal(1, Get<int>(form, "selectedIndex"));
+                // A dropped file that is no picture is refused and the shown picture stays.
+                Invoke(form, "OnDragDrop", drop(bad));
+                Assert.Equal(1, Get<int>(form, "selectedIndex"));
+                Assert.True(string.IsNullOrEmpty(images[0].OriginalPath));
                 form.Dispose();
+
+                // An editor opened without pictures deletes the one dropped into it.
+                var blank = new ImageEditorForm();
+                Invoke(blank, "OnDragDrop", drop(good));
+                blank.Show();
+                Click(blank, "Delete1Btn");
+                Assert.All(Get<TempImage[]>(blank, "images"), i => Assert.True(string.IsNullOrEmpty(i.OriginalPath)));
+                blank.Dispose();
             });
             Assert.Null(ImageUtil.LoadAsTempFile(bad, false));
         }

@@ -48,7 +48,6 @@ namespace MunjaServer
 	static class Program
 	{
 		const string PwdKey = "BRIRINORExcel AddInProgrammed ByBRIRINOR";
-		static readonly string[] Tags = { "COMMAND", "VERSION", "PROG", "ID", "PWD", "KEY", "PHONE", "SENDTIME", "LMS", "MSG", "IMGTYPE", "IMGFILENAME", "GROUPNAME", "COUNT", "ORGMSG", "SENDER", "RECEIVER", "IMGCOUNT", "CONTENT" };
 		static readonly Dictionary<string, string> Commands = new Dictionary<string, string> {
 			{ "login", "LOGIN_REQ" }, { "islogin", "ISLOGIN_REQ" }, { "logout", "LOGOUT_REQ" }, { "readfavoritephone", "FAVORITE_PHONELIST_REQ" },
 			{ "read080guide", "READ080GUIDE_REQ" }, { "checkupdate", "CHECK_UPDATE_REQ" }, { "sendtime", "SENDTIME_REQ" }, { "savemsg", "SAVEMSG_REQ" },
@@ -368,11 +367,7 @@ namespace MunjaServer
 			}
 			catch (XmlException)
 			{
-				foreach (string t in Tags)
-				{
-					string v = Tag(xml, t);
-					if (v != null) d[t] = v;
-				}
+				return null;
 			}
 			return d.ContainsKey("COMMAND") ? d : null;
 		}

@@ -34,7 +34,7 @@ namespace App.Client
                 if (response.IsSuccessStatusCode)
                 {
                     result.Success = true;
-                    result.ContentType = response.Content.Headers.ContentType.MediaType;
+                    result.ContentType = response.Content.Headers.ContentType?.MediaType;
                     // -1 means the reply had no Content-Length header, for example a chunked
                     // reply.
                     result.ContentLength = response.Content.Headers.ContentLength ?? -1;
@@ -80,7 +80,7 @@ namespace App.Client
                 if (response.IsSuccessStatusCode)
                 {
                     result.Success = true;
-                    result.ContentType = response.Content.Headers.ContentType.MediaType;
+                    result.ContentType = response.Content.Headers.ContentType?.MediaType;
                     result.ContentLength = response.Content.Headers.ContentLength ?? -1;
                     String body = await response.Content.ReadAsStringAsync();
 
@@ -151,7 +151,7 @@ namespace App.Client
                 if (response.IsSuccessStatusCode)
                 {
                     result.Success = true;
-                    result.ContentType = response.Content.Headers.ContentType.MediaType;
+                    result.ContentType = response.Content.Headers.ContentType?.MediaType;
                     result.ContentLength = response.Content.Headers.ContentLength ?? -1;
                     result.ResponseResult = await response.Content.ReadAsStringAsync();
                 }
@@ -195,7 +195,7 @@ namespace App.Client
                 if (response.IsSuccessStatusCode)
                 {
                     result.Success = true;
-                    result.ContentType = response.Content.Headers.ContentType.MediaType;
+                    result.ContentType = response.Content.Headers.ContentType?.MediaType;
                     result.ContentLength = response.Content.Headers.ContentLength ?? -1;
 
                     String body = await response.Content.ReadAsStringAsync();
@@ -318,7 +318,7 @@ namespace App.Client
                         result.Success = true;
                         // ContentLength comes from the header, not from the number of bytes
                         // written.
-                        result.ContentType = response.Content.Headers.ContentType.MediaType;
+                        result.ContentType = response.Content.Headers.ContentType?.MediaType;
                         result.ContentLength = response.Content.Headers.ContentLength ?? -1;
                     }
                     else

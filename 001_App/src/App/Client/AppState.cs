@@ -657,7 +657,7 @@ namespace App.Client
             // The daily counter only advances when the server call returns true; a thrown
             // exception or a false result leaves the count unchanged, so failed sends do not use
             // up one of the three daily reports.
-            Boolean ret = TaskRunner.RunSync(() =>
+            Boolean ret = TaskRunner.RunSync(async () =>
             {
                 reportContent = reportContent.Trim();
                 reportContent = reportContent.Insert(0, "문자나라 오류 보고 내용입니다.\r\n");
@@ -732,7 +732,7 @@ namespace App.Client
                 try
                 {
                     string user_id = User?.LoginData?.Key ?? string.Empty;
-                    return Comm.ReportErrorAsync(user_id, escapedSummary, escapedContact, content, errorSource, logZipFilePath);
+                    return await Comm.ReportErrorAsync(user_id, escapedSummary, escapedContact, content, errorSource, logZipFilePath);
                 }
                 catch (Exception e)
                 {

@@ -61,8 +61,9 @@ namespace App.Client {
 
         public void CancelRequests() {
             // This cancels every in-flight request, because all of them take their token from this
-            // one source.
+            // one source; later requests take theirs from a new one.
             cts?.Cancel();
+            cts = new CancellationTokenSource();
         }
 
         public async Task<bool> ProbeHostsAsync(bool useCache, string path) {

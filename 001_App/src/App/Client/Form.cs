@@ -221,9 +221,11 @@ namespace App.Client
         public void RefreshDpi()
         {
             var currentDpi = DPI;
-            // At 96 DPI nothing is applied.
+            // At 96 DPI nothing is applied. Otherwise the controls are scaled from the 96-DPI
+            // design size to the current DPI.
             if (currentDpi != 96)
             {
+                dpi = 96;
                 ApplyDpi(currentDpi);
             }
         }

@@ -363,6 +363,7 @@ namespace App.Responses
 					App.Client.TempImage m = App.Client.ImageUtil.SaveToTempFileCompact(image, false);
 					if (m == null)
 					{
+						image.Dispose();
 						System.Windows.Forms.MessageBox.Show("클립보드의 이미지를 가져오는 데 실패하였습니다.", "이미지 첨부 오류", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 						return;
 					}
@@ -374,6 +375,7 @@ namespace App.Responses
 					this.SetAttachButtonsState(false);
 					return;
 				}
+				image?.Dispose();
 			}
 			using (System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog())
 			{

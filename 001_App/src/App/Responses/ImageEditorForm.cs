@@ -130,6 +130,9 @@ namespace App.Responses
                     {
                         MessageBox.Show(this, "원본 이미지를 가져오지 못했습니다.\n" + item.OriginalPath + "\n" + ex.Message, "오류");
 
+                        // Its slot stays empty, as for a pathless entry.
+                        i += 1;
+
                         continue;
                     }
 
@@ -927,10 +930,8 @@ namespace App.Responses
             }
             catch (Exception ex)
             {
-                // On failure the list is rebuilt from duplicates of every filled slot, so the
-                // caller still gets the pictures, just without re-saving.
-                SavedImages.Clear();
-
+                // On failure the pictures not yet taken are added as duplicates of their filled
+                // slots, so the caller still gets every picture, the rest without re-saving.
                 for (var i = 0; i < 3; i++)
                 {
                     if (IsEmptyImage(i))
@@ -1005,6 +1006,7 @@ namespace App.Responses
 
         private void UpdatePreview(int index, Image image)
         {
+            var old = previewBoxes[index].Image;
             if (previewBoxes[index].IsHandleCreated)
             {
                 // The preview always gets its own clone, so disposing the slot or panel picture
@@ -1015,6 +1017,9 @@ namespace App.Responses
             {
                 previewBoxes[index].Image = image?.Clone() as Image;
             }
+
+            // The clone it replaced belongs to the preview alone.
+            old?.Dispose();
         }
 
         private void StopEditing()
@@ -1152,9 +1157,12 @@ namespace App.Responses
 
                     images[index].SetPicture(original, false);
                 }
+                else
+                {
+                    // A file that could not be copied leaves the slot as it was.
+                    return false;
+                }
 
-                // A null temp result leaves the slot unchanged but still selects it and reports
-                // success.
                 SelectImage(index);
 
                 return true;

@@ -100,6 +100,7 @@ namespace App.Responses
         {
             foreach (var item in this.segments)
             {
+                var old = item.SegmentFont;
                 if (item.SegmentFont?.Bold ?? false)
                 {
                     item.SegmentFont = new Font(this.Font.Name, this.Font.Size, FontStyle.Bold);
@@ -108,6 +109,8 @@ namespace App.Responses
                 {
                     item.SegmentFont = new Font(this.Font.Name, this.Font.Size, FontStyle.Regular);
                 }
+
+                old?.Dispose();
             }
 
             base.OnFontChanged(e);
@@ -162,8 +165,8 @@ namespace App.Responses
                     int y = top + (maxHeight - item.SegmentSize.Height) / 2;
 
                     using (Brush brush = new SolidBrush(item.SegmentColor))
+                    using (StringFormat format = new StringFormat())
                     {
-                        StringFormat format = new StringFormat();
                         e.Graphics.DrawString(item.SegmentText, item.SegmentFont, brush, x, y, format);
                     }
 
@@ -181,8 +184,8 @@ namespace App.Responses
                     int y = top + (maxHeight - item.SegmentSize.Height) / 2;
 
                     using (Brush brush = new SolidBrush(item.SegmentColor))
+                    using (StringFormat format = new StringFormat())
                     {
-                        StringFormat format = new StringFormat();
                         e.Graphics.DrawString(item.SegmentText, item.SegmentFont, brush, x, y, format);
                     }
 
@@ -198,8 +201,8 @@ namespace App.Responses
                     int y = top + (maxHeight - item.SegmentSize.Height) / 2;
 
                     using (Brush brush = new SolidBrush(item.SegmentColor))
+                    using (StringFormat format = new StringFormat())
                     {
-                        StringFormat format = new StringFormat();
                         e.Graphics.DrawString(item.SegmentText, item.SegmentFont, brush, x, y, format);
                     }
 
@@ -221,21 +224,28 @@ namespace App.Responses
                 return new Size(0, 0);
             }
 
-            System.Drawing.StringFormat format = new System.Drawing.StringFormat(System.Drawing.StringFormat.GenericDefault);
-            // Measuring is done inside a 1000 by 1000 box, so text larger than that is clipped to
-            // it.
-            System.Drawing.RectangleF bounds = new RectangleF(0, 0, 1000, 1000);
+            using (System.Drawing.StringFormat format = new System.Drawing.StringFormat(System.Drawing.StringFormat.GenericDefault))
+            {
+                // Measuring is done inside a 1000 by 1000 box, so text larger than that is clipped to
+                // it.
+                System.Drawing.RectangleF bounds = new RectangleF(0, 0, 1000, 1000);
 
-            System.Drawing.CharacterRange[] ranges = { new System.Drawing.CharacterRange(0, text.Length) };
-            format.SetMeasurableCharacterRanges(ranges);
-            // MeasureTrailingSpaces keeps trailing blanks in the width, so segments that end in a
-            // space leave a visible gap.
-            format.FormatFlags = System.Drawing.StringFormatFlags.MeasureTrailingSpaces;
+                System.Drawing.CharacterRange[] ranges = { new System.Drawing.CharacterRange(0, text.Length) };
+                format.SetMeasurableCharacterRanges(ranges);
+                // MeasureTrailingSpaces keeps trailing blanks in the width, so segments that end in a
+                // space leave a visible gap.
+                format.FormatFlags = System.Drawing.StringFormatFlags.MeasureTrailingSpaces;
 
-            bounds = graphics.MeasureCharacterRanges(text, font, bounds, format)[0].GetBounds(graphics);
-            // Right and Bottom are used rather than Width and Height, so any leading offset from
-            // the origin is included in the size.
-            return Size.Round(new SizeF(bounds.Right, bounds.Bottom));
+                Region[] regions = graphics.MeasureCharacterRanges(text, font, bounds, format);
+                bounds = regions[0].GetBounds(graphics);
+                foreach (Region region in regions)
+                {
+                    region.Dispose();
+                }
+                // Right and Bottom are used rather than Width and Height, so any leading offset from
+                // the origin is included in the size.
+                return Size.Round(new SizeF(bounds.Right, bounds.Bottom));
+            }
         }
 
         private void OnLabelResize(object sender, System.EventArgs e)

@@ -15,14 +15,11 @@ namespace App.Responses
         /// </summary>
         public static List<DiffChange> Diff(string source)
         {
-            var ksBytes = AppState.Ksc5601Encoding.GetBytes(source);
-            var ksText = AppState.Ksc5601Encoding.GetString(ksBytes);
-            var eucBytes = AppState.EucKrEncoding.GetBytes(source);
-            var eucText = AppState.EucKrEncoding.GetString(eucBytes);
+            var ksText = RoundTrip(AppState.Ksc5601Encoding, source);
+            var eucText = RoundTrip(AppState.EucKrEncoding, source);
 
             var changes = new List<DiffChange>();
-            // This assumes both round trips give strings of the same length; a shorter EUC-KR
-            // result throws.
+            // Both round trips have the source's length, so positions match.
             for (var index = 0; index < ksText.Length; index++)
             {
                 if (ksText[index] != eucText[index])
@@ -72,8 +69,7 @@ namespace App.Responses
         /// </summary>
         public static string ChangedChars(string source)
         {
-            var bytes = AppState.Ksc5601Encoding.GetBytes(source);
-            var converted = AppState.Ksc5601Encoding.GetString(bytes);
+            var converted = RoundTrip(AppState.Ksc5601Encoding, source);
             var result = string.Empty;
             for (int index = 0; index < source.Length; index++)
             {
@@ -84,6 +80,15 @@ namespace App.Responses
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Encodes and decodes each character on its own, so the result keeps the source's length
+        /// even where an encoding turns a surrogate pair, such as an emoji, into one fallback mark.
+        /// </summary>
+        private static string RoundTrip(Encoding encoding, string source)
+        {
+            return string.Concat(source.Select(c => encoding.GetString(encoding.GetBytes(c.ToString()))));
         }
 
         /// <summary>
@@ -203,7 +208,7 @@ namespace App.Responses
         {
             int limit;
             var truncated = false;
-            if (source.Length < maxLength)
+            if (source.Length <= maxLength)
             {
                 limit = source.Length;
             }

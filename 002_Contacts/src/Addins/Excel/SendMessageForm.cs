@@ -1,5 +1,6 @@
 using A;
 using App.Client;
+using App.Responses;
 using Contacts;
 using Microsoft.Office.Interop.Excel;
 using System;
@@ -319,6 +320,7 @@ namespace Addins.Excel
             DateTime reserve = composer.GetReserveTime();
             string sendTime = reserve == DateTime.MinValue ? "" : reserve.ToString("yyyyMMddHHmm00");
             int sent = 0, rejected = 0;
+            string message = TextHelper.EscapeXml(text);
             try
             {
                 using (new ProgressScope())
@@ -334,7 +336,7 @@ namespace Addins.Excel
                         if (records.Count == 0)
                             continue;
                         string listFile = WriteListFile(records.Select(d => new XElement("ITEM", new XElement("PHONE", d.NormalizedNumber), new XElement("MSG", d.Text))));
-                        var result = AppState.SendSms(kind, listFile, records.Count, sendTime, text, sender, records[0].NormalizedNumber, text,
+                        var result = AppState.SendSms(kind, listFile, records.Count, sendTime, message, sender, records[0].NormalizedNumber, message,
                             kind == SyncOption.Forced ? composer.GetImageFilePaths() : null);
                         if (result?.Data != null)
                         {
@@ -384,10 +386,10 @@ namespace Addins.Excel
             {
                 using (new ProgressScope())
                 {
-                    AppState.SendCount(group, rows.Count);
+                    AppState.SendCount(TextHelper.EscapeXml(group), rows.Count);
                     string listFile = WriteListFile(rows.Select(r => new XElement("ITEM", new XElement("PHONE", r.PhoneNumber.Replace("-", "")),
                         new XElement("NAME", nameColumn >= 0 ? r.Cells[nameColumn] : ""))));
-                    AppState.SendLabeledCount(group, rows.Count, listFile);
+                    AppState.SendLabeledCount(TextHelper.EscapeXml(group), rows.Count, listFile);
                 }
                 MessageBox.Show(this, string.Format("'{0}' 그룹에 {1}건을 등록했습니다.", group, rows.Count), "주소록 등록", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
