@@ -168,7 +168,7 @@ namespace Tests
 		[Fact]
 		public void ComposerAddsTheAdNoticeOnceSavesTheTextAndTakesBackAPageText()
 		{
-			string saved = "할인 안내 " + Guid.NewGuid().ToString("N").Substring(0, 6);
+			string saved = "할인 안내 " + Guid.NewGuid().ToString("N").Substring(0, 6) + " 이번 주말까지 전 품목을 할인합니다. 매장에 들러 주세요. 좋은 하루 되세요. 감사합니다.";
 			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send(async (form, composer) =>
 			{
 				composer.SetMessageText(saved);
@@ -198,7 +198,7 @@ namespace Tests
 				page.Close();
 			}));
 			Assert.Equal(new[] { "보내는 분의 전화번호가 잘못되었습니다.", "문자를 저장했습니다." }, s.Messages.Where(m => !m.StartsWith("작성한")));
-			Assert.Contains(saved, svc.State);
+			Assert.Matches("\"Kind\": \"LMS\",\\s*\"Msg\": \"" + System.Text.RegularExpressions.Regex.Escape(saved), svc.State); // under 90 characters, over 90 bytes
 		}
 
 		[Fact]
@@ -276,8 +276,10 @@ namespace Tests
 			using (var bitmap = new Bitmap(40, 20)) bitmap.Save(png, ImageFormat.Png);
 			var s = HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send(async (form, composer) =>
 			{
-				var slot = Field<PlaceholderPictureBox[]>(composer, "pictureBoxes")[0];
-				var shown = Field<PlaceholderPictureBox[]>(Field<MessagePreviewPanel>(form, "preview"), "pictureBoxes")[0];
+				var slots = Field<PlaceholderPictureBox[]>(composer, "pictureBoxes");
+				var previews = Field<PlaceholderPictureBox[]>(Field<MessagePreviewPanel>(form, "preview"), "pictureBoxes");
+				var slot = slots[0];
+				var shown = previews[0];
 				composer.DropFiles(new[] { png });
 				Assert.Equal(new Size(40, 20), shown.Image.Size);
 				typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
@@ -288,10 +290,30 @@ namespace Tests
 				await Until(() => Application.OpenForms.OfType<PopupWindow>().Any());
 				Application.OpenForms.OfType<PopupWindow>().Single(p => p.Text == "저장문자").Close();
 				// Right-click: the menu's source is the slot (Show would hold the UI thread in its own loop).
-				typeof(ContextMenu).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Single(f => f.Name == "src_control" || f.Name == "sourceControl").SetValue(slot.ContextMenu, slot);
-				slot.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "삭제").PerformClick();
+				Action<PlaceholderPictureBox> delete = box =>
+				{
+					typeof(ContextMenu).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Single(f => f.Name == "src_control" || f.Name == "sourceControl").SetValue(box.ContextMenu, box);
+					box.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "삭제").PerformClick();
+				};
+				delete(slot);
 				Assert.Equal(0, composer.GetImageCount());
 				Assert.False(shown.Visible);
+
+				// A picture pasted from a web page whose reply names no file.
+				composer.PasteImageFromUrl("<img src=\"" + ServeOnce(Picture(10), "image/png", "inline") + "\">");
+				Func<int[]> widths = () => slots.Select(b => b.GetImage()?.Width ?? 0).ToArray();
+				Assert.Equal(new[] { 10, 0, 0 }, widths());
+				// One file more than the free slots: the limit is shown and the preview gets the placed ones.
+				composer.DropFiles(new[] { PictureFile(11), PictureFile(12), PictureFile(13) });
+				Assert.Equal(new[] { 10, 11, 12 }, widths());
+				Assert.Equal(12, previews[2].Image.Width);
+				// The slot a deleted picture leaves is the one a dropped or pasted picture fills.
+				delete(slots[0]);
+				composer.DropFiles(new[] { PictureFile(13) });
+				Assert.Equal(new[] { 13, 11, 12 }, widths());
+				delete(slots[0]);
+				composer.PasteImage(new Bitmap(14, 14));
+				Assert.Equal(new[] { 14, 11, 12 }, widths());
 			}), editor =>
 			{
 				Click(Field<Control>(editor, "ImageRotateRightPB"));
@@ -299,13 +321,53 @@ namespace Tests
 				return Task.CompletedTask;
 			});
 			Assert.Contains("문자를 저장했습니다.", s.Messages);
+			Assert.Contains("이미 이미지 3개를 추가했습니다.\n이미지를 삭제한 후 추가하시기 바랍니다.", s.Messages);
 			Assert.Contains(saved, svc.State);
+		}
+
+		static byte[] Picture(int size)
+		{
+			using (var bitmap = new Bitmap(size, size))
+			using (var stream = new MemoryStream())
+			{
+				bitmap.Save(stream, ImageFormat.Png);
+				return stream.ToArray();
+			}
+		}
+
+		static string PictureFile(int size)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+			File.WriteAllBytes(path, Picture(size));
+			return path;
+		}
+
+		/// <summary>Answers one request on a free local port with the given body and headers; returns its URL.</summary>
+		static string ServeOnce(byte[] body, string type, string disposition)
+		{
+			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			var listener = new System.Net.HttpListener();
+			listener.Prefixes.Add(url);
+			listener.Start();
+			listener.GetContextAsync().ContinueWith(t =>
+			{
+				t.Result.Response.ContentType = type;
+				t.Result.Response.AddHeader("Content-Disposition", disposition);
+				t.Result.Response.ContentLength64 = body.Length;
+				t.Result.Response.OutputStream.Write(body, 0, body.Length);
+				t.Result.Response.Close();
+				listener.Close();
+			});
+			return url + "picture";
 		}
 
 		[Fact]
 		public void AddressBookRegistersTheRowsAndRefusesATakenGroupName()
 		{
-			string group = "모임" + Guid.NewGuid().ToString("N").Substring(0, 6);
+			string group = "모임&" + Guid.NewGuid().ToString("N").Substring(0, 6);
 			Func<Form, Task> register = form =>
 			{
 				Assert.IsType<SendMessageForm>(form);

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Addins.Excel;
 using App.Client;
 using Bririnor;
@@ -95,6 +98,34 @@ namespace Tests
             Assert.Equal("", TextFormatter.A(null));
             Assert.Equal("a b\tc\r\nd", TextFormatter.B("a\u00A0b\tc\r\n\u0001\u200Bd\uFEFF"));
             Assert.Equal("x < y & z\r\nnext", TextFormatter.a("x &lt; y &amp; z<BR />next\0\0"));
+        }
+
+        [Fact]
+        public void BorderedControlsAndIconButtonPaintTheWholeControlWhateverPartIsRepainted()
+        {
+            var button = new IconButton { Text = "확인", Size = new Size(60, 30), FlatStyle = FlatStyle.Flat };
+            var controls = new Control[] { new BorderedLabel { BorderColor = Color.Red, Size = new Size(60, 30) }, new BorderedPanel { BorderColor = Color.Red, Size = new Size(60, 30) }, button };
+            var part = new Rectangle(30, 0, 30, 30);
+            foreach (Control control in controls)
+                using (Bitmap whole = Paint(control, control.ClientRectangle), half = Paint(control, part))
+                    for (int x = part.Left; x < part.Right; x++)
+                        for (int y = part.Top; y < part.Bottom; y++)
+                            Assert.True(whole.GetPixel(x, y) == half.GetPixel(x, y), control.GetType().Name + " differs at " + x + "," + y);
+            int changed = 0;
+            button.TextChanged += (s, e) => changed++;
+            button.Text = "취소";
+            Assert.Equal(1, changed);
+        }
+
+        static Bitmap Paint(Control control, Rectangle clip)
+        {
+            var bitmap = new Bitmap(control.Width, control.Height);
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(Color.White);
+                typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new PaintEventArgs(graphics, clip) });
+            }
+            return bitmap;
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Contacts
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
             base.OnPaint(e);
-            System.Windows.Forms.ControlPaint.DrawBorder(e.Graphics, e.ClipRectangle, _BorderColor, System.Windows.Forms.ButtonBorderStyle.Solid);
+            System.Windows.Forms.ControlPaint.DrawBorder(e.Graphics, ClientRectangle, _BorderColor, System.Windows.Forms.ButtonBorderStyle.Solid);
         }
         protected override void Dispose(bool disposing)
         {

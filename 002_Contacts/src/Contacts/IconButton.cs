@@ -18,7 +18,11 @@ namespace Contacts
                 if (!_DrawInternalText) return this._InternalText;
                 else return "";
             }
-            set => this._InternalText = value;
+            set
+            {
+                base.Text = value;
+                this._InternalText = value;
+            }
         }
         public System.Drawing.Image IconImage
         {
@@ -40,7 +44,7 @@ namespace Contacts
             _DrawInternalText = false;
             if (this._InternalIconImage != null)
             {
-                System.Drawing.Rectangle rect = new System.Drawing.Rectangle(e.ClipRectangle.Left, e.ClipRectangle.Top, e.ClipRectangle.Width, e.ClipRectangle.Height);
+                System.Drawing.Rectangle rect = ClientRectangle;
                 System.Drawing.Size textSize = System.Windows.Forms.TextRenderer.MeasureText(Text, Font);
                 int x = rect.Left + (rect.Width - (textSize.Width + _InternalIconImage.Width + 1)) / 2;
                 int y_text = rect.Top + (rect.Height - textSize.Height) / 2;
@@ -51,7 +55,7 @@ namespace Contacts
             }
             else
             {
-                System.Drawing.Rectangle rect = new System.Drawing.Rectangle(e.ClipRectangle.Left, e.ClipRectangle.Top, e.ClipRectangle.Width, e.ClipRectangle.Height);
+                System.Drawing.Rectangle rect = ClientRectangle;
                 System.Drawing.Size textSize = System.Windows.Forms.TextRenderer.MeasureText(Text, Font);
                 int x = rect.Left + (rect.Width - textSize.Width) / 2 + _Shift.X;
                 int y = rect.Top + (rect.Height - textSize.Height) / 2 + 1 + _Shift.Y;

@@ -769,7 +769,7 @@ namespace Contacts
 							return;
 						}
 
-						if (this.SetImage(GetImageCount(), item))
+						if (this.SetImage(FindEmptySlot(), item))
 						{
 							NotifyImagesChanged(true);
 						}
@@ -808,13 +808,13 @@ namespace Contacts
 									TempImage item = ImageUtil.LoadAsTempFile(file, false);
 									if(item != null)
 									{
-										this.SetImage(count, item);
+										this.SetImage(FindEmptySlot(), item);
 									}
 								}
 								else
 								{
 									this.ShowImageLimitError(this);
-									return;
+									break;
 								}
 							}
 						}
@@ -993,7 +993,7 @@ namespace Contacts
 
 		/// <summary>
 		/// The message text is prepared before confirmation. Text alone counts as long when it has
-		/// more than 90 characters (characters, not bytes). With pictures, each one is saved
+		/// more than 90 bytes, counted as the type label counts them. With pictures, each one is saved
 		/// separately with the same text, stopping at the first failure.
 		/// </summary>
 		private async void OnSaveMsgClick(Object sender, EventArgs e)
@@ -1019,7 +1019,7 @@ namespace Contacts
 			if (text.Length > 0 && imageCount < 1)
 			{
 				Boolean isLong = false;
-				if (text.Length > ShortMessageLimit)
+				if (AppState.Ksc5601Encoding.GetBytes(TextFormatter.A(text)).Length > ShortMessageLimit)
 				{
 					isLong = true;
 				}
@@ -1548,7 +1548,7 @@ namespace Contacts
 					}
 
 					String fileName = "";
-					if (!String.IsNullOrEmpty(client.ResponseHeaders["Content-Disposition"]))
+					if ((client.ResponseHeaders["Content-Disposition"]?.IndexOf("filename=") ?? -1) >= 0)
 					{
 						fileName = client.ResponseHeaders["Content-Disposition"].Substring(client.ResponseHeaders["Content-Disposition"].IndexOf("filename=") + 9).Replace("\"", "");
 						fileName = Path.GetFileName(fileName.Replace('/', Path.DirectorySeparatorChar)).Trim();
@@ -2650,7 +2650,8 @@ namespace Contacts
 		}
 
 		/// <summary>
-		/// Background worker that drains textQueue until CompleteAdding. Each snapshot is formatted
+		/// Background worker that drains textQueue until CompleteAdding has been called and no
+		/// snapshot is left. Each snapshot is formatted
 		/// and cached in currentText, then gets only the light check (checkEnabled false: byte
 		/// count and type label). When 500 ms pass with no new snapshot after a change, the full
 		/// character and placeholder check runs once. So while someone types steadily, warnings
@@ -2659,7 +2660,7 @@ namespace Contacts
 		private void ProcessTextQueue()
 		{
 			String pending = null;
-			while (!textQueue.IsAddingCompleted)
+			while (!textQueue.IsCompleted)
 			{
 				try
 				{

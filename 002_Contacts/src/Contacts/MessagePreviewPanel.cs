@@ -175,8 +175,9 @@ namespace Contacts
                     this.ShowMessage(null);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                App.Client.AppState.LogError("MessagePreviewPanel : SetImages : " + ex);
             }
         }
 
@@ -420,6 +421,10 @@ namespace Contacts
             if (disposing && this.components != null)
             {
                 this.components.Dispose();
+            }
+            if (disposing)
+            {
+                this.ClearImages();
             }
             base.Dispose(disposing);
         }

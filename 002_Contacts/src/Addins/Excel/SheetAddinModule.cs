@@ -64,8 +64,8 @@ namespace Addins.Excel
             {
                 System.Windows.Forms.MessageBox.Show(string.Format("오류 : {0}", ex));
             }
-            // Started once per module instance; StartKeepLogin ignores the call if a task already
-            // exists.
+            // Started here and again after each login; StartKeepLogin ignores the call while a
+            // task is still running.
             StartKeepLogin();
         }
 
@@ -283,6 +283,8 @@ namespace Addins.Excel
                     else if (res == System.Windows.Forms.DialogResult.OK)
                     {
                         global::App.Client.AppState.LogWarning("User Login Success");
+                        // A keep-alive that ended after failed pings starts again for this session.
+                        StartKeepLogin();
                         result = true;
                     }
                 }
@@ -350,15 +352,17 @@ namespace Addins.Excel
                 global::App.Client.AppState.LoadOptions(global::App.Client.AppState.LoadSetting<Bririnor.AppOptions>(appState.AppName) ?? new Bririnor.AppOptions());
                 try
                 {
-                    // Unlike the send path, this path does no login check; any error from the form
-                    // is silently ignored.
+                    // Unlike the send path, this path does no login check; an error from the form
+                    // is logged and shown.
                     using (var sf = new DuplicateRemoverForm(sheet))
                     {
                         sf.ShowDialog();
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    global::App.Client.AppState.LogError(string.Format("RemoveDuplicates : Error : {0}", ex));
+                    System.Windows.Forms.MessageBox.Show(string.Format("오류 : {0}", ex));
                 }
             }
         }
@@ -386,7 +390,7 @@ namespace Addins.Excel
 
         private void StartKeepLogin()
         {
-            if (keepLoginTask != null)
+            if (keepLoginTask != null && !keepLoginTask.IsCompleted)
                 return;
             stopKeepLogin = false;
             keepLoginSignal.Reset();
