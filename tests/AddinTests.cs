@@ -126,8 +126,7 @@ namespace Tests
 		[Fact]
 		public void LongTextGoesAsLmsPictureAsMmsAndReservationKeepsItsTime()
 		{
-			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-			using (var bitmap = new Bitmap(20, 20)) bitmap.Save(png, ImageFormat.Png);
+			string png = PictureFile(20);
 			DateTime when = DateTime.Now.AddDays(1).Date.AddHours(9);
 			HostSession.Run(People, h => h.Host.ClickRibbonButton("문자전송"), Login(), Send(async (form, composer) =>
 			{
@@ -241,8 +240,7 @@ namespace Tests
 		[Fact]
 		public void ComposerToolsInsertAndRememberedTextAndPictureReturnAtTheNextOpening()
 		{
-			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-			using (var bitmap = new Bitmap(20, 20)) bitmap.Save(png, ImageFormat.Png);
+			string png = PictureFile(20);
 			string written = null;
 			HostSession.Run(People, h => { h.Host.ClickRibbonButton("문자전송"); h.Host.ClickRibbonButton("문자전송"); }, Login(), Send(async (form, composer) =>
 			{

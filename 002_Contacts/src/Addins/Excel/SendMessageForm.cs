@@ -386,10 +386,11 @@ namespace Addins.Excel
             {
                 using (new ProgressScope())
                 {
-                    AppState.SendCount(TextHelper.EscapeXml(group), rows.Count);
+                    string escapedGroup = TextHelper.EscapeXml(group);
+                    AppState.SendCount(escapedGroup, rows.Count);
                     string listFile = WriteListFile(rows.Select(r => new XElement("ITEM", new XElement("PHONE", r.PhoneNumber.Replace("-", "")),
                         new XElement("NAME", nameColumn >= 0 ? r.Cells[nameColumn] : ""))));
-                    AppState.SendLabeledCount(TextHelper.EscapeXml(group), rows.Count, listFile);
+                    AppState.SendLabeledCount(escapedGroup, rows.Count, listFile);
                 }
                 MessageBox.Show(this, string.Format("'{0}' 그룹에 {1}건을 등록했습니다.", group, rows.Count), "주소록 등록", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
