@@ -110,8 +110,8 @@ namespace Tests
 				before = AppState.User.LoginData.SaveMoney + AppState.User.LoginData.FreeCount * 20;
 				composer.SetMessageText("《이름》님 《없는칸》안녕하세요 <R&D>");
 				Assert.Equal("김민준님 안녕하세요", form.ConvertMessage("《이름》님 안녕하세요", Field<PhoneRepository>(form, "repository").Rows[0], true).Text);
-				form.I();
-				form.i();
+				form.ShowCost();
+				form.Send();
 			}));
 			Assert.Contains("단문 3건", s.Messages[0]);
 			Assert.Contains("없는 자동변환 컬럼은 제거되었습니다", string.Join(" ", s.Messages));
@@ -132,15 +132,15 @@ namespace Tests
 			{
 				composer.SetMessageText("긴 안내문 " + new string('가', 60));
 				int money = AppState.User.LoginData.SaveMoney;
-				((IMessageSender)form).i();
+				((IMessageSender)form).Send();
 				Assert.Equal((money - 150).ToString("N0"), Field<Label>(Field<SideMenuPanel>(form, "sideMenu"), "MoneyLabel").Text);
 				Click(Field<Button>(composer, "reserveDateButton"));
 				composer.DropFiles(new[] { png });
 				composer.SetMessageText("사진 보냅니다");
-				((IMessageSender)form).i();
+				((IMessageSender)form).Send();
 			}), reserve =>
 			{
-				((ReserveDateForm)reserve).A(when);
+				((ReserveDateForm)reserve).SetTime(when);
 				Click(All(reserve).OfType<Button>().First(b => b.Text == "확인"));
 				return Task.CompletedTask;
 			});
@@ -159,7 +159,7 @@ namespace Tests
 			{
 				Assert.Equal(new[] { "박지훈" }, Field<PhoneRepository>(form, "repository").Rows.Select(r => r.Cells[0]));
 				composer.SetMessageText("선택한 줄만 《메모》");
-				form.i();
+				form.Send();
 			}));
 			Assert.Contains("to 01055551234", svc.Sent);
 		}
@@ -254,7 +254,7 @@ namespace Tests
 				chars.Close();
 				Assert.StartsWith("★", AppState.ClientOptions.RecentSpecialChars);
 				var columns = Field<ColumnComboBox>(composer, "autoReplaceComboBox");
-				columns.SelectedItem = columns.Items.OfType<ColumnInfo>().First(c => c.Iw == "이름");
+				columns.SelectedItem = columns.Items.OfType<ColumnInfo>().First(c => c.Header == "이름");
 				composer.DropFiles(new[] { png });
 				written = composer.GetMessageText(true);
 				Assert.Equal(new[] { "★", "《이름》" }, new[] { "★", "《이름》" }.Where(written.Contains));

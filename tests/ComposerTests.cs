@@ -26,7 +26,7 @@ namespace Tests
 
         static RequestData Row(string phone, bool selected, bool flagged = false)
         {
-            return new RequestData { PhoneNumber = phone, iD = selected, ic = flagged };
+            return new RequestData { PhoneNumber = phone, Selected = selected, IsOverseas = flagged };
         }
 
         [Fact]
@@ -49,7 +49,7 @@ namespace Tests
             Assert.Equal(new[] { 6, 5, 2 }, new[] { calc.TotalCount, calc.ProcessedCount, calc.FlaggedCount });
             Assert.Equal(new[] { 2, 1, 2 }, new[] { calc.FreeSmsCount, calc.ChargedSmsCount, calc.LongCount });
             Assert.Equal(new[] { 20, 100, 0, 120, 9880 }, new[] { calc.SmsCharge, calc.LmsCharge, calc.MmsCharge, calc.TotalFee, calc.BalanceAfterFees });
-            Assert.Equal(new[] { A.MessageKind.Sms, A.MessageKind.Sms, A.MessageKind.Lms, A.MessageKind.Lms, A.MessageKind.Sms }, calc.Details.Select(r => r.Kind).ToArray());
+            Assert.Equal(new[] { MessageKind.Sms, MessageKind.Sms, MessageKind.Lms, MessageKind.Lms, MessageKind.Sms }, calc.Details.Select(r => r.Kind).ToArray());
             Assert.Equal("01011112222", calc.Details[0].NormalizedNumber);
             Assert.Equal(90, calc.Details[4].Bytes.Length);
         }
@@ -81,7 +81,7 @@ namespace Tests
                 Assert.Equal("tbl", t);
                 adjusts.Add(a);
                 call++;
-                return call == 3 ? null : new ConvertedMessage { Text = "m", iX = call == 1, ix = call == 2 };
+                return call == 3 ? null : new ConvertedMessage { Text = "m", EmptyCellReplaced = call == 1, ColumnsReplaced = call == 2 };
             });
 
             Assert.Equal(OptionFlags.Option1 | OptionFlags.Option3, calc.Calculate());
@@ -93,11 +93,11 @@ namespace Tests
         [Fact]
         public void TextFormatter_NormalisesLineBreaksCharactersAndPopupText()
         {
-            Assert.Equal("a\nb\nc\n", TextFormatter.A("a\r\nb\rc\n"));
-            Assert.Equal(TextFormatter.A("a\r\nb\rc"), TextFormatter.A(TextFormatter.A("a\r\nb\rc")));
-            Assert.Equal("", TextFormatter.A(null));
-            Assert.Equal("a b\tc\r\nd", TextFormatter.B("a\u00A0b\tc\r\n\u0001\u200Bd\uFEFF"));
-            Assert.Equal("x < y & z\r\nnext", TextFormatter.a("x &lt; y &amp; z<BR />next\0\0"));
+            Assert.Equal("a\nb\nc\n", TextFormatter.NormalizeLineBreaks("a\r\nb\rc\n"));
+            Assert.Equal(TextFormatter.NormalizeLineBreaks("a\r\nb\rc"), TextFormatter.NormalizeLineBreaks(TextFormatter.NormalizeLineBreaks("a\r\nb\rc")));
+            Assert.Equal("", TextFormatter.NormalizeLineBreaks(null));
+            Assert.Equal("a b\tc\r\nd", TextFormatter.RemoveUnprintable("a\u00A0b\tc\r\n\u0001\u200Bd\uFEFF"));
+            Assert.Equal("x < y & z\r\nnext", TextFormatter.DecodePopupText("x &lt; y &amp; z<BR />next\0\0"));
         }
 
         [Fact]
@@ -135,13 +135,13 @@ namespace Tests
             for (int i = 0; i < valid.GetLength(0); i++)
             {
                 string phone = valid[i, 0];
-                Assert.True(PhoneNormalizer.A(ref phone), valid[i, 0]);
+                Assert.True(PhoneNormalizer.TryNormalize(ref phone), valid[i, 0]);
                 Assert.Equal(valid[i, 1], phone);
             }
             foreach (string bad in new[] { null, "", "0101234567", "12345678", "010-1234-567a", "09912345678", "1234-5678" })
             {
                 string phone = bad;
-                Assert.False(PhoneNormalizer.A(ref phone), bad);
+                Assert.False(PhoneNormalizer.TryNormalize(ref phone), bad);
                 Assert.Equal(bad, phone);
             }
         }

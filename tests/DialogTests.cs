@@ -70,15 +70,15 @@ namespace Tests
         {
             using (ReserveDateForm form = new ReserveDateForm())
             {
-                form.A(new DateTime(2031, 5, 6, 14, 35, 27));
+                form.SetTime(new DateTime(2031, 5, 6, 14, 35, 27));
                 Assert.Equal(DialogResult.OK, ShowAndClick(form, "확인"));
-                Assert.Equal(new DateTime(2031, 5, 6, 14, 35, 0), form.Gl);
+                Assert.Equal(new DateTime(2031, 5, 6, 14, 35, 0), form.ReserveTime);
             }
             using (ReserveDateForm form = new ReserveDateForm())
             {
-                form.A(DateTime.MinValue);
+                form.SetTime(DateTime.MinValue);
                 Assert.Equal(DialogResult.Abort, ShowAndClick(form, "예약취소"));
-                Assert.Equal(DateTime.MinValue, form.Gl);
+                Assert.Equal(DateTime.MinValue, form.ReserveTime);
             }
             using (ReserveDateForm form = new ReserveDateForm())
             {

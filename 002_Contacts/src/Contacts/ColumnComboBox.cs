@@ -41,11 +41,11 @@ namespace Contacts
                 string text;
                 if (item is ColumnInfo column)
                 {
-                    text = column.Iw ?? "";
-                    if (!string.IsNullOrEmpty(column.IW))
+                    text = column.Header ?? "";
+                    if (!string.IsNullOrEmpty(column.Letter))
                     {
-                        TextRenderer.DrawText(e.Graphics, column.IW, Font, bounds, selected ? fore : SystemColors.GrayText, flags | TextFormatFlags.Right);
-                        bounds.Width -= TextRenderer.MeasureText(column.IW, Font).Width;
+                        TextRenderer.DrawText(e.Graphics, column.Letter, Font, bounds, selected ? fore : SystemColors.GrayText, flags | TextFormatFlags.Right);
+                        bounds.Width -= TextRenderer.MeasureText(column.Letter, Font).Width;
                     }
                 }
                 else

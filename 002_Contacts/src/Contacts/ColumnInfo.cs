@@ -8,19 +8,19 @@ namespace Contacts
         /// <summary>
         /// Column number (1-based); 0 marks the "선택" prompt.
         /// </summary>
-        internal int Iv;
+        internal int Number;
         /// <summary>
         /// Header text, the name used inside 《》.
         /// </summary>
-        internal string Iw;
+        internal string Header;
         /// <summary>
         /// Second text shown beside the header (e.g. the column letter).
         /// </summary>
-        internal string IW;
+        internal string Letter;
 
         public override string ToString()
         {
-            return Iw ?? "";
+            return Header ?? "";
         }
     }
 }

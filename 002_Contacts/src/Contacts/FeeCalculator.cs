@@ -1,4 +1,3 @@
-using A;
 using Addins.Excel;
 using System;
 using System.Collections.Generic;
@@ -93,7 +92,7 @@ namespace Contacts
                 {
                     // Only selected items are converted and counted; flagged items are counted
                     // whether selected or not.
-                    if (item.iD)
+                    if (item.Selected)
                     {
                         //count of select
                         ProcessedCount++;
@@ -103,7 +102,7 @@ namespace Contacts
                     }
 
                     //해외 알 수 없는 번호
-                    if (item.ic)
+                    if (item.IsOverseas)
                         FlaggedCount++;
                 }
 
@@ -160,16 +159,16 @@ namespace Contacts
                 throw;
             }
 
-            if (converted.iX)
+            if (converted.EmptyCellReplaced)
             {
                 option3Raised = true;
                 result |= OptionFlags.Option3;
             }
             //정렬
-            if (converted.ix)
+            if (converted.ColumnsReplaced)
                 IsColumnReplace = true;
 
-            var MSG = TextFormatter.A(converted.Text).TrimEnd();
+            var MSG = TextFormatter.NormalizeLineBreaks(converted.Text).TrimEnd();
             // The byte round trip makes DecodedText the text as the encoding can represent it;
             // length limits are measured in these bytes, not characters.
             var bytes = App.Client.AppState.Ksc5601Encoding.GetBytes(MSG);

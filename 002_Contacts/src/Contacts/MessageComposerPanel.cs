@@ -1,4 +1,3 @@
-using A;
 using Addins.Excel;
 using System;
 using System.Collections.Concurrent;
@@ -202,8 +201,8 @@ namespace Contacts
 			{
 				Invoke(new Action(delegate
 				{
-					text = TextFormatter.A(msgEditBox.Text);
-					text = TextFormatter.B(text);
+					text = TextFormatter.NormalizeLineBreaks(msgEditBox.Text);
+					text = TextFormatter.RemoveUnprintable(text);
 				}));
 
 				Object locker = textLock;
@@ -226,10 +225,10 @@ namespace Contacts
 
 		public void SetMessageText(String text)
 		{
-			text = TextFormatter.B(text);
+			text = TextFormatter.RemoveUnprintable(text);
 			lock(textLock)
 			{
-				currentText = TextFormatter.A(text);
+				currentText = TextFormatter.NormalizeLineBreaks(text);
 			}
 
 			Invoke(new Action(delegate
@@ -377,9 +376,9 @@ namespace Contacts
 		{
 			autoReplaceComboBox.Items.Clear();
 
-			List<ColumnInfo> columns = repository.B();
-			// Row 0 is the prompt with Iv 0, which OnAutoReplaceSelected ignores.
-			autoReplaceComboBox.Items.Add(new ColumnInfo { Iv = 0, Iw = "선택", IW = "" });
+			List<ColumnInfo> columns = repository.GetColumns();
+			// Row 0 is the prompt with Number 0, which OnAutoReplaceSelected ignores.
+			autoReplaceComboBox.Items.Add(new ColumnInfo { Number = 0, Header = "선택", Letter = "" });
 			foreach (ColumnInfo column in columns)
 			{
 				autoReplaceComboBox.Items.Add(column);
@@ -443,12 +442,12 @@ namespace Contacts
 		private void OnAutoReplaceSelected(Object sender, EventArgs e)
 		{
 			ColumnInfo column = autoReplaceComboBox.SelectedItem as ColumnInfo;
-			if (column != null && column.Iv > 0)
+			if (column != null && column.Number > 0)
 			{
 				// Placeholders are column names in 《》, the form the token scans look for.
-				msgEditBox.a("《" + column.Iw + "》");
+				msgEditBox.a("《" + column.Header + "》");
 				// Resetting to the prompt lets the same column be picked again. The reset itself
-				// inserts nothing because Iv is 0.
+				// inserts nothing because Number is 0.
 				autoReplaceComboBox.SelectedIndex = 0;
 				msgEditBox.Focus();
 				msgEditBox.Select();
@@ -861,10 +860,10 @@ namespace Contacts
 				location.X += msgPhonePanel.Width + 10;
 				location.Y -= 10;
 				sendHistoryWindow = new PopupWindow();
-				sendHistoryWindow.A(800, 490);
-				sendHistoryWindow.A("전송내역", url, location);
-				sendHistoryWindow.A(this.OnPopupResult);
-				sendHistoryWindow.A(this.OnSendHistoryClosed);
+				sendHistoryWindow.SetSize(800, 490);
+				sendHistoryWindow.Open("전송내역", url, location);
+				sendHistoryWindow.SetResultHandler(this.OnPopupResult);
+				sendHistoryWindow.SetClosedHandler(this.OnSendHistoryClosed);
 			}
 		}
 
@@ -873,7 +872,7 @@ namespace Contacts
 			if (sendHistoryWindow != null && sendHistoryWindow.Visible)
 			{
 				PopupWindow window = sendHistoryWindow;
-				if (window.a())
+				if (window.IsActive())
 				{
 					window.Close();
 				}
@@ -886,7 +885,7 @@ namespace Contacts
 			if (savedMessageWindow != null && savedMessageWindow.Visible)
 			{
 				PopupWindow window = savedMessageWindow;
-				if (window.a())
+				if (window.IsActive())
 				{
 					window.Close();
 				}
@@ -899,7 +898,7 @@ namespace Contacts
 			if (sampleWindow != null && sampleWindow.Visible)
 			{
 				PopupWindow window = sampleWindow;
-				if (window.a())
+				if (window.IsActive())
 				{
 					window.Close();
 				}
@@ -968,10 +967,10 @@ namespace Contacts
 				location.X += msgPhonePanel.Width + 10;
 				location.Y -= 10;
 				savedMessageWindow = new PopupWindow();
-				savedMessageWindow.A(800, 490);
-				savedMessageWindow.A("저장문자", url, location);
-				savedMessageWindow.A(this.OnPopupResult);
-				savedMessageWindow.A(this.OnSavedMessagesClosed);
+				savedMessageWindow.SetSize(800, 490);
+				savedMessageWindow.Open("저장문자", url, location);
+				savedMessageWindow.SetResultHandler(this.OnPopupResult);
+				savedMessageWindow.SetClosedHandler(this.OnSavedMessagesClosed);
 			}
 		}
 
@@ -984,10 +983,10 @@ namespace Contacts
 				location.X += msgPhonePanel.Width + 10;
 				location.Y -= 10;
 				sampleWindow = new PopupWindow();
-				sampleWindow.A(800, 490);
-				sampleWindow.A("문자샘플", url, location);
-				sampleWindow.A(this.OnPopupResult);
-				sampleWindow.A(this.OnSampleClosed);
+				sampleWindow.SetSize(800, 490);
+				sampleWindow.Open("문자샘플", url, location);
+				sampleWindow.SetResultHandler(this.OnPopupResult);
+				sampleWindow.SetClosedHandler(this.OnSampleClosed);
 			}
 		}
 
@@ -1019,7 +1018,7 @@ namespace Contacts
 			if (text.Length > 0 && imageCount < 1)
 			{
 				Boolean isLong = false;
-				if (AppState.Ksc5601Encoding.GetBytes(TextFormatter.A(text)).Length > ShortMessageLimit)
+				if (AppState.Ksc5601Encoding.GetBytes(TextFormatter.NormalizeLineBreaks(text)).Length > ShortMessageLimit)
 				{
 					isLong = true;
 				}
@@ -1145,11 +1144,11 @@ namespace Contacts
 		{
 			using (ReserveDateForm form = new ReserveDateForm())
 			{
-				form.A(reserveTime);
+				form.SetTime(reserveTime);
 				DialogResult result = form.ShowDialog();
 				if (result == DialogResult.OK)
 				{
-					reserveTime = form.Gl;
+					reserveTime = form.ReserveTime;
 				}
 				else if (result == DialogResult.Abort || reserveTime == DateTime.MinValue)
 				{
@@ -1175,8 +1174,8 @@ namespace Contacts
 			using (PopupWindow window = new PopupWindow())
 			{
 				String url = "https://" + AppState.AppConfig.MainHostName + AppState.AppConfig.BasePath + "/html/webMenu.htm?menu=favorite_edit&KEY=" + AppState.User?.Key + "&UID=" + AppState.User?.UserID;
-				window.A(622, 506);
-				window.A("발신번호", url, null);
+				window.SetSize(622, 506);
+				window.Open("발신번호", url, null);
 				window.ShowDialog();
 
 				AppState.FavoritePhones.IsLoaded = false;
@@ -1186,12 +1185,12 @@ namespace Contacts
 
 		private void OnCalcCostClick(Object sender, EventArgs e)
 		{
-			messageSender.I();
+			messageSender.ShowCost();
 		}
 
 		private void OnSendClick(Object sender, EventArgs e)
 		{
-			messageSender.i();
+			messageSender.Send();
 		}
 
 		/// <summary>
@@ -1732,7 +1731,7 @@ namespace Contacts
 					// encoding the paste filter uses. For example, 95 bytes and no pictures shows
 					// the long type with "/ 2000". 80 bytes with one picture shows the picture
 					// type.
-					String formatted = TextFormatter.A(text);
+					String formatted = TextFormatter.NormalizeLineBreaks(text);
 					Int32 byteCount = AppState.Ksc5601Encoding.GetBytes(formatted).Length;
 					if (byteCount > LongMessageLimit)
 					{
@@ -1896,7 +1895,7 @@ namespace Contacts
 					String decodedTwice = HttpUtility.UrlDecode(text, AppState.Ksc5601Encoding);
 					Byte[] unicode = Encoding.Convert(AppState.Ksc5601Encoding, Encoding.Unicode, AppState.Ksc5601Encoding.GetBytes(decodedTwice));
 					String decoded = Encoding.Unicode.GetString(unicode);
-					decoded = TextFormatter.a(decoded);
+					decoded = TextFormatter.DecodePopupText(decoded);
 					Invoke(new Action(delegate
 					{
 						if (!String.IsNullOrEmpty(decoded))
@@ -1948,7 +1947,7 @@ namespace Contacts
 
 		/// <summary>
 		/// Collects the text between each 《 and the next 》 and removes every token that matches a
-		/// column's Iw. Returns true if any token is left. For "Hi 《Name》 《Addr》" with only a Name
+		/// column's Header. Returns true if any token is left. For "Hi 《Name》 《Addr》" with only a Name
 		/// column, the result is true. A stray 》 before a 《 is skipped.
 		/// </summary>
 		internal Boolean HasAutoReplaceTokens(String message)
@@ -1996,12 +1995,12 @@ namespace Contacts
 
 			if(tokens.Count > 0)
 			{
-				List<ColumnInfo> columns = repository.B();
+				List<ColumnInfo> columns = repository.GetColumns();
 				foreach(ColumnInfo column in columns)
 				{
-					while(tokens.Contains(column.Iw))
+					while(tokens.Contains(column.Header))
 					{
-						tokens.Remove(column.Iw);
+						tokens.Remove(column.Header);
 					}
 				}
 
@@ -2063,12 +2062,12 @@ namespace Contacts
 
 			if (tokens.Count > 0)
 			{
-				List<ColumnInfo> columns = repository.B();
+				List<ColumnInfo> columns = repository.GetColumns();
 				foreach (ColumnInfo column in columns)
 				{
-					while (tokens.Contains(column.Iw))
+					while (tokens.Contains(column.Header))
 					{
-						tokens.Remove(column.Iw);
+						tokens.Remove(column.Header);
 					}
 				}
 
@@ -2674,8 +2673,8 @@ namespace Contacts
 						}
 
 						pending = queued;
-						String formatted = TextFormatter.A(pending);
-						formatted = TextFormatter.B(formatted);
+						String formatted = TextFormatter.NormalizeLineBreaks(pending);
+						formatted = TextFormatter.RemoveUnprintable(formatted);
 
 						// An unchanged formatted text skips both the check and the handler
 						// notification.
@@ -2748,7 +2747,7 @@ namespace Contacts
 			foreach (FavoritePhoneInfo info in AppState.FavoritePhones.Phones)
 			{
 				String phone = info.Phone;
-				if (PhoneNormalizer.A(ref phone))
+				if (PhoneNormalizer.TryNormalize(ref phone))
 				{
 					Int32 index = senderComboBox.Items.Add(new PhoneEntry(phone, info.Name));
 					if (priority > info.Priority)

@@ -1,4 +1,4 @@
-namespace A
+namespace Contacts
 {
     /// <summary>
     /// 단문 / 장문 / 멀티

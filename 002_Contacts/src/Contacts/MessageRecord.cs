@@ -1,4 +1,3 @@
-using A;
 using System.Windows.Forms;
 
 namespace Contacts

@@ -57,7 +57,7 @@ namespace Contacts
         /// </summary>
         internal void a(string text)
         {
-            SelectedText = TextFormatter.A(text);
+            SelectedText = TextFormatter.NormalizeLineBreaks(text);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Contacts
         /// </summary>
         internal void A(string text)
         {
-            SelectedText = TextFormatter.A(text);
+            SelectedText = TextFormatter.NormalizeLineBreaks(text);
             ScrollToCaret();
         }
 
@@ -79,7 +79,7 @@ namespace Contacts
         /// </summary>
         internal string a()
         {
-            return TextFormatter.A(Text).Replace("\n", "\r\n");
+            return TextFormatter.NormalizeLineBreaks(Text).Replace("\n", "\r\n");
         }
 
         internal string A()

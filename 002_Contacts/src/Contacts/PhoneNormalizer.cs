@@ -13,7 +13,7 @@ namespace Contacts
         /// numbers 15xx, 16xx and 18xx. On success phone becomes e.g. "010-1234-5678" or
         /// "1588-1234"; otherwise it is left unchanged.
         /// </summary>
-        internal static bool A(ref string phone)
+        internal static bool TryNormalize(ref string phone)
         {
             string digits = (phone ?? string.Empty).Trim().Replace("-", "");
             if (digits.Length == 8 && TextHelper.IsDigits(digits) && (digits.StartsWith("15") || digits.StartsWith("16") || digits.StartsWith("18")))

@@ -21,7 +21,7 @@ namespace Contacts
         /// <summary>
         /// The sheet's columns.
         /// </summary>
-        internal List<ColumnInfo> B()
+        internal List<ColumnInfo> GetColumns()
         {
             return columns;
         }

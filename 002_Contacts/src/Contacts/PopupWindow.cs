@@ -34,7 +34,7 @@ namespace Contacts
             Controls.Add(browser);
         }
 
-        public void A(int width, int height)
+        public void SetSize(int width, int height)
         {
             Size = new Size(width, height);
         }
@@ -43,7 +43,7 @@ namespace Contacts
         /// An empty title keeps the current caption. With a location the window shows itself
         /// modeless there; without one the caller shows it.
         /// </summary>
-        public void A(string title, string url, Point? location)
+        public void Open(string title, string url, Point? location)
         {
             if (!String.IsNullOrEmpty(title))
             {
@@ -59,17 +59,17 @@ namespace Contacts
             }
         }
 
-        public void A(ValidateHandler onResult)
+        public void SetResultHandler(ValidateHandler onResult)
         {
             resultHandler = onResult;
         }
 
-        public void A(Callback onClosed)
+        public void SetClosedHandler(Callback onClosed)
         {
             closedHandler = onClosed;
         }
 
-        public bool a()
+        public bool IsActive()
         {
             return ActiveForm == this;
         }

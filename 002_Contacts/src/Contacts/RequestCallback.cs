@@ -1,4 +1,4 @@
 namespace Contacts
 {
-    public delegate Addins.Excel.ConvertedMessage RequestCallback(string _text_, Addins.Excel.RequestData style, bool _adjust_size_);
+    public delegate Addins.Excel.ConvertedMessage RequestCallback(string text, Addins.Excel.RequestData data, bool adjust);
 }

@@ -5,12 +5,12 @@ using System.Windows.Forms;
 namespace Contacts
 {
     /// <summary>
-    /// Picks the reserved send time. OK returns it in Gl, Abort cancels the reservation and
+    /// Picks the reserved send time. OK returns it in ReserveTime, Abort cancels the reservation and
     /// Cancel leaves it as it was.
     /// </summary>
     public class ReserveDateForm : Form
     {
-        public DateTime Gl;
+        public DateTime ReserveTime;
         private readonly DateTimePicker datePicker = new DateTimePicker();
         private readonly DateTimePicker timePicker = new DateTimePicker();
 
@@ -36,7 +36,7 @@ namespace Contacts
             timePicker.SetBounds(70, 45, 215, 21);
 
             Button okButton = new Button { Text = "확인", DialogResult = DialogResult.OK, Bounds = new Rectangle(15, 78, 85, 25) };
-            okButton.Click += delegate { Gl = datePicker.Value.Date + new TimeSpan(timePicker.Value.Hour, timePicker.Value.Minute, 0); };
+            okButton.Click += delegate { ReserveTime = datePicker.Value.Date + new TimeSpan(timePicker.Value.Hour, timePicker.Value.Minute, 0); };
             Button abortButton = new Button { Text = "예약취소", DialogResult = DialogResult.Abort, Bounds = new Rectangle(107, 78, 85, 25) };
             Button cancelButton = new Button { Text = "취소", DialogResult = DialogResult.Cancel, Bounds = new Rectangle(200, 78, 85, 25) };
             Controls.AddRange(new Control[] { dateLabel, datePicker, timeLabel, timePicker, okButton, abortButton, cancelButton });
@@ -47,7 +47,7 @@ namespace Contacts
         /// <summary>
         /// DateTime.MinValue (no reservation yet) presets the current time.
         /// </summary>
-        public void A(DateTime current)
+        public void SetTime(DateTime current)
         {
             if (current == DateTime.MinValue)
             {

@@ -96,7 +96,7 @@ namespace Contacts
             string url = "https://" + App.Client.AppState.AppConfig.MainHostName + App.Client.AppState.AppConfig.BasePath + $"/html/webMenu.htm?menu=deposit&KEY={key}&UID={userid}";
             using (Addins.Excel.WebPopupForm form = new Addins.Excel.WebPopupForm(false))
             {
-                form.A("", url);
+                form.Open("", url);
                 form.ShowDialog();
             }
         }
@@ -111,7 +111,7 @@ namespace Contacts
             string url = "https://" + App.Client.AppState.AppConfig.MainHostName + App.Client.AppState.AppConfig.BasePath + $"/html/editrejectphone.htm?KEY={key}&UID={userid}";
             using (Addins.Excel.WebPopupForm form = new Addins.Excel.WebPopupForm(false))
             {
-                form.A("", url);
+                form.Open("", url);
                 form.ShowDialog();
             }
         }
@@ -123,8 +123,8 @@ namespace Contacts
         {
             using (Addins.Excel.WebPopupForm form = new Addins.Excel.WebPopupForm(false))
             {
-                form.A(form.Size.Width, form.Size.Height + 40);
-                form.A("공지사항", App.Client.AppState.AppConfig.NoticeUrl);
+                form.SetSize(form.Size.Width, form.Size.Height + 40);
+                form.Open("공지사항", App.Client.AppState.AppConfig.NoticeUrl);
                 form.ShowDialog();
             }
         }

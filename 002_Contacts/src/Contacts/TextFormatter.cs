@@ -15,7 +15,7 @@ namespace Contacts
         /// Line breaks become one LF each (CRLF and lone CR included), so each counts one byte;
         /// null gives "". Applying it twice changes nothing.
         /// </summary>
-        internal static string A(string text)
+        internal static string NormalizeLineBreaks(string text)
         {
             if (string.IsNullOrEmpty(text))
                 return string.Empty;
@@ -27,7 +27,7 @@ namespace Contacts
         /// which the message XML cannot carry or phones do not show; a no-break space becomes a
         /// space. Line breaks are left as they are.
         /// </summary>
-        internal static string B(string text)
+        internal static string RemoveUnprintable(string text)
         {
             if (string.IsNullOrEmpty(text))
                 return string.Empty;
@@ -48,7 +48,7 @@ namespace Contacts
         /// Text sent back by a web popup: &lt;br&gt; tags become line breaks, HTML entities are
         /// decoded and trailing NULs dropped.
         /// </summary>
-        internal static string a(string text)
+        internal static string DecodePopupText(string text)
         {
             if (string.IsNullOrEmpty(text))
                 return string.Empty;

@@ -11,12 +11,12 @@ namespace Addins.Excel
         /// </summary>
         public RequestData Recipient { get; set; }
         /// <summary>
-        /// Something in the text had to be adjusted; reported once per calculation.
+        /// A placeholder met an empty cell; reported once per calculation.
         /// </summary>
-        public bool iX;
+        public bool EmptyCellReplaced;
         /// <summary>
         /// Column placeholders were replaced.
         /// </summary>
-        public bool ix;
+        public bool ColumnsReplaced;
     }
 }

@@ -12,10 +12,10 @@ namespace Addins.Excel
         /// <summary>
         /// Shows the cost of sending.
         /// </summary>
-        void I();
+        void ShowCost();
         /// <summary>
         /// Sends.
         /// </summary>
-        void i();
+        void Send();
     }
 }

@@ -13,11 +13,11 @@ namespace Addins.Excel
         /// <summary>
         /// Overseas or unknown number.
         /// </summary>
-        public bool ic;
+        public bool IsOverseas;
         /// <summary>
         /// Selected: only selected rows are converted and charged.
         /// </summary>
-        public bool iD;
+        public bool Selected;
         /// <summary>
         /// Sheet row number (1-based).
         /// </summary>

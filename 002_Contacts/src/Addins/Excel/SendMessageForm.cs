@@ -1,4 +1,3 @@
-using A;
 using App.Client;
 using App.Responses;
 using Contacts;
@@ -51,17 +50,17 @@ namespace Addins.Excel
             rowList.FullRowSelect = true;
             rowList.ListViewItemSorter = sorter;
             rowList.Columns.Add("행", 40);
-            foreach (ColumnInfo column in repository.B())
-                rowList.Columns.Add(column.Iw, 90);
+            foreach (ColumnInfo column in repository.GetColumns())
+                rowList.Columns.Add(column.Header, 90);
             foreach (RequestData row in repository.Rows)
             {
-                var item = new ListViewItem(row.Row.ToString()) { Tag = row, Checked = row.iD };
+                var item = new ListViewItem(row.Row.ToString()) { Tag = row, Checked = row.Selected };
                 item.SubItems.AddRange(row.Cells);
-                if (row.ic)
+                if (row.IsOverseas)
                     item.ForeColor = Color.Gray;
                 rowList.Items.Add(item);
             }
-            rowList.ItemChecked += (s, e) => { ((RequestData)e.Item.Tag).iD = e.Item.Checked; ShowCount(); };
+            rowList.ItemChecked += (s, e) => { ((RequestData)e.Item.Tag).Selected = e.Item.Checked; ShowCount(); };
             rowList.ColumnClick += OnRowColumnClick;
             rowList.SelectedIndexChanged += (s, e) => ShowRow(rowList.SelectedItems.Count > 0 ? (RequestData)rowList.SelectedItems[0].Tag : null);
             countLabel.SetBounds(828, 530, 200, 24);
@@ -126,7 +125,7 @@ namespace Addins.Excel
             {
                 string letter = ColumnLetter(used.Column + c - 1);
                 string header = cell(1, c);
-                columns.Add(new ColumnInfo { Iv = used.Column + c - 1, Iw = header.Length > 0 ? header : letter, IW = letter });
+                columns.Add(new ColumnInfo { Number = used.Column + c - 1, Header = header.Length > 0 ? header : letter, Letter = letter });
             }
             int first = 2, last = rowCount;
             if (onlySelection && (SheetAddinModule.CurrentInstance?.HostApplication as _Application)?.Selection is Range selection)
@@ -159,7 +158,7 @@ namespace Addins.Excel
                 string phone = phoneColumn > 0 ? cells[phoneColumn - 1] : "";
                 string check = phone;
                 bool valid = PhoneUtil.TryNormalize(ref check, true, true);
-                rows.Add(new RequestData { Row = used.Row + r - 1, Cells = cells, PhoneNumber = phone, iD = valid, ic = !valid });
+                rows.Add(new RequestData { Row = used.Row + r - 1, Cells = cells, PhoneNumber = phone, Selected = valid, IsOverseas = !valid });
             }
             return new PhoneRepository(columns, rows);
         }
@@ -174,7 +173,7 @@ namespace Addins.Excel
 
         private void ShowCount()
         {
-            countLabel.Text = string.Format("선택 {0}건 / 전체 {1}건", repository.Rows.Count(r => r.iD), repository.Rows.Count);
+            countLabel.Text = string.Format("선택 {0}건 / 전체 {1}건", repository.Rows.Count(r => r.Selected), repository.Rows.Count);
         }
 
         private void OnRowColumnClick(object sender, ColumnClickEventArgs e)
@@ -231,25 +230,25 @@ namespace Addins.Excel
         }
 
         /// <summary>
-        /// Fills each 《column》 of text (null: the composer's text) with the row's cell. iX tells that
-        /// a placeholder met an empty cell, ix that a placeholder was filled.
+        /// Fills each 《column》 of text (null: the composer's text) with the row's cell. EmptyCellReplaced tells that
+        /// a placeholder met an empty cell, ColumnsReplaced that a placeholder was filled.
         /// </summary>
         public ConvertedMessage ConvertMessage(string text, RequestData data, bool adjust)
         {
             var converted = new ConvertedMessage { Text = text ?? composer.GetMessageText(false), Recipient = data };
             if (data == null)
                 return converted;
-            List<ColumnInfo> columns = repository.B();
+            List<ColumnInfo> columns = repository.GetColumns();
             for (int c = 0; c < columns.Count; c++)
             {
-                string token = "《" + columns[c].Iw + "》";
+                string token = "《" + columns[c].Header + "》";
                 if (converted.Text.IndexOf(token, StringComparison.Ordinal) < 0)
                     continue;
                 string value = c < data.Cells.Length ? data.Cells[c] : "";
                 converted.Text = converted.Text.Replace(token, value);
-                converted.ix = true;
+                converted.ColumnsReplaced = true;
                 if (value.Length == 0)
-                    converted.iX = true;
+                    converted.EmptyCellReplaced = true;
             }
             return converted;
         }
@@ -278,7 +277,7 @@ namespace Addins.Excel
         /// <summary>
         /// Cost: counts by kind, fees, the balance after, and the warnings.
         /// </summary>
-        public void I()
+        public void ShowCost()
         {
             FeeCalculator calculator = Calculate(composer.GetMessageText(true), out OptionFlags flags);
             MessageBox.Show(this, string.Format("선택 {0}건 / 전체 {1}건\r\n단문 {2}건 (무료 {3}건) {4:N0}원\r\n장문 {5}건 {6:N0}원\r\n그림 {7}건 {8:N0}원\r\n합계 {9:N0}원\r\n잔액 {10:N0}원 → {11:N0}원\r\n\r\n{12}",
@@ -290,7 +289,7 @@ namespace Addins.Excel
         /// <summary>
         /// Sends one message per selected row, by kind, without the service's reject numbers.
         /// </summary>
-        public void i()
+        public void Send()
         {
             string text = composer.GetMessageText(true);
             if (text.Trim().Length == 0 && composer.GetImageCount() == 0)
@@ -375,13 +374,13 @@ namespace Addins.Excel
         private void RegisterAddressBook()
         {
             string group = groupNameBox.Text.Trim();
-            List<RequestData> rows = repository.Rows.Where(r => r.iD).ToList();
+            List<RequestData> rows = repository.Rows.Where(r => r.Selected).ToList();
             if (group.Length == 0 || rows.Count == 0)
             {
                 MessageBox.Show(this, group.Length == 0 ? "그룹명을 입력해 주세요." : "등록할 번호가 없습니다.", "주소록 등록", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            int nameColumn = repository.B().FindIndex(c => c.Iw.Contains("이름") || c.Iw.IndexOf("name", StringComparison.OrdinalIgnoreCase) >= 0);
+            int nameColumn = repository.GetColumns().FindIndex(c => c.Header.Contains("이름") || c.Header.IndexOf("name", StringComparison.OrdinalIgnoreCase) >= 0);
             try
             {
                 using (new ProgressScope())

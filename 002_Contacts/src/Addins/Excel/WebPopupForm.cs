@@ -16,9 +16,9 @@ namespace Addins.Excel
             }
         }
 
-        public void A(string title, string url)
+        public void Open(string title, string url)
         {
-            A(title, url, null);
+            Open(title, url, null);
         }
     }
 }
