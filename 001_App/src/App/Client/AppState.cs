@@ -779,7 +779,7 @@ namespace App.Client
             try
             {
                 string url = "https://" + AppConfig.MainHostName;
-                string val = Comm?.SendRaw(url, SessionCookieName);
+                string val = Comm?.GetCookie(url, SessionCookieName);
                 if (val != null && val.Contains("="))
                 {
                     // The split is limited to two parts so that a value containing '=' stays
@@ -810,7 +810,7 @@ namespace App.Client
                 if (before != null && before != sessionId)
                 {
                     string url = "https://" + AppConfig.MainHostName;
-                    return Comm?.TryRequest(url, SessionCookieName, sessionId) ?? false;
+                    return Comm?.SetCookie(url, SessionCookieName, sessionId) ?? false;
                 }
                 else return true;
             }

@@ -599,7 +599,7 @@ namespace App.Client
             return result;
         }
 
-        public string SendRaw(string url, string name)
+        public string GetCookie(string url, string name)
         {
             string result;
             if (HttpHandler != null)
@@ -614,9 +614,9 @@ namespace App.Client
             return result;
         }
 
-        public bool TryRequest(string name, string pPath, string pFileName)
+        public bool SetCookie(string url, string name, string value)
         {
-            return HttpHandler?.SetCookie(name, pPath, pFileName) ?? false;
+            return HttpHandler?.SetCookie(url, name, value) ?? false;
         }
 
         private string BuildRequest(string command, string head)
@@ -631,26 +631,24 @@ namespace App.Client
 
         private string EncodePassword(string password, string key)
         {
-            int num = 0;
-            int length = key.Length;
-            byte[] bytes = AppState.EucKrEncoding.GetBytes(password);
-            byte[] bytes2 = AppState.EucKrEncoding.GetBytes(key);
+            int keyLength = key.Length;
+            byte[] passwordBytes = AppState.EucKrEncoding.GetBytes(password);
+            byte[] keyBytes = AppState.EucKrEncoding.GetBytes(key);
             StringBuilder stringBuilder = new StringBuilder();
-            for (int i = 0; i < bytes.Length; i++)
+            for (int i = 0; i < passwordBytes.Length; i++)
             {
-                byte b = bytes[i];
-                byte b2 = bytes2[i % length];
-                byte b3 = (byte)(b ^ b2);
-                char val = (char)(b3 / 24 + 65);
-                char val2 = (char)(b3 % 24 + 66);
-                stringBuilder.Append(val);
-                stringBuilder.Append(val2);
-                num++;
+                byte passwordByte = passwordBytes[i];
+                byte keyByte = keyBytes[i % keyLength];
+                byte mixed = (byte)(passwordByte ^ keyByte);
+                char high = (char)(mixed / 24 + 65);
+                char low = (char)(mixed % 24 + 66);
+                stringBuilder.Append(high);
+                stringBuilder.Append(low);
             }
             return stringBuilder.ToString();
         }
 
-        protected virtual void Dispose2(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (!disposed)
             {
@@ -665,7 +663,7 @@ namespace App.Client
 
         public void Dispose()
         {
-            Dispose2(true);
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
     }
