@@ -73,8 +73,7 @@ namespace App.Client
                 }
                 else
                 {
-                    bool flag = ignoreError;
-                    if (flag)
+                    if (ignoreError)
                     {
                         result = response.ResponseResult;
                     }
@@ -281,15 +280,13 @@ namespace App.Client
         public async Task<RejectCountResponse> GetRejectCountAsync(SyncOption option, string key, string id)
         {
             string command = "SMS_CHECKREJECT_REQ";
-            bool flag = option == SyncOption.Enabled;
-            if (flag)
+            if (option == SyncOption.Enabled)
             {
                 command = "LMS_CHECKREJECT_REQ";
             }
             else
             {
-                bool flag2 = option == SyncOption.Forced;
-                if (flag2)
+                if (option == SyncOption.Forced)
                 {
                     command = "MMS_CHECKREJECT_REQ";
                 }
@@ -309,15 +306,13 @@ namespace App.Client
         public async Task<RejectListResponse> GetRejectListAsync(SyncOption option, string key, string id)
         {
             string command = "SMS_REJECTLIST_REQ";
-            bool flag = option == SyncOption.Enabled;
-            if (flag)
+            if (option == SyncOption.Enabled)
             {
                 command = "LMS_REJECTLIST_REQ";
             }
             else
             {
-                bool flag2 = option == SyncOption.Forced;
-                if (flag2)
+                if (option == SyncOption.Forced)
                 {
                     command = "MMS_REJECTLIST_REQ";
                 }
@@ -384,8 +379,7 @@ namespace App.Client
                 };
                 ValidatedResponse<SMSSendResponse> response = await SmsApiClient.HttpHandler.PostTypedContentAsync<SMSSendResponse>(appInfo.BasePath + "/sendsms.php", content);
                 listStream.Close();
-                bool flag = response.IsSuccess();
-                if (flag)
+                if (response.IsSuccess())
                 {
                     result = response.ResponseResult;
                 }
@@ -442,8 +436,7 @@ namespace App.Client
                 };
                 ValidatedResponse<SMSSendResponse> response = await SmsApiClient.HttpHandler.PostTypedContentAsync<SMSSendResponse>(appInfo.BasePath + "/sendlms.php", content);
                 listStream.Close();
-                bool flag = response.IsSuccess();
-                if (flag)
+                if (response.IsSuccess())
                 {
                     result = response.ResponseResult;
                 }
@@ -509,8 +502,7 @@ namespace App.Client
                     index++;
                 }
                 ValidatedResponse<SMSSendResponse> response = await SmsApiClient.HttpHandler.PostTypedContentAsync<SMSSendResponse>(appInfo.BasePath + "/sendtms.php", content);
-                bool flag = response.Success && response.ResponseResult != null;
-                if (flag)
+                if (response.Success && response.ResponseResult != null)
                 {
                     result = response.ResponseResult;
                 }
@@ -565,22 +557,19 @@ namespace App.Client
                         "munja"
                     }
                 };
-                bool flag = !string.IsNullOrEmpty(logZipPath) && File.Exists(logZipPath);
-                if (flag)
+                if (!string.IsNullOrEmpty(logZipPath) && File.Exists(logZipPath))
                 {
                     logStream = new FileStream(logZipPath, FileMode.Open, FileAccess.Read);
                     content.Add(new StreamContent(logStream), "senddata", "logfiles.zip");
                 }
-                bool flag2 = !string.IsNullOrEmpty(attachPath) && File.Exists(attachPath);
-                if (flag2)
+                if (!string.IsNullOrEmpty(attachPath) && File.Exists(attachPath))
                 {
                     string extension = Path.GetExtension(attachPath);
                     attachStream = new FileStream(attachPath, FileMode.Open, FileAccess.Read);
                     content.Add(new StreamContent(attachStream), "attach", string.Concat("attachimage", extension));
                 }
                 ValidatedResponse<EmptyResponse> response = await SmsApiClient.HttpHandler.PostTypedContentAsync<EmptyResponse>(appInfo.BasePath + "/senderror.php", content);
-                bool flag3 = response.Success && response.ResponseResult != null;
-                if (flag3)
+                if (response.Success && response.ResponseResult != null)
                 {
                     result = true;
                 }
@@ -604,8 +593,7 @@ namespace App.Client
             string result;
             if (HttpHandler != null)
             {
-                string text = HttpHandler.GetCookie(url, name);
-                result = text;
+                result = HttpHandler.GetCookie(url, name);
             }
             else
             {
