@@ -206,7 +206,7 @@ namespace Tests
 		readonly ServiceFixture svc;
 		public SendTests(ServiceFixture svc) { this.svc = svc; }
 
-		// AppState.SendSms's parameter names are off by one from SmsApiClient's; values go in SmsApiClient's order:
+		// AppState.SendSms takes SmsApiClient's parameters in SmsApiClient's order:
 		// list file, count, send time, original text, sender, receiver, message.
 		[Fact]
 		public async Task SmsUsesFreeCountThenBalance()
@@ -259,10 +259,10 @@ namespace Tests
 		public async Task ReservedSendKeepsTimeAndPastTimeIsRefused()
 		{
 			await ServiceFixture.Login();
-			HttpException e = Assert.Throws<HttpException>(() => AppState.SendCheckIn(DateTime.Now.AddHours(-1)));
+			HttpException e = Assert.Throws<HttpException>(() => AppState.SetSendTime(DateTime.Now.AddHours(-1)));
 			Assert.StartsWith("예약시간 정보 오류 : ", e.Message);
 			DateTime when = DateTime.Now.AddDays(1);
-			Assert.True(AppState.SendCheckIn(when).IsDataSuccess);
+			Assert.True(AppState.SetSendTime(when).IsDataSuccess);
 			string list = svc.ListFile(new[] { "01050001111", "정일" });
 			AppState.SendSms(SyncOption.Enabled, list, 1, "", "", "0212345678", "", "예약 LMS 본문");
 			Assert.Contains("to 01050001111 (정일)  reserved " + when.ToString("yyyy-MM-dd HH:mm"), svc.Sent);
@@ -293,8 +293,8 @@ namespace Tests
 		public async Task MessageAndPictureMessageAreSaved()
 		{
 			await ServiceFixture.Login();
-			Assert.True(await AppState.UpdateFlagAsync("저장한 장문 메시지", true));
-			Assert.True(await AppState.UpdateTextAsync("저장한 그림 메시지", svc.FileWith("saved.jpg", "saved picture")));
+			Assert.True(await AppState.SaveMessageAsync("저장한 장문 메시지", true));
+			Assert.True(await AppState.SaveMmsAsync("저장한 그림 메시지", svc.FileWith("saved.jpg", "saved picture")));
 			string state = svc.State;
 			Assert.Contains("저장한 장문 메시지", state);
 			Assert.Contains("저장한 그림 메시지", state);
@@ -305,11 +305,11 @@ namespace Tests
 		public async Task GroupNameCheckedThenAddressesSavedAndNameTaken()
 		{
 			await ServiceFixture.Login();
-			Assert.True(AppState.SendCount("거래처", 2).IsDataSuccess);
+			Assert.True(AppState.CheckGroup("거래처", 2).IsDataSuccess);
 			string list = svc.ListFile(new[] { "01070001111", "거래처일" }, new[] { "01070002222", "거래처이" });
-			Assert.True(AppState.SendLabeledCount("거래처", 2, list).IsDataSuccess);
+			Assert.True(AppState.SaveAddress("거래처", 2, list).IsDataSuccess);
 			Assert.Contains("거래처이", svc.State);
-			HttpException e = Assert.Throws<HttpException>(() => AppState.SendCount("거래처", 1));
+			HttpException e = Assert.Throws<HttpException>(() => AppState.CheckGroup("거래처", 1));
 			Assert.StartsWith("그룹명 검사 오류 : 이미 있는 그룹명입니다", e.Message);
 		}
 

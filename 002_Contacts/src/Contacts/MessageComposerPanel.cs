@@ -150,9 +150,9 @@ namespace Contacts
 					msgEditBox.B(text);
 				}
 
-				if(AppState.ActivityLog.Count > 0)
+				if(AppState.SavedImages.Count > 0)
 				{
-					LoadImages(AppState.ActivityLog);
+					LoadImages(AppState.SavedImages);
 				}
 			}
 
@@ -177,15 +177,15 @@ namespace Contacts
 			AppState.ClientOptions.IsSaveMessage = this.saveMsgCheckBox.Checked;
 			if (AppState.ClientOptions.IsSaveMessage)
 			{
-				AppState.ActivityLog.Clear();
+				AppState.SavedImages.Clear();
 				List<TempImage> images = GetImageTags();
-				AppState.ActivityLog.AddRange(images);
+				AppState.SavedImages.AddRange(images);
 				AppState.ClientOptions.SavedMessage = currentText;
 			}
 			else
 			{
 				AppState.ClientOptions.SavedMessage = null;
-				AppState.ActivityLog.Clear();
+				AppState.SavedImages.Clear();
 				ClearImages(true);
 			}
 		}
@@ -1027,7 +1027,7 @@ namespace Contacts
 				{
 					try
 					{
-						saved = await AppState.UpdateFlagAsync(message, isLong);
+						saved = await AppState.SaveMessageAsync(message, isLong);
 					}
 					catch(Exception err)
 					{
@@ -1063,7 +1063,7 @@ namespace Contacts
 								continue;
 							}
 
-							if (!await AppState.UpdateTextAsync(message, path))
+							if (!await AppState.SaveMmsAsync(message, path))
 							{
 								saved = false;
 								error = "저장에 실패하였습니다.\n잠시 후에 이용하시거나, 큐브메시지로 문의하시기 바랍니다.";

@@ -60,7 +60,7 @@ namespace App.Client
         public static List<BrowserLauncher.BrowserInfo> Browsers = null;
         public static BrowserLauncher.BrowserInfo SelectedBrowser = null;
 
-        public static List<TempImage> ActivityLog = new List<TempImage>();
+        public static List<TempImage> SavedImages = new List<TempImage>();
         private static readonly List<string> tempFiles = new List<string>();
         static bool isShuttingDown = false;
         static DateTime lastLoginCheck = DateTime.MinValue;
@@ -164,9 +164,9 @@ namespace App.Client
             }
         }
 
-        public static bool TryConnect(bool forceLogin)
+        public static bool TryConnect(bool force)
         {
-            return Comm.CheckConnection(forceLogin);
+            return Comm.CheckConnection(force);
         }
 
         public static void Shutdown()
@@ -473,11 +473,11 @@ namespace App.Client
             }
         }
 
-        public static async Task<bool> UpdateFlagAsync(string text, bool flag)
+        public static async Task<bool> SaveMessageAsync(string message, bool isLms)
         {
             try
             {
-                EmptyResponse response = await Comm.SaveMessageAsync(User.LoginData.Key, User.UserID, text, flag);
+                EmptyResponse response = await Comm.SaveMessageAsync(User.LoginData.Key, User.UserID, message, isLms);
                 if (response != null && response.Data != null)
                 {
                     return true;
@@ -493,11 +493,11 @@ namespace App.Client
             }
         }
 
-        public static async Task<bool> UpdateTextAsync(string key, string value)
+        public static async Task<bool> SaveMmsAsync(string message, string imagePath)
         {
             try
             {
-                EmptyResponse response = await Comm.SaveMmsAsync(User.LoginData.Key, User.UserID, key, value);
+                EmptyResponse response = await Comm.SaveMmsAsync(User.LoginData.Key, User.UserID, message, imagePath);
                 if (response != null && response.Data != null)
                 {
                     return true;
@@ -513,31 +513,31 @@ namespace App.Client
             }
         }
 
-        public static EmptyResponse SendCheckIn(DateTime timestamp)
+        public static EmptyResponse SetSendTime(DateTime sendTime)
         {
             return TaskRunner.RunSync(() =>
             {
-                return Comm.SetSendTimeAsync(User.LoginData.Key, User.UserID, timestamp);
+                return Comm.SetSendTimeAsync(User.LoginData.Key, User.UserID, sendTime);
             });
         }
 
-        public static EmptyResponse SendCount(string text, int count)
+        public static EmptyResponse CheckGroup(string groupName, int count)
         {
             return TaskRunner.RunSync(() =>
             {
-                return Comm.CheckGroupAsync(User.LoginData.Key, User.UserID, text, count);
+                return Comm.CheckGroupAsync(User.LoginData.Key, User.UserID, groupName, count);
             });
         }
 
-        public static EmptyResponse SendLabeledCount(string label, int count, string suffix)
+        public static EmptyResponse SaveAddress(string groupName, int count, string listFilePath)
         {
             return TaskRunner.RunSync(() =>
             {
-                return Comm.SaveAddressAsync(User.LoginData.Key, User.UserID, label, count, suffix);
+                return Comm.SaveAddressAsync(User.LoginData.Key, User.UserID, groupName, count, listFilePath);
             });
         }
 
-        public static HashSet<string> LoadRejectPhones(SyncOption sourceType)
+        public static HashSet<string> LoadRejectPhones(SyncOption smsType)
         {
             HashSet<string> retSet = new HashSet<string>();
 
@@ -545,7 +545,7 @@ namespace App.Client
             {
                 RejectCountResponse countResp = TaskRunner.RunSync(() =>
                 {
-                    return Comm.GetRejectCountAsync(sourceType, User.LoginData.Key, User.UserID);
+                    return Comm.GetRejectCountAsync(smsType, User.LoginData.Key, User.UserID);
                 });
 
                 if (countResp != null && countResp.Data != null)
@@ -558,7 +558,7 @@ namespace App.Client
                         {
                             RejectListResponse listResp = TaskRunner.RunSync(() =>
                             {
-                                return Comm.GetRejectListAsync(sourceType, User.LoginData.Key, User.UserID);
+                                return Comm.GetRejectListAsync(smsType, User.LoginData.Key, User.UserID);
                             });
 
                             if (listResp != null && listResp.Data != null)
@@ -596,18 +596,18 @@ namespace App.Client
             }
         }
 
-        public static SMSSendResponse SendSms(SyncOption smsType, string recipients, long scheduleTime, string callerId, string subject, string body, string footer, string extra, List<string> attachments = null)
+        public static SMSSendResponse SendSms(SyncOption smsType, string listFilePath, long count, string sendTime, string orgMessage, string sender, string receiver, string message, List<string> imagePaths = null)
         {
             return TaskRunner.RunSync(() =>
             {
                 switch (smsType)
                 {
                     case SyncOption.Disabled:
-                        return Comm.SendSmsAsync(User.LoginData.Key, User.UserID, recipients, scheduleTime, callerId, subject, body, footer, extra);
+                        return Comm.SendSmsAsync(User.LoginData.Key, User.UserID, listFilePath, count, sendTime, orgMessage, sender, receiver, message);
                     case SyncOption.Enabled:
-                        return Comm.SendLmsAsync(User.LoginData.Key, User.UserID, recipients, scheduleTime, callerId, subject, body, footer, extra);
+                        return Comm.SendLmsAsync(User.LoginData.Key, User.UserID, listFilePath, count, sendTime, orgMessage, sender, receiver, message);
                     case SyncOption.Forced:
-                        return Comm.SendMmsAsync(User.LoginData.Key, User.UserID, recipients, scheduleTime, callerId, subject, body, footer, extra, attachments);
+                        return Comm.SendMmsAsync(User.LoginData.Key, User.UserID, listFilePath, count, sendTime, orgMessage, sender, receiver, message, imagePaths);
                     default:
                         throw new InvalidDataException("잘못된 문자 타입입니다.");
                 }
@@ -633,7 +633,7 @@ namespace App.Client
             return false;
         }
 
-        public static Boolean SendErrorReport(string summary, string contact, string reportContent, string errorSource, bool attachLogs)
+        public static Boolean SendErrorReport(string reporterId, string reporterPhone, string reportContent, string attachedImagePath, bool attachLogs)
         {
             if (ClientOptions.LastErrorReportInfo == null)
             {
@@ -662,8 +662,8 @@ namespace App.Client
                 reportContent = reportContent.Trim();
                 reportContent = reportContent.Insert(0, "문자나라 오류 보고 내용입니다.\r\n");
                 string content = TextHelper.EscapeXml(reportContent);
-                string escapedSummary = TextHelper.EscapeXml(summary);
-                string escapedContact = TextHelper.EscapeXml(contact);
+                string escapedId = TextHelper.EscapeXml(reporterId);
+                string escapedPhone = TextHelper.EscapeXml(reporterPhone);
                 string logZipFilePath = null;
                 if (attachLogs)
                 {
@@ -731,8 +731,8 @@ namespace App.Client
 
                 try
                 {
-                    string user_id = User?.LoginData?.Key ?? string.Empty;
-                    return await Comm.ReportErrorAsync(user_id, escapedSummary, escapedContact, content, errorSource, logZipFilePath);
+                    string key = User?.LoginData?.Key ?? string.Empty;
+                    return await Comm.ReportErrorAsync(key, escapedId, escapedPhone, content, attachedImagePath, logZipFilePath);
                 }
                 catch (Exception e)
                 {
@@ -899,7 +899,7 @@ namespace App.Client
             }
         }
 
-        public static void WriteLogWithFrame(int i, StackFrame frame, String format, params Object[] list)
+        public static void WriteLogWithFrame(int level, StackFrame frame, String format, params Object[] list)
         {
             if (Logger == null)
             {
@@ -941,7 +941,7 @@ namespace App.Client
                 }
             }
 
-            switch (i)
+            switch (level)
             {
                 case 0:
                     {

@@ -325,7 +325,7 @@ namespace Addins.Excel
                 using (new ProgressScope())
                 {
                     if (sendTime.Length > 0)
-                        AppState.SendCheckIn(reserve);
+                        AppState.SetSendTime(reserve);
                     foreach (var batch in calculator.Details.GroupBy(d => d.Kind))
                     {
                         SyncOption kind = batch.Key == MessageKind.Mms ? SyncOption.Forced : batch.Key == MessageKind.Lms ? SyncOption.Enabled : SyncOption.Disabled;
@@ -386,10 +386,10 @@ namespace Addins.Excel
                 using (new ProgressScope())
                 {
                     string escapedGroup = TextHelper.EscapeXml(group);
-                    AppState.SendCount(escapedGroup, rows.Count);
+                    AppState.CheckGroup(escapedGroup, rows.Count);
                     string listFile = WriteListFile(rows.Select(r => new XElement("ITEM", new XElement("PHONE", r.PhoneNumber.Replace("-", "")),
                         new XElement("NAME", nameColumn >= 0 ? r.Cells[nameColumn] : ""))));
-                    AppState.SendLabeledCount(escapedGroup, rows.Count, listFile);
+                    AppState.SaveAddress(escapedGroup, rows.Count, listFile);
                 }
                 MessageBox.Show(this, string.Format("'{0}' 그룹에 {1}건을 등록했습니다.", group, rows.Count), "주소록 등록", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
