@@ -66,10 +66,10 @@ namespace App.Client {
             cts = new CancellationTokenSource();
         }
 
-        public async Task<bool> ProbeHostsAsync(bool useCache, string path) {
-            // When useCache is false and a host has already answered, this returns true without
+        public async Task<bool> ProbeHostsAsync(bool force, string path) {
+            // When force is false and a host has already answered, this returns true without
             // probing again. Only a true value forces a new probe.
-            if (!useCache && !string.IsNullOrEmpty(sessionState.LastSuccessUrl)) {
+            if (!force && !string.IsNullOrEmpty(sessionState.LastSuccessUrl)) {
                 return true;
             }
 
@@ -77,20 +77,20 @@ namespace App.Client {
             // LastSuccessUrl as it was.
             try {
                 // Hosts are tried in list order and the first one that answers wins. Hosts that
-                // fail before it get IsFallback false, and hosts after it keep their old flag.
+                // fail before it get IsReachable false, and hosts after it keep their old flag.
                 foreach (HostEntry h in sessionState.Hosts) {
                     string currentURL = h.Url + path;
                     HttpRequestOptions conn = new HttpRequestOptions("GET", currentURL, userAgent) {
                         Timeout = 15000,
                         CancelToken = cts.Token,
                     };
-                    StringResponse rs = await ApiClient.FetchAsync(httpClient, conn);
-                    if (rs.Success) {
-                        h.IsFallback = true;
+                    StringResponse response = await ApiClient.FetchAsync(httpClient, conn);
+                    if (response.Success) {
+                        h.IsReachable = true;
                         sessionState.LastSuccessUrl = h.Url;
                         return true;
                     } else {
-                        h.IsFallback = false;
+                        h.IsReachable = false;
                     }
                 }
 
@@ -113,8 +113,8 @@ namespace App.Client {
                 CancelToken = cts.Token,
             };
 
-            StringResponse rs = await ApiClient.FetchAsync(httpClient, conn);
-            if (rs.Success) {
+            StringResponse response = await ApiClient.FetchAsync(httpClient, conn);
+            if (response.Success) {
                 return true;
             }
             return false;
@@ -150,7 +150,7 @@ namespace App.Client {
             return await ApiClient.FetchTypedAsync<T>(httpClient, conn);
         }
 
-        public async Task<StringResponse> PostContentAsync(string url, HttpContent coCnt) {
+        public async Task<StringResponse> PostContentAsync(string url, HttpContent content) {
             if (string.IsNullOrEmpty(sessionState.LastSuccessUrl)) {
                 return null;
             }
@@ -161,10 +161,10 @@ namespace App.Client {
                 CancelToken = cts.Token,
             };
 
-            return await ApiClient.PostAsync(httpClient, conn, coCnt);
+            return await ApiClient.PostAsync(httpClient, conn, content);
         }
 
-        public async Task<ValidatedResponse<T>> PostTypedContentAsync<T>(string url, HttpContent coCnt) where T : MunjaResponseBase {
+        public async Task<ValidatedResponse<T>> PostTypedContentAsync<T>(string url, HttpContent content) where T : MunjaResponseBase {
             if (string.IsNullOrEmpty(sessionState.LastSuccessUrl)) {
                 return null;
             }
@@ -175,7 +175,7 @@ namespace App.Client {
                 CancelToken = cts.Token,
             };
 
-            return await ApiClient.PostTypedAsync<T>(httpClient, conn, coCnt);
+            return await ApiClient.PostTypedAsync<T>(httpClient, conn, content);
         }
 
         // x-www-form-urlencoded body sent as POST.
@@ -193,7 +193,7 @@ namespace App.Client {
             return await ApiClient.PostAsync(httpClient, conn, new StringContent(urlEncodedBody, Encoding.UTF8, "application/x-www-form-urlencoded"));
         }
 
-        public async Task<StringResponse> PostMultipartAsync(string url, MultipartFormDataContent coCnt) {
+        public async Task<StringResponse> PostMultipartAsync(string url, MultipartFormDataContent content) {
             if (string.IsNullOrEmpty(sessionState.LastSuccessUrl)) {
                 return null;
             }
@@ -204,7 +204,7 @@ namespace App.Client {
                 CancelToken = cts.Token,
             };
 
-            return await ApiClient.PostAsync(httpClient, conn, coCnt);
+            return await ApiClient.PostAsync(httpClient, conn, content);
         }
 
         // Copies the session cookies into the WinINet store used by the web browser control.
@@ -213,10 +213,10 @@ namespace App.Client {
             // on null.
             Uri uri = new Uri(sessionState.LastSuccessUrl);
             lock (syncRoot) {
-                foreach (Cookie co in sessionState.Cookies.GetCookies(uri)) {
+                foreach (Cookie cookie in sessionState.Cookies.GetCookies(uri)) {
                     // Each cookie is written under the base URL of the answering host, not under
                     // its own domain or path.
-                    InternetSetCookie(sessionState.LastSuccessUrl, co.Name, co.Value);
+                    InternetSetCookie(sessionState.LastSuccessUrl, cookie.Name, cookie.Value);
                 }
             }
         }

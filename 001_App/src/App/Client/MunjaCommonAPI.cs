@@ -18,13 +18,13 @@ namespace App.Client
 	}
 
 	/// <summary>
-	/// One server endpoint. IsFallback marks an entry kept for use when others fail.
+	/// One server endpoint. IsReachable marks an entry that answered when last probed.
 	/// </summary>
 	public class HostEntry
 	{
 		public bool IsActive;
 		public string Host;
 		public string Url;
-		public bool IsFallback;
+		public bool IsReachable;
 	}
 }
