@@ -154,24 +154,24 @@ namespace App.Responses
 				base.DialogResult = System.Windows.Forms.DialogResult.None;
 				return;
 			}
-			string text = this.idTextBox.Text ?? string.Empty;
-			text = text.Trim();
-			int num = this.ValidateId(text);
-			if (num == 1)
+			string id = this.idTextBox.Text ?? string.Empty;
+			id = id.Trim();
+			int idError = this.ValidateId(id);
+			if (idError == 1)
 			{
 				System.Windows.Forms.MessageBox.Show(this, "문자나라 아이디가 너무 깁니다.");
 				base.DialogResult = System.Windows.Forms.DialogResult.None;
 				return;
 			}
-			if (num == 2)
+			if (idError == 2)
 			{
 				System.Windows.Forms.MessageBox.Show(this, "문자나라 아이디에 포함될 수 없는 문자가 있습니다.");
 				base.DialogResult = System.Windows.Forms.DialogResult.None;
 				return;
 			}
-			string text2 = this.phoneTextBox.Text ?? string.Empty;
-			text2 = text2.Trim();
-			if (System.String.IsNullOrWhiteSpace(text2))
+			string phone = this.phoneTextBox.Text ?? string.Empty;
+			phone = phone.Trim();
+			if (System.String.IsNullOrWhiteSpace(phone))
 			{
 				System.Windows.Forms.MessageBox.Show(this, "연락처를 입력해 주세요.");
 				base.DialogResult = System.Windows.Forms.DialogResult.None;
@@ -180,13 +180,13 @@ namespace App.Responses
 			// When normalization fails, an 8-digit string starting with "1" that parses as an int
 			// is still accepted and replaced by its parsed value. For example, "15881234" stays
 			// "15881234".
-			if (!App.Client.PhoneUtil.TryNormalize(ref text2, true, true))
+			if (!App.Client.PhoneUtil.TryNormalize(ref phone, true, true))
 			{
 				bool flag = false;
 				int parsed;
-				if (text2.Length == 8 && text2.StartsWith("1") && System.Int32.TryParse(text2, out parsed))
+				if (phone.Length == 8 && phone.StartsWith("1") && System.Int32.TryParse(phone, out parsed))
 				{
-					text2 = parsed.ToString();
+					phone = parsed.ToString();
 					flag = true;
 				}
 				if (!flag)
@@ -196,25 +196,25 @@ namespace App.Responses
 					return;
 				}
 			}
-			this.phoneTextBox.Text = text2;
+			this.phoneTextBox.Text = phone;
 			this.errorContent = System.String.Empty;
 			if (this.inputErrorCheckBox.Checked)
 			{
-				string text3 = this.errorContentTextBox.Text;
-				if (!System.String.IsNullOrEmpty(text3))
+				string content = this.errorContentTextBox.Text;
+				if (!System.String.IsNullOrEmpty(content))
 				{
-					text3 = text3.Trim();
+					content = content.Trim();
 					// The limit is 1000 bytes in the KSC5601 encoding, not 1000 characters, which
 					// is why the message speaks of 500 Hangul characters. Text is trimmed before
 					// it is counted.
-					if (App.Client.AppState.Ksc5601Encoding.GetBytes(text3).Length > 1000)
+					if (App.Client.AppState.Ksc5601Encoding.GetBytes(content).Length > 1000)
 					{
 						System.Windows.Forms.MessageBox.Show(this, "오류 내용을 한글 기준 500자 이내로 제한해 주세요.");
 						base.DialogResult = System.Windows.Forms.DialogResult.None;
 						return;
 					}
 				}
-				this.errorContent = text3;
+				this.errorContent = content;
 			}
 			// An image attached while the checkbox was later unchecked is discarded here, and its
 			// temp file is deleted. This must happen before the empty-report check, so a hidden
@@ -233,8 +233,8 @@ namespace App.Responses
 			}
 			// The public result fields are set only after every check passes. On any early return
 			// they keep their previous values.
-			this.reporterId = text;
-			this.reporterPhone = text2;
+			this.reporterId = id;
+			this.reporterPhone = phone;
 			this.includeLog = this.includeLogCheckBox.Checked;
 			base.DialogResult = System.Windows.Forms.DialogResult.OK;
 		}
@@ -257,14 +257,14 @@ namespace App.Responses
 			// The ID is checked untrimmed here, while OkButton_Click trims before checking.
 			// Leading or trailing spaces can therefore show a tooltip that the final check does
 			// not repeat.
-			int num = this.ValidateId(this.idTextBox.Text);
-			if (num == 1)
+			int idError = this.ValidateId(this.idTextBox.Text);
+			if (idError == 1)
 			{
 				this.toolTip.Active = true;
 				this.toolTip.Show("문자나라 아이디가 너무 깁니다.", this.idTextBox, 0, this.idTextBox.Height, 2000);
 				return;
 			}
-			if (num == 2)
+			if (idError == 2)
 			{
 				this.toolTip.Active = true;
 				this.toolTip.Show("문자나라 아이디에 포함될 수 없는 문자가 있습니다.", this.idTextBox, 0, this.idTextBox.Height, 2000);
@@ -387,10 +387,10 @@ namespace App.Responses
 				{
 					try
 					{
-						App.Client.TempImage m2 = App.Client.ImageUtil.LoadAsTempFileLarge(openFileDialog.FileName, false);
-						if (m2 != null)
+						App.Client.TempImage tempImage = App.Client.ImageUtil.LoadAsTempFileLarge(openFileDialog.FileName, false);
+						if (tempImage != null)
 						{
-							this.attachedImagePath = m2.Path;
+							this.attachedImagePath = tempImage.Path;
 							this.attachedImageBox.Enabled = true;
 							// The preview is loaded from the temp copy rather than the chosen
 							// file, so deleting it in ClearAttachedImage deletes only the copy.
