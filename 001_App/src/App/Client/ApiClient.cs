@@ -46,12 +46,12 @@ namespace App.Client
                     result.ResponseResult = await response.Content.ReadAsStringAsync();
                 }
             }
-            catch (HttpRequestException wex)
+            catch (HttpRequestException requestException)
             {
                 // Here only the exception is kept, and ErrorBody stays unset; callers of this
                 // method should read HttpException.Message.
                 result.Success = false;
-                result.HttpException = wex;
+                result.HttpException = requestException;
             }
             catch (Exception ex)
             {
@@ -118,11 +118,11 @@ namespace App.Client
                     result.ErrorBody = await response.Content.ReadAsStringAsync();
                 }
             }
-            catch (HttpRequestException wex)
+            catch (HttpRequestException requestException)
             {
                 result.Success = false;
-                result.ErrorBody = wex.Message;
-                result.HttpException = wex;
+                result.ErrorBody = requestException.Message;
+                result.HttpException = requestException;
             }
             catch (Exception ex)
             {
@@ -161,11 +161,11 @@ namespace App.Client
                     result.ResponseResult = await response.Content.ReadAsStringAsync();
                 }
             }
-            catch (HttpRequestException wex)
+            catch (HttpRequestException requestException)
             {
                 result.Success = false;
-                result.ErrorBody = wex.Message;
-                result.HttpException = wex;
+                result.ErrorBody = requestException.Message;
+                result.HttpException = requestException;
             }
             catch (Exception ex)
             {
@@ -267,11 +267,11 @@ namespace App.Client
                     result.ErrorBody = await response.Content.ReadAsStringAsync();
                 }
             }
-            catch (HttpRequestException wex)
+            catch (HttpRequestException requestException)
             {
                 result.Success = false;
-                result.ErrorBody = wex.Message;
-                result.HttpException = wex;
+                result.ErrorBody = requestException.Message;
+                result.HttpException = requestException;
             }
             catch (Exception ex)
             {
@@ -328,11 +328,11 @@ namespace App.Client
                     }
                 }
             }
-            catch (HttpRequestException wex)
+            catch (HttpRequestException requestException)
             {
                 result.Success = false;
-                result.ErrorBody = wex.Message;
-                result.HttpException = wex;
+                result.ErrorBody = requestException.Message;
+                result.HttpException = requestException;
             }
             catch (Exception ex)
             {
