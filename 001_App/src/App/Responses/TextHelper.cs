@@ -123,9 +123,9 @@ namespace App.Responses
         /// </summary>
         public static bool IsDigits(string source)
         {
-            foreach (char ch in source)
+            foreach (char c in source)
             {
-                if (ch < '0' || ch > '9')
+                if (c < '0' || c > '9')
                 {
                     return false;
                 }
@@ -146,11 +146,11 @@ namespace App.Responses
         public static string StripUnsafeChars(string source)
         {
             var builder = new StringBuilder();
-            foreach (var ch in source)
+            foreach (var c in source)
             {
-                if (!UnsafeChars.Contains(ch))
+                if (!UnsafeChars.Contains(c))
                 {
-                    builder.Append(ch);
+                    builder.Append(c);
                 }
             }
 
