@@ -182,14 +182,14 @@ namespace App.Responses
 			// "15881234".
 			if (!App.Client.PhoneUtil.TryNormalize(ref phone, true, true))
 			{
-				bool flag = false;
+				bool accepted = false;
 				int parsed;
 				if (phone.Length == 8 && phone.StartsWith("1") && System.Int32.TryParse(phone, out parsed))
 				{
 					phone = parsed.ToString();
-					flag = true;
+					accepted = true;
 				}
-				if (!flag)
+				if (!accepted)
 				{
 					System.Windows.Forms.MessageBox.Show(this, "잘못된 전화번호입니다.");
 					base.DialogResult = System.Windows.Forms.DialogResult.None;
@@ -284,23 +284,22 @@ namespace App.Responses
 			{
 				return 1;
 			}
-			bool flag = true;
-			string text = id;
-			for (int i = 0; i < text.Length; i++)
+			bool valid = true;
+			for (int i = 0; i < id.Length; i++)
 			{
-				switch (text[i])
+				switch (id[i])
 				{
 				case '-':
 				case '.':
 				case '_':
 					continue;
 				}
-				if ((text[i] < '0' || '9' < text[i]) && (text[i] < 'A' || 'Z' < text[i]) && (text[i] < 'a' || 'z' < text[i]))
+				if ((id[i] < '0' || '9' < id[i]) && (id[i] < 'A' || 'Z' < id[i]) && (id[i] < 'a' || 'z' < id[i]))
 				{
-					flag = false;
+					valid = false;
 				}
 			}
-			if (!flag)
+			if (!valid)
 			{
 				return 2;
 			}
@@ -314,14 +313,14 @@ namespace App.Responses
 			// OkButton_Click. The text box is not rewritten while the user types.
 			if (!App.Client.PhoneUtil.TryNormalize(ref text, true, false))
 			{
-				bool flag = false;
+				bool accepted = false;
 				int parsed;
 				if (text.Length == 8 && text.StartsWith("1") && System.Int32.TryParse(text, out parsed))
 				{
 					text = parsed.ToString();
-					flag = true;
+					accepted = true;
 				}
-				if (!flag)
+				if (!accepted)
 				{
 					this.toolTip.Active = true;
 					this.toolTip.Show("잘못된 전화번호입니다.", this.phoneTextBox, 0, this.phoneTextBox.Height, 2000);
@@ -452,25 +451,25 @@ namespace App.Responses
 		/// </summary>
 		private void UpdateLayout()
 		{
-			int num = this.includeLogCheckBox.Location.Y + this.includeLogCheckBox.Height;
-			num += this.inputErrorCheckBox.Height + 5;
+			int top = this.includeLogCheckBox.Location.Y + this.includeLogCheckBox.Height;
+			top += this.inputErrorCheckBox.Height + 5;
 			if (this.inputErrorCheckBox.Checked)
 			{
 				this.errorContentTextBox.Visible = true;
-				num += this.errorContentTextBox.Height + 5;
+				top += this.errorContentTextBox.Height + 5;
 			}
 			else
 			{
 				this.errorContentTextBox.Visible = false;
 			}
-			this.attachImageCheckBox.Location = new System.Drawing.Point(this.attachImageCheckBox.Location.X, num);
-			num += this.attachImageCheckBox.Height + 5;
+			this.attachImageCheckBox.Location = new System.Drawing.Point(this.attachImageCheckBox.Location.X, top);
+			top += this.attachImageCheckBox.Height + 5;
 			if (this.attachImageCheckBox.Checked)
 			{
-				this.attachImageButton.Location = new System.Drawing.Point(this.attachImageButton.Location.X, num);
+				this.attachImageButton.Location = new System.Drawing.Point(this.attachImageButton.Location.X, top);
 				this.attachImageButton.Visible = true;
-				num += this.attachImageButton.Height + 7;
-				this.deleteAttachButton.Location = new System.Drawing.Point(this.deleteAttachButton.Location.X, num);
+				top += this.attachImageButton.Height + 7;
+				this.deleteAttachButton.Location = new System.Drawing.Point(this.deleteAttachButton.Location.X, top);
 				this.deleteAttachButton.Visible = true;
 				// The preview is top-aligned with the attach button, to the right of the two
 				// stacked buttons.
