@@ -33,39 +33,39 @@ namespace App.Client
         }
 
         /// <summary>Sets the mouse relay: ga = press, gb = move, gC = release.</summary>
-        internal void A(Action<ImageBoxPart, MouseEventArgs> aa)
+        internal void SetMouseRelay(Action<ImageBoxPart, MouseEventArgs> relay)
         {
-            this.mouseRelay = aa;
+            this.mouseRelay = relay;
         }
 
         /// <summary>Shows an already scaled image; the panel owns it.</summary>
-        internal void A(Image aa)
+        internal void ShowImage(Image image)
         {
-            this.image = aa;
+            this.image = image;
             this.Invalidate();
         }
 
         /// <summary>True while there is a picture to show.</summary>
-        internal bool A()
+        internal bool HasImage()
         {
             return this.image != null;
         }
 
-        internal void A(int aa, int ab)
+        internal void SetSize(int width, int height)
         {
-            this.Size = new Size(aa, ab);
+            this.Size = new Size(width, height);
         }
 
-        /// <summary>Enters crop mode; the next completed drag is passed to aa.</summary>
-        internal void A(RegionHandler aa)
+        /// <summary>Enters crop mode; the next completed drag is passed to handler.</summary>
+        internal void BeginCrop(RegionHandler handler)
         {
-            this.regionHandler = aa;
+            this.regionHandler = handler;
             this.bandStart = null;
             this.Cursor = CropCursor;
         }
 
         /// <summary>Leaves crop mode, dropping any half-drawn band.</summary>
-        internal void a()
+        internal void EndCrop()
         {
             this.regionHandler = null;
             this.bandStart = null;

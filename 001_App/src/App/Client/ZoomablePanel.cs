@@ -37,7 +37,7 @@ namespace App.Client
             // Double buffering keeps repaints from flickering while the image is dragged or
             // rescaled.
             this.DoubleBuffered = true;
-            imageBox.A(new Action<ImageBox.ImageBoxPart, MouseEventArgs>(this.OnImageBoxMouse));
+            imageBox.SetMouseRelay(new Action<ImageBox.ImageBoxPart, MouseEventArgs>(this.OnImageBoxMouse));
         }
 
         internal void SetScaleChangedCallback(Callback aa)
@@ -52,7 +52,7 @@ namespace App.Client
 
         internal void LoadImageFile(string aa)
         {
-            this.SuspendImageBox();
+            this.EndCrop();
             lock (this.syncRoot)
             {
                 // ClearImages disposes the previous images. If the load below throws, workingImage
@@ -79,7 +79,7 @@ namespace App.Client
 
         internal void SetImage(Image aa)
         {
-            this.SuspendImageBox();
+            this.EndCrop();
             lock (this.syncRoot)
             {
                 this.ClearImages();
@@ -94,7 +94,7 @@ namespace App.Client
                 }
                 else
                 {
-                    this.imageBox.A((Image)null);
+                    this.imageBox.ShowImage(null);
                     this.workingImage = null;
                     this.scaledImage = null;
                     this.scale = 100.0;
@@ -105,7 +105,7 @@ namespace App.Client
             }
         }
 
-        internal bool IsPanning() => this.imageBox.A();
+        internal bool HasImage() => this.imageBox.HasImage();
 
         internal Image GetWorkingImage() => this.workingImage;
 
@@ -122,7 +122,7 @@ namespace App.Client
                 {
                     if (this.HScroll || this.VScroll)
                     {
-                        this.imageBox.A(ClientRectangle.Width, ClientRectangle.Height);
+                        this.imageBox.SetSize(ClientRectangle.Width, ClientRectangle.Height);
                     }
 
                     this.ScaleImage(0);
@@ -273,19 +273,19 @@ namespace App.Client
             }
         }
 
-        internal void BindImageBoxPaint()
+        internal void BeginCrop()
         {
             lock (this.syncRoot)
             {
-                this.imageBox.A(new RegionHandler(this.CropToRegion));
+                this.imageBox.BeginCrop(new RegionHandler(this.CropToRegion));
             }
         }
 
-        internal void SuspendImageBox()
+        internal void EndCrop()
         {
             lock (this.syncRoot)
             {
-                this.imageBox.a();
+                this.imageBox.EndCrop();
             }
         }
 
@@ -295,7 +295,7 @@ namespace App.Client
             {
                 this.scale = 100.0;
                 this.zoomLevel = 100;
-                this.imageBox.A((Image)null);
+                this.imageBox.ShowImage(null);
                 this.originalImage?.Dispose();
                 this.originalImage = null;
                 this.workingImage?.Dispose();
@@ -386,7 +386,7 @@ namespace App.Client
                     // the box never keeps a disposed image.
                     Image image = this.scaledImage;
                     this.scaledImage = bitmap;
-                    this.imageBox.A(bitmap);
+                    this.imageBox.ShowImage(bitmap);
                     image?.Dispose();
                 }
             }
@@ -417,7 +417,7 @@ namespace App.Client
 
             if (size.Width != width || size.Height != height)
             {
-                this.imageBox.A(width, height);
+                this.imageBox.SetSize(width, height);
             }
         }
 
@@ -488,7 +488,7 @@ namespace App.Client
             {
                 // Runs whether or not the crop worked. The callback below also fires in both
                 // cases.
-                this.SuspendImageBox();
+                this.EndCrop();
             }
 
             if (ab)
@@ -541,8 +541,8 @@ namespace App.Client
 
         protected override void OnMouseWheel(MouseEventArgs aa)
         {
-            // Wheel scrolling happens only when a handler is set and IsPanning returns true.
-            if (mouseWheelHandler == null || !IsPanning())
+            // Wheel scrolling happens only when a handler is set and HasImage returns true.
+            if (mouseWheelHandler == null || !HasImage())
                 return;
 
             // With the vertical bar hidden, the base class scrolls horizontally, so Shift+wheel

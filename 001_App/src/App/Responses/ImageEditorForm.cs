@@ -366,7 +366,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -414,7 +414,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -488,7 +488,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -511,7 +511,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -560,7 +560,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -581,7 +581,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -598,7 +598,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -615,7 +615,7 @@ namespace App.Responses
         {
             StopEditing();
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -634,7 +634,7 @@ namespace App.Responses
         /// </summary>
         private void RegionBtn_Click(object sender, EventArgs e)
         {
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -645,7 +645,7 @@ namespace App.Responses
 
             SetUIBusy(true);
 
-            PicturePanel.BindImageBoxPaint();
+            PicturePanel.BeginCrop();
         }
 
         /// <summary>
@@ -661,7 +661,7 @@ namespace App.Responses
                 return;
             }
 
-            if (PicturePanel.IsPanning() == false)
+            if (PicturePanel.HasImage() == false)
             {
                 return;
             }
@@ -955,7 +955,7 @@ namespace App.Responses
 
         /// <summary>
         /// Disables everything while a region is being selected. When enabling, the edit and
-        /// reorder buttons also require the panel's IsPanning() check and enough pictures.
+        /// reorder buttons also require the panel's HasImage() check and enough pictures.
         /// DeleteButtonEnabled may override the reorder buttons afterwards.
         /// </summary>
         private void SetUIBusy(bool flag)
@@ -965,30 +965,30 @@ namespace App.Responses
             OKBtn.Enabled = enabled;
             CancelBtn.Enabled = enabled;
             PercentLabel.Enabled = enabled;
-            ZoomInBtn.Enabled = enabled && PicturePanel.IsPanning();
-            ZoomOutBtn.Enabled = enabled && PicturePanel.IsPanning();
-            ZoomCombo.Enabled = enabled && PicturePanel.IsPanning();
+            ZoomInBtn.Enabled = enabled && PicturePanel.HasImage();
+            ZoomOutBtn.Enabled = enabled && PicturePanel.HasImage();
+            ZoomCombo.Enabled = enabled && PicturePanel.HasImage();
             PictureInfoLabel.Enabled = enabled;
-            Down1Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 1);
-            Up1Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
-            Delete1Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 0);
-            Down2Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
-            Up2Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 1);
-            Delete2Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 1);
-            Down3Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
-            Up3Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
-            Delete3Btn.Enabled = enabled && PicturePanel.IsPanning() && (imageCount > 2);
+            Down1Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 1);
+            Up1Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 2);
+            Delete1Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 0);
+            Down2Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 2);
+            Up2Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 1);
+            Delete2Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 1);
+            Down3Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 2);
+            Up3Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 2);
+            Delete3Btn.Enabled = enabled && PicturePanel.HasImage() && (imageCount > 2);
             SetControlEnable(PictureBox1, enabled);
             SetControlEnable(PictureBox2, enabled);
             SetControlEnable(PictureBox3, enabled);
             SetControlEnable(ImageLoadPB, enabled);
             ImageLoadPB.Enabled = enabled;
-            ImageRotateLeftPB.Enabled = enabled && PicturePanel.IsPanning();
-            ImageRotateRightPB.Enabled = enabled && PicturePanel.IsPanning();
-            ImageFlipHorizontalPB.Enabled = enabled && PicturePanel.IsPanning();
-            ImageFlipVerticalPB.Enabled = enabled && PicturePanel.IsPanning();
-            ImageRegionPB.Enabled = enabled && PicturePanel.IsPanning();
-            ImageRollbackPB.Enabled = enabled && PicturePanel.IsPanning();
+            ImageRotateLeftPB.Enabled = enabled && PicturePanel.HasImage();
+            ImageRotateRightPB.Enabled = enabled && PicturePanel.HasImage();
+            ImageFlipHorizontalPB.Enabled = enabled && PicturePanel.HasImage();
+            ImageFlipVerticalPB.Enabled = enabled && PicturePanel.HasImage();
+            ImageRegionPB.Enabled = enabled && PicturePanel.HasImage();
+            ImageRollbackPB.Enabled = enabled && PicturePanel.HasImage();
         }
 
         private void SetControlEnable(Control control, bool enabled)
@@ -1027,7 +1027,7 @@ namespace App.Responses
             SetUIBusy(false);
 
             // Any half-finished region drag is abandoned whenever another command runs.
-            PicturePanel.SuspendImageBox();
+            PicturePanel.EndCrop();
         }
 
         private void OnRegionSelected()
