@@ -40,17 +40,17 @@ namespace App.Client
             imageBox.SetMouseRelay(new Action<ImageBox.ImageBoxPart, MouseEventArgs>(this.OnImageBoxMouse));
         }
 
-        internal void SetScaleChangedCallback(Callback aa)
+        internal void SetScaleChangedCallback(Callback callback)
         {
-            this.scaleChangedCallback = aa;
+            this.scaleChangedCallback = callback;
         }
 
-        internal void SetMouseWheelHandler(Action aa)
+        internal void SetMouseWheelHandler(Action handler)
         {
-            this.mouseWheelHandler = aa;
+            this.mouseWheelHandler = handler;
         }
 
-        internal void LoadImageFile(string aa)
+        internal void LoadImageFile(string path)
         {
             this.EndCrop();
             lock (this.syncRoot)
@@ -60,13 +60,13 @@ namespace App.Client
                 this.ClearImages();
                 try
                 {
-                    this.originalImage = ImageUtil.LoadImage(aa);
+                    this.originalImage = ImageUtil.LoadImage(path);
                     this.workingImage = (Image)this.originalImage.Clone();
                     this.scaledImage = (Image)this.originalImage.Clone();
                 }
-                catch (Exception ad)
+                catch (Exception ex)
                 {
-                    AppState.LogError(string.Format("SetImage : Exception : {0}", (object)ad));
+                    AppState.LogError(string.Format("SetImage : Exception : {0}", ex));
                 }
                 if (this.workingImage != null)
                 {
@@ -77,16 +77,16 @@ namespace App.Client
             }
         }
 
-        internal void SetImage(Image aa)
+        internal void SetImage(Image image)
         {
             this.EndCrop();
             lock (this.syncRoot)
             {
                 this.ClearImages();
-                if (aa != null)
+                if (image != null)
                 {
                     // Clones the image so the caller keeps ownership of the instance it passed in.
-                    this.originalImage = (Image)aa.Clone();
+                    this.originalImage = (Image)image.Clone();
                     this.workingImage = (Image)this.originalImage.Clone();
                     this.scaledImage = (Image)this.originalImage.Clone();
                     this.ScaleImage(0);
@@ -113,12 +113,12 @@ namespace App.Client
 
         internal int GetZoomLevel() => this.zoomLevel;
 
-        internal void SetZoom(int aa)
+        internal void SetZoom(int zoom)
         {
             lock (this.syncRoot)
             {
                 // A negative zoom means fit to window rather than a percentage.
-                if (aa < 0)
+                if (zoom < 0)
                 {
                     if (this.HScroll || this.VScroll)
                     {
@@ -130,88 +130,88 @@ namespace App.Client
                 }
                 else
                 {
-                    int aj = 0;
-                    int ak = 0;
-                    Point ag;
+                    int percentX = 0;
+                    int percentY = 0;
+                    Point offset;
                     // AutoScrollPosition reads back negative offsets but is set with positive
                     // ones, hence the negation here and when it is assigned.
-                    Point ah = this.AutoScrollPosition;
-                    ag = new Point(-ah.X, -ah.Y);
+                    Point position = this.AutoScrollPosition;
+                    offset = new Point(-position.X, -position.Y);
                     // Captures the offset as a percentage of the scroll range, or of the client
                     // size when there is no bar. An offset of 200 with Maximum 1000 gives 20.
                     if (this.HScroll)
                     {
-                        aj = ag.X * 100 / this.HorizontalScroll.Maximum;
+                        percentX = offset.X * 100 / this.HorizontalScroll.Maximum;
                     }
                     else
                     {
-                        aj = ag.X * 100 / this.ClientSize.Width;
+                        percentX = offset.X * 100 / this.ClientSize.Width;
                     }
 
                     if (this.VScroll)
                     {
-                        ak = ag.Y * 100 / this.VerticalScroll.Maximum;
+                        percentY = offset.Y * 100 / this.VerticalScroll.Maximum;
                     }
                     else
                     {
-                        ak = ag.Y * 100 / this.ClientSize.Height;
+                        percentY = offset.Y * 100 / this.ClientSize.Height;
                     }
 
-                    this.scale = aa;
-                    this.zoomLevel = aa;
+                    this.scale = zoom;
+                    this.zoomLevel = zoom;
                     // Mode 1 sizes from the zoomLevel assigned just above, so those two
                     // assignments must come first.
                     this.ScaleImage(1);
                     this.UpdateImageBoxSize();
-                    int al = aj;
-                    int am = ak;
+                    int scrollX = percentX;
+                    int scrollY = percentY;
                     if (this.HScroll)
                     {
-                        if (aj != 0)
+                        if (percentX != 0)
                         {
-                            al = this.HorizontalScroll.Maximum - (this.HorizontalScroll.Maximum / aj);
+                            scrollX = this.HorizontalScroll.Maximum - (this.HorizontalScroll.Maximum / percentX);
                         }
                         else
                         {
-                            al = this.HorizontalScroll.Maximum;
+                            scrollX = this.HorizontalScroll.Maximum;
                         }
 
                         // Whatever is computed, the position is clamped into 0..Maximum before it
                         // is applied.
-                        if (al < 0)
+                        if (scrollX < 0)
                         {
-                            al = 0;
+                            scrollX = 0;
                         }
 
-                        if (al > this.HorizontalScroll.Maximum)
+                        if (scrollX > this.HorizontalScroll.Maximum)
                         {
-                            al = this.HorizontalScroll.Maximum;
+                            scrollX = this.HorizontalScroll.Maximum;
                         }
                     }
 
                     if (this.VScroll)
                     {
-                        if (ak != 0)
+                        if (percentY != 0)
                         {
-                            am = this.VerticalScroll.Maximum - (this.VerticalScroll.Maximum / ak);
+                            scrollY = this.VerticalScroll.Maximum - (this.VerticalScroll.Maximum / percentY);
                         }
                         else
                         {
-                            am = this.VerticalScroll.Maximum;
+                            scrollY = this.VerticalScroll.Maximum;
                         }
 
-                        if (am < 0)
+                        if (scrollY < 0)
                         {
-                            am = 0;
+                            scrollY = 0;
                         }
 
-                        if (am > this.VerticalScroll.Maximum)
+                        if (scrollY > this.VerticalScroll.Maximum)
                         {
-                            am = this.VerticalScroll.Maximum;
+                            scrollY = this.VerticalScroll.Maximum;
                         }
                     }
 
-                    this.AutoScrollPosition = new Point(al, am);
+                    this.AutoScrollPosition = new Point(scrollX, scrollY);
                 }
             }
         }
@@ -309,36 +309,36 @@ namespace App.Client
         /// Callers hold syncRoot. Mode 0 fits the image to the client area keeping its aspect
         /// ratio, mode 1 applies zoomLevel, and any other mode keeps the native size.
         /// </summary>
-        private void ScaleImage(int aa)
+        private void ScaleImage(int mode)
         {
-            Image ab = this.workingImage;
-            int width = ab.Width;
-            int ad = ab.Height;
+            Image source = this.workingImage;
+            int width = source.Width;
+            int height = source.Height;
             int nwidth, nheight;
-            switch (aa)
+            switch (mode)
             {
                 case 0:
-                    int ah = this.ClientRectangle.Width;
-                    int ai = this.ClientRectangle.Height;
+                    int clientWidth = this.ClientRectangle.Width;
+                    int clientHeight = this.ClientRectangle.Height;
                     // Fit example: 2000x1000 in an 800x600 client gives 800x400 and scale 40. If
                     // the height still overflows, the height limit wins and the width follows.
-                    if (width > ah)
+                    if (width > clientWidth)
                     {
-                        double ak = (double)width / (double)ad;
-                        nwidth = ah;
-                        nheight = (int)(nwidth / ak);
+                        double ratio = (double)width / (double)height;
+                        nwidth = clientWidth;
+                        nheight = (int)(nwidth / ratio);
                     }
                     else
                     {
                         nwidth = width;
-                        nheight = ad;
+                        nheight = height;
                     }
 
-                    if (nheight > ai)
+                    if (nheight > clientHeight)
                     {
-                        double am = (double)width / (double)ad;
-                        nheight = ai;
-                        nwidth = (int)(nheight * am);
+                        double ratio = (double)width / (double)height;
+                        nheight = clientHeight;
+                        nwidth = (int)(nheight * ratio);
                     }
 
                     this.scale = nwidth * 100.0 / width;
@@ -347,17 +347,17 @@ namespace App.Client
                 case 1:
                     // Zoom example: zoomLevel 150 on a 400x300 image gives 600x450.
                     nwidth = this.zoomLevel * width / 100;
-                    nheight = this.zoomLevel * ad / 100;
+                    nheight = this.zoomLevel * height / 100;
                     break;
                 default:
                     nwidth = width;
-                    nheight = ad;
+                    nheight = height;
                     break;
             }
 
             try
             {
-                PixelFormat format = ab.PixelFormat;
+                PixelFormat format = source.PixelFormat;
                 // Graphics.FromImage throws on indexed pixel formats, so those are drawn into a
                 // 24bpp bitmap instead.
                 switch (format)
@@ -381,7 +381,7 @@ namespace App.Client
                     graphics.SmoothingMode = SmoothingMode.HighQuality;
                     graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
                     graphics.CompositingQuality = CompositingQuality.HighQuality;
-                    graphics.DrawImage(ab, 0, 0, nwidth, nheight);
+                    graphics.DrawImage(source, 0, 0, nwidth, nheight);
                     // The old scaled image is disposed only after the box holds the new bitmap, so
                     // the box never keeps a disposed image.
                     Image image = this.scaledImage;
@@ -390,9 +390,9 @@ namespace App.Client
                     image?.Dispose();
                 }
             }
-            catch (Exception aj)
+            catch (Exception ex)
             {
-                AppState.LogError(string.Format("이미지 처리 실패 (ScaleImage) : Format : {0} : {1} : {2}", ab.RawFormat, ab.PixelFormat, aj));
+                AppState.LogError(string.Format("이미지 처리 실패 (ScaleImage) : Format : {0} : {1} : {2}", source.RawFormat, source.PixelFormat, ex));
             }
         }
 
@@ -421,41 +421,41 @@ namespace App.Client
             }
         }
 
-        protected override void OnPaint(PaintEventArgs aa)
+        protected override void OnPaint(PaintEventArgs e)
         {
-            base.OnPaint(aa);
+            base.OnPaint(e);
         }
 
         /// <summary>
         /// The region is in displayed pixels. Dividing by scale maps it back to working image
         /// pixels, e.g. Left 100 at scale 50 is pixel 200.
         /// </summary>
-        private void CropToRegion(Rectangle aa)
+        private void CropToRegion(Rectangle region)
         {
-            bool ab = false;
+            bool cropped = false;
             try
             {
                 int width = this.workingImage.Width;
                 int height = this.workingImage.Height;
-                int left = (int)(aa.Left * 100.0 / this.scale);
+                int left = (int)(region.Left * 100.0 / this.scale);
                 if (left < 0)
                 {
                     left = 0;
                 }
 
-                int right = (int)(aa.Right * 100.0 / this.scale);
+                int right = (int)(region.Right * 100.0 / this.scale);
                 if (right > width)
                 {
                     right = width;
                 }
 
-                int top = (int)(aa.Top * 100.0 / this.scale);
+                int top = (int)(region.Top * 100.0 / this.scale);
                 if (top < 0)
                 {
                     top = 0;
                 }
 
-                int bottom = (int)(aa.Bottom * 100.0 / this.scale);
+                int bottom = (int)(region.Bottom * 100.0 / this.scale);
                 if (bottom > height)
                 {
                     bottom = height;
@@ -478,7 +478,7 @@ namespace App.Client
                         }
                     }
 
-                    ab = true;
+                    cropped = true;
                 }
             }
             catch
@@ -491,7 +491,7 @@ namespace App.Client
                 this.EndCrop();
             }
 
-            if (ab)
+            if (cropped)
             {
                 lock (this.syncRoot)
                 {
@@ -504,31 +504,31 @@ namespace App.Client
             this.scaleChangedCallback?.Invoke();
         }
 
-        private void BeginPan(MouseEventArgs aa)
+        private void BeginPan(MouseEventArgs e)
         {
-            if (aa.Button == System.Windows.Forms.MouseButtons.Left)
+            if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
                 // Dragging only starts when there is something to scroll.
                 if (HScroll || VScroll)
                 {
-                    panStart = new Point?(aa.Location);
+                    panStart = new Point?(e.Location);
                 }
             }
         }
 
-        private void Pan(MouseEventArgs aa)
+        private void Pan(MouseEventArgs e)
         {
-            if (aa.Button == System.Windows.Forms.MouseButtons.Left)
+            if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
                 if (HScroll || VScroll)
                 {
                     if (panStart.HasValue)
                     {
-                        Point ab = panStart.Value;
+                        Point start = panStart.Value;
                         // Offset from the press point. Subtracting it scrolls the content opposite
                         // to the drag.
-                        Point cp = new Point(aa.Location.X - ab.X, aa.Location.Y - ab.Y);
-                        AutoScrollPosition = new Point(-AutoScrollPosition.X - cp.X, -AutoScrollPosition.Y - cp.Y);
+                        Point delta = new Point(e.Location.X - start.X, e.Location.Y - start.Y);
+                        AutoScrollPosition = new Point(-AutoScrollPosition.X - delta.X, -AutoScrollPosition.Y - delta.Y);
                     }
                 }
             }
@@ -539,7 +539,7 @@ namespace App.Client
             this.panStart = null;
         }
 
-        protected override void OnMouseWheel(MouseEventArgs aa)
+        protected override void OnMouseWheel(MouseEventArgs e)
         {
             // Wheel scrolling happens only when a handler is set and HasImage returns true.
             if (mouseWheelHandler == null || !HasImage())
@@ -550,19 +550,19 @@ namespace App.Client
             if (VScroll && (Control.ModifierKeys & Keys.Shift) == Keys.Shift)
             {
                 VScroll = false;
-                base.OnMouseWheel(aa);
+                base.OnMouseWheel(e);
                 VScroll = true;
                 return;
             }
 
-            base.OnMouseWheel(aa);
+            base.OnMouseWheel(e);
         }
 
-        protected override void Dispose(bool aa)
+        protected override void Dispose(bool disposing)
         {
-            if (aa && (components != null))
+            if (disposing && (components != null))
                 components.Dispose();
-            base.Dispose(aa);
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()
@@ -585,13 +585,13 @@ namespace App.Client
         /// <summary>
         /// Each part value selects one drag step: BeginPan, Pan or EndPan.
         /// </summary>
-        private void OnImageBoxMouse(ImageBox.ImageBoxPart aa, MouseEventArgs ab)
+        private void OnImageBoxMouse(ImageBox.ImageBoxPart part, MouseEventArgs e)
         {
-            if (aa == ImageBox.ImageBoxPart.ga)
-                BeginPan(ab);
-            else if (aa == ImageBox.ImageBoxPart.gb)
-                Pan(ab);
-            else if (aa == ImageBox.ImageBoxPart.gC)
+            if (part == ImageBox.ImageBoxPart.ga)
+                BeginPan(e);
+            else if (part == ImageBox.ImageBoxPart.gb)
+                Pan(e);
+            else if (part == ImageBox.ImageBoxPart.gC)
                 EndPan();
         }
     }
