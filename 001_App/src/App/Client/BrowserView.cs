@@ -20,24 +20,24 @@ namespace App.Client
         /// WM_PARENTNOTIFY carrying WM_DESTROY means a child window was destroyed and raises
         /// Closing. That message goes to DefWndProc, bypassing WebBrowser's own handling.
         /// </summary>
-        protected override void WndProc(ref Message aa)
+        protected override void WndProc(ref Message m)
         {
-            if (aa.Msg == WmParentNotify)
+            if (m.Msg == WmParentNotify)
             {
                 if (this.DesignMode == false)
                 {
-                    int wParam = aa.WParam.ToInt32();
+                    int wParam = m.WParam.ToInt32();
                     if (wParam == WmDestroy)
                     {
                         this.Closing?.Invoke(this, EventArgs.Empty);
                     }
                 }
 
-                this.DefWndProc(ref aa);
+                this.DefWndProc(ref m);
             }
             else
             {
-                base.WndProc(ref aa);
+                base.WndProc(ref m);
             }
         }
 

@@ -36,7 +36,7 @@ namespace App.Client
             public IntPtr WindowHandle;
         }
 
-        public delegate IntPtr HookProcedure(int p0, IntPtr p1, IntPtr p2);
+        public delegate IntPtr HookProcedure(int code, IntPtr wParam, IntPtr lParam);
 
         public enum CbtHookCode
         {
@@ -205,12 +205,12 @@ namespace App.Client
             return CallNextHookEx(intPtr, ncode, wParam, lParam);
         }
 
-        private static void CenterWindow(IntPtr aa)
+        private static void CenterWindow(IntPtr windowHandle)
         {
             // GetWindowRect writes left, top, right and bottom into X, Y, Width and Height, so
             // Width holds the right edge. Left 100 and right 500 give a width of 400.
             Rectangle Rect = new Rectangle(0, 0, 0, 0);
-            GetWindowRect(aa, ref Rect);
+            GetWindowRect(windowHandle, ref Rect);
             int nWidth = Rect.Width - Rect.X;
             int nHeight = Rect.Height - Rect.Y;
             Rectangle Rect2 = new Rectangle(0, 0, 0, 0);
@@ -230,7 +230,7 @@ namespace App.Client
             // bottom of the screen.
             point2.X = ((point2.X < 0) ? 0 : point2.X);
             point2.Y = ((point2.Y < 0) ? 0 : point2.Y);
-            MoveWindow(aa, point2.X, point2.Y, nWidth, nHeight, false);
+            MoveWindow(windowHandle, point2.X, point2.Y, nWidth, nHeight, false);
         }
 
         [DllImport("user32.dll", EntryPoint = "EndDialog")]
