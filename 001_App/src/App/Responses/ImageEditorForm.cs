@@ -256,7 +256,7 @@ namespace App.Responses
             label1.SetSpacing(0);
         }
 
-        public List<TempImage> OnScaled()
+        public List<TempImage> GetImages()
         {
             return images.ToList();
         }
@@ -317,13 +317,13 @@ namespace App.Responses
             }
         }
 
-        protected override void OnPaint(PaintEventArgs pea)
+        protected override void OnPaint(PaintEventArgs e)
         {
-            base.OnPaint(pea);
+            base.OnPaint(e);
 
             using (var s_Brush = new SolidBrush(Color.FromArgb(117, 143, 201)))
             {
-                pea.Graphics.FillRectangle(s_Brush, new RectangleF(0, 0, ClientRectangle.Width, 30));
+                e.Graphics.FillRectangle(s_Brush, new RectangleF(0, 0, ClientRectangle.Width, 30));
             }
 
             var s_Top = 30;
@@ -333,16 +333,16 @@ namespace App.Responses
                 var s_Size = TextRenderer.MeasureText(title, s_Font,
                     new Size(int.MaxValue, int.MaxValue), TextFormatFlags.SingleLine | TextFormatFlags.NoPadding);
 
-                TextRenderer.DrawText(pea.Graphics, title, s_Font, new Point(10, (s_Top - s_Size.Height) / 2), Color.White);
+                TextRenderer.DrawText(e.Graphics, title, s_Font, new Point(10, (s_Top - s_Size.Height) / 2), Color.White);
             }
 
             using (var s_LinePen = new Pen(Color.FromArgb(210, 210, 210)))
             {
                 // Separator drawn above the hint text at the bottom, in fixed client coordinates.
-                pea.Graphics.DrawLine(s_LinePen, 115, 477, 710, 477);
+                e.Graphics.DrawLine(s_LinePen, 115, 477, 710, 477);
             }
 
-            ControlPaint.DrawBorder(pea.Graphics, ClientRectangle, Color.FromArgb(117, 143, 201), ButtonBorderStyle.Solid);
+            ControlPaint.DrawBorder(e.Graphics, ClientRectangle, Color.FromArgb(117, 143, 201), ButtonBorderStyle.Solid);
         }
 
         private void ImageEditorForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -666,32 +666,32 @@ namespace App.Responses
                 return;
             }
 
-            var s_m = images[selectedIndex];
-            if (string.IsNullOrEmpty(s_m.Path)) return;
+            var slot = images[selectedIndex];
+            if (string.IsNullOrEmpty(slot.Path)) return;
 
             Image back;
 
             try
             {
-                back = ImageUtil.LoadImage(s_m.Path);
+                back = ImageUtil.LoadImage(slot.Path);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, "원본 이미지를 가져오지 못했습니다.\n" + s_m.Path + "\n" + ex.Message, "오류");
+                MessageBox.Show(this, "원본 이미지를 가져오지 못했습니다.\n" + slot.Path + "\n" + ex.Message, "오류");
 
                 return;
             }
 
-            if (string.IsNullOrEmpty(s_m.Path) == false)
+            if (string.IsNullOrEmpty(slot.Path) == false)
             {
                 UpdatePreview(selectedIndex, back);
 
                 // OriginalPath is pointed back at Path, so the slot counts as the unedited file
                 // again.
-                s_m.OriginalPath = s_m.Path;
-                s_m.IsSaved = false;
+                slot.OriginalPath = slot.Path;
+                slot.IsSaved = false;
 
-                s_m.SetPicture(back, false);
+                slot.SetPicture(back, false);
 
                 SelectImage(selectedIndex);
             }
@@ -1088,11 +1088,11 @@ namespace App.Responses
 
                         // Files fill free slots in order. Extra files beyond the third slot are
                         // ignored, and the first failed load stops the loop.
-                        foreach (var f in dialog.FileNames)
+                        foreach (var file in dialog.FileNames)
                         {
                             if (imageCount < 3)
                             {
-                                if (SetImage(nextIndex, f) == false)
+                                if (SetImage(nextIndex, file) == false)
                                 {
                                     break;
                                 }
@@ -1134,26 +1134,26 @@ namespace App.Responses
             {
                 // The chosen file is copied to a temp file first. The slot works on that copy,
                 // with OriginalPath pointing at it.
-                var s_m = ImageUtil.LoadAsTempFile(fileName, true);
+                var tempImage = ImageUtil.LoadAsTempFile(fileName, true);
 
-                if (s_m != null)
+                if (tempImage != null)
                 {
                     Image original;
 
                     try
                     {
-                        original = ImageUtil.LoadImage(s_m.OriginalPath);
+                        original = ImageUtil.LoadImage(tempImage.OriginalPath);
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(this, "이미지를 가져오지 못했습니다.\n" + s_m.OriginalPath + "\n" + ex.Message, "오류");
+                        MessageBox.Show(this, "이미지를 가져오지 못했습니다.\n" + tempImage.OriginalPath + "\n" + ex.Message, "오류");
 
                         return false;
                     }
 
                     UpdatePreview(index, original);
 
-                    images[index] = s_m;
+                    images[index] = tempImage;
 
                     images[index].SetPicture(original, false);
                 }
@@ -1472,11 +1472,11 @@ namespace App.Responses
                             // HandleImage.
                             var s_EmptyImageIndex = FindEmptyImage();
 
-                            foreach (var f in files)
+                            foreach (var file in files)
                             {
                                 if (imageCount < 3)
                                 {
-                                    if (SetImage(s_EmptyImageIndex, f) == false)
+                                    if (SetImage(s_EmptyImageIndex, file) == false)
                                     {
                                         break;
                                     }
@@ -1506,26 +1506,26 @@ namespace App.Responses
                             if ((s_EmptyImageIndex >= 0) &&
                                 (s_EmptyImageIndex < 3))
                             {
-                                var s_m = ImageUtil.SaveToTempFileCompact(image, false);
+                                var tempImage = ImageUtil.SaveToTempFileCompact(image, false);
 
-                                if (s_m != null)
+                                if (tempImage != null)
                                 {
                                     Image original;
 
                                     try
                                     {
-                                        original = ImageUtil.LoadImage(s_m.OriginalPath);
+                                        original = ImageUtil.LoadImage(tempImage.OriginalPath);
                                     }
                                     catch (Exception ex)
                                     {
-                                        AppState.LogError($"ImageEditorForm_DragDrop : Bitmap Drop FromFile Error : {s_m.OriginalPath} : {ex}");
+                                        AppState.LogError($"ImageEditorForm_DragDrop : Bitmap Drop FromFile Error : {tempImage.OriginalPath} : {ex}");
 
                                         return;
                                     }
 
                                     UpdatePreview(s_EmptyImageIndex, original);
 
-                                    images[s_EmptyImageIndex] = s_m;
+                                    images[s_EmptyImageIndex] = tempImage;
 
                                     images[s_EmptyImageIndex].SetPicture(original, false);
                                     SelectImage(s_EmptyImageIndex);
@@ -2034,15 +2034,15 @@ namespace App.Responses
             private readonly string label;
             internal int Percent;
 
-            internal ZoomItem(int m)
+            internal ZoomItem(int percent)
             {
-                Percent = m;
+                Percent = percent;
             }
 
-            internal ZoomItem(int m, string n)
+            internal ZoomItem(int percent, string text)
             {
-                Percent = m;
-                label = n;
+                Percent = percent;
+                label = text;
             }
 
             public override string ToString()
