@@ -697,17 +697,17 @@ namespace App.Responses
             }
         }
 
-        private void UpButton1_Click(object sender, EventArgs e)
+        private void PictureBox1_Click(object sender, EventArgs e)
         {
             ChangeImageIndex(0);
         }
 
-        private void DownButton1_Click(object sender, EventArgs e)
+        private void PictureBox2_Click(object sender, EventArgs e)
         {
             ChangeImageIndex(1);
         }
 
-        private void UpButton2_Click(object sender, EventArgs e)
+        private void PictureBox3_Click(object sender, EventArgs e)
         {
             ChangeImageIndex(2);
         }
@@ -747,7 +747,7 @@ namespace App.Responses
         /// Swaps slots 0 and 1. The previews are read before the array swap, so each box gets the
         /// other slot's picture. Selection follows the moved picture to slot 1.
         /// </summary>
-        private void DownButton1_Click_1(object sender, EventArgs e)
+        private void Down1Btn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
@@ -764,7 +764,7 @@ namespace App.Responses
         /// Rotates the slots by one position: 1 goes to 0, 2 to 1, and 0 to 2. The previews are
         /// rebuilt in the same order before the array moves.
         /// </summary>
-        private void DownButton2_Click(object sender, EventArgs e)
+        private void Up1Btn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
@@ -780,7 +780,7 @@ namespace App.Responses
             SelectImage(2);
         }
 
-        private void UpButton2_Click_1(object sender, EventArgs e)
+        private void Down2Btn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
@@ -793,7 +793,7 @@ namespace App.Responses
             SelectImage(2);
         }
 
-        private void UpButton1_Click_1(object sender, EventArgs e)
+        private void Up2Btn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
@@ -806,7 +806,7 @@ namespace App.Responses
             SelectImage(0);
         }
 
-        private void DownButton2_Click_1(object sender, EventArgs e)
+        private void Up3Btn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
@@ -822,7 +822,7 @@ namespace App.Responses
         /// <summary>
         /// Rotates the other way: 2 goes to 0, 0 to 1, and 1 to 2. Slot 0 ends up selected.
         /// </summary>
-        private void UpButton3_Click(object sender, EventArgs e)
+        private void Down3Btn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
@@ -1770,7 +1770,7 @@ namespace App.Responses
             Down1Btn.Size = new Size(31, 31);
             Down1Btn.TabIndex = 8;
             Down1Btn.UseVisualStyleBackColor = true;
-            Down1Btn.Click += DownButton1_Click_1;
+            Down1Btn.Click += Down1Btn_Click;
             // 
             // Up1Btn
             // 
@@ -1782,7 +1782,7 @@ namespace App.Responses
             Up1Btn.Size = new Size(31, 31);
             Up1Btn.TabIndex = 9;
             Up1Btn.UseVisualStyleBackColor = true;
-            Up1Btn.Click += DownButton2_Click;
+            Up1Btn.Click += Up1Btn_Click;
             // 
             // Delete1Btn
             // 
@@ -1806,7 +1806,7 @@ namespace App.Responses
             Down2Btn.Size = new Size(31, 31);
             Down2Btn.TabIndex = 11;
             Down2Btn.UseVisualStyleBackColor = true;
-            Down2Btn.Click += UpButton2_Click_1;
+            Down2Btn.Click += Down2Btn_Click;
             // 
             // Up2Btn
             // 
@@ -1818,7 +1818,7 @@ namespace App.Responses
             Up2Btn.Size = new Size(31, 31);
             Up2Btn.TabIndex = 12;
             Up2Btn.UseVisualStyleBackColor = true;
-            Up2Btn.Click += UpButton1_Click_1;
+            Up2Btn.Click += Up2Btn_Click;
             // 
             // Delete2Btn
             // 
@@ -1842,7 +1842,7 @@ namespace App.Responses
             Down3Btn.Size = new Size(31, 31);
             Down3Btn.TabIndex = 14;
             Down3Btn.UseVisualStyleBackColor = true;
-            Down3Btn.Click += UpButton3_Click;
+            Down3Btn.Click += Down3Btn_Click;
             // 
             // Up3Btn
             // 
@@ -1854,7 +1854,7 @@ namespace App.Responses
             Up3Btn.Size = new Size(31, 31);
             Up3Btn.TabIndex = 15;
             Up3Btn.UseVisualStyleBackColor = true;
-            Up3Btn.Click += DownButton2_Click_1;
+            Up3Btn.Click += Up3Btn_Click;
             // 
             // Delete3Btn
             // 
@@ -1877,7 +1877,7 @@ namespace App.Responses
             PictureBox3.SizeMode = PictureBoxSizeMode.Zoom;
             PictureBox3.TabIndex = 6;
             PictureBox3.TabStop = false;
-            PictureBox3.Click += UpButton2_Click;
+            PictureBox3.Click += PictureBox3_Click;
             // 
             // PictureBox2
             // 
@@ -1888,7 +1888,7 @@ namespace App.Responses
             PictureBox2.SizeMode = PictureBoxSizeMode.Zoom;
             PictureBox2.TabIndex = 6;
             PictureBox2.TabStop = false;
-            PictureBox2.Click += DownButton1_Click;
+            PictureBox2.Click += PictureBox2_Click;
             // 
             // PictureBox1
             // 
@@ -1899,7 +1899,7 @@ namespace App.Responses
             PictureBox1.SizeMode = PictureBoxSizeMode.Zoom;
             PictureBox1.TabIndex = 6;
             PictureBox1.TabStop = false;
-            PictureBox1.Click += UpButton1_Click;
+            PictureBox1.Click += PictureBox1_Click;
             // 
             // ZoomPanel
             // 
