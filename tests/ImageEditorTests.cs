@@ -55,7 +55,7 @@ namespace Tests
                 Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)images[0].Picture).GetPixel(10, 5).ToArgb());
                 Invoke(form, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Z));
                 Assert.Equal(Color.Red.ToArgb(), ((Bitmap)images[0].Picture).GetPixel(10, 5).ToArgb());
-                Assert.True(images[0].IsSaved);
+                Assert.True(images[0].IsEdited);
 
                 Click(form, "ZoomInBtn");
                 Assert.Equal("110%", Get<Label>(form, "PercentLabel").Text);
@@ -83,7 +83,7 @@ namespace Tests
                 Assert.Equal(new Size(30, 30), images[0].Picture.Size);
                 Click(form, "ImageRollbackPB");
                 Assert.Equal(new Size(40, 20), images[1].Picture.Size);
-                Assert.False(images[1].IsSaved);
+                Assert.False(images[1].IsEdited);
                 Click(form, "ImageRotateLeftPB");
                 Click(form, "Delete3Btn");
                 Assert.True(string.IsNullOrEmpty(images[2].OriginalPath));

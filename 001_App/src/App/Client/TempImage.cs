@@ -25,12 +25,12 @@ namespace App.Client
         public bool IsTemp { get; private set; }
 
         /// <summary>The picture was edited and must be written again.</summary>
-        public bool IsSaved { get; set; }
+        public bool IsEdited { get; set; }
 
         /// <summary>Copies paths and flags; the picture is not shared.</summary>
         public TempImage Duplicate()
         {
-            return new TempImage(this.Path, this.IsTemp) { OriginalPath = this.OriginalPath, IsSaved = this.IsSaved };
+            return new TempImage(this.Path, this.IsTemp) { OriginalPath = this.OriginalPath, IsEdited = this.IsEdited };
         }
 
         /// <summary>Keeps a clone, so the caller may go on changing or disposing its image.</summary>
@@ -41,7 +41,7 @@ namespace App.Client
             old?.Dispose();
             if (edited)
             {
-                this.IsSaved = true;
+                this.IsEdited = true;
             }
         }
 
@@ -52,7 +52,7 @@ namespace App.Client
             this.Picture = null;
             this.Path = null;
             this.OriginalPath = null;
-            this.IsSaved = false;
+            this.IsEdited = false;
         }
     }
 }

@@ -649,7 +649,7 @@ namespace App.Responses
         }
 
         /// <summary>
-        /// Reloads the slot from its Path, discarding all edits. IsSaved is cleared, and
+        /// Reloads the slot from its Path, discarding all edits. IsEdited is cleared, and
         /// SelectImage also drops the undo history.
         /// </summary>
         private void RepairBtn_Click(object sender, EventArgs e)
@@ -689,7 +689,7 @@ namespace App.Responses
                 // OriginalPath is pointed back at Path, so the slot counts as the unedited file
                 // again.
                 slot.OriginalPath = slot.Path;
-                slot.IsSaved = false;
+                slot.IsEdited = false;
 
                 slot.SetPicture(back, false);
 
@@ -904,11 +904,11 @@ namespace App.Responses
                         continue;
                     }
 
-                    // Pictures that are not temp files, or that were already saved, are written to
-                    // a new compact temp file. A temp file that is still unsaved is handed over as
+                    // Pictures that are not temp files, or that were edited, are written to
+                    // a new compact temp file. A temp file that is still unedited is handed over as
                     // a duplicate.
                     if ((images[i].IsTemp == false) ||
-                        images[i].IsSaved)
+                        images[i].IsEdited)
                     {
                         // A null result silently drops that picture from the list.
                         var saved = ImageUtil.SaveToTempFileCompact(images[i].Picture, true);
