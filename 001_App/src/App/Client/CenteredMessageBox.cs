@@ -183,17 +183,17 @@ namespace App.Client
                 return CallNextHookEx(hookHandle, ncode, wParam, lParam);
             }
 
-            CbtHookInfo cwp = (CbtHookInfo)Marshal.PtrToStructure(lParam, typeof(CbtHookInfo));
+            CbtHookInfo hookInfo = (CbtHookInfo)Marshal.PtrToStructure(lParam, typeof(CbtHookInfo));
             // The handle is copied because the unhook below zeroes the field before the chain
             // call.
-            IntPtr intPtr = hookHandle;
+            IntPtr nextHook = hookHandle;
             // The value 5 matches Activate in CbtHookCode. The finally block unhooks even if
             // centring throws, so only the first match moves a window.
-            if (cwp.Code == 5u)
+            if (hookInfo.Code == (uint)CbtHookCode.Activate)
             {
                 try
                 {
-                    CenterWindow(cwp.WindowHandle);
+                    CenterWindow(hookInfo.WindowHandle);
                 }
                 finally
                 {
@@ -202,35 +202,35 @@ namespace App.Client
                 }
             }
 
-            return CallNextHookEx(intPtr, ncode, wParam, lParam);
+            return CallNextHookEx(nextHook, ncode, wParam, lParam);
         }
 
         private static void CenterWindow(IntPtr windowHandle)
         {
             // GetWindowRect writes left, top, right and bottom into X, Y, Width and Height, so
             // Width holds the right edge. Left 100 and right 500 give a width of 400.
-            Rectangle Rect = new Rectangle(0, 0, 0, 0);
-            GetWindowRect(windowHandle, ref Rect);
-            int nWidth = Rect.Width - Rect.X;
-            int nHeight = Rect.Height - Rect.Y;
-            Rectangle Rect2 = new Rectangle(0, 0, 0, 0);
-            GetWindowRect(owner.Handle, ref Rect2);
+            Rectangle windowRect = new Rectangle(0, 0, 0, 0);
+            GetWindowRect(windowHandle, ref windowRect);
+            int nWidth = windowRect.Width - windowRect.X;
+            int nHeight = windowRect.Height - windowRect.Y;
+            Rectangle ownerRect = new Rectangle(0, 0, 0, 0);
+            GetWindowRect(owner.Handle, ref ownerRect);
             // The owner's centre: left 0 and right 1000 give X 500.
-            Point point = new Point(0, 0)
+            Point ownerCenter = new Point(0, 0)
             {
-                X = Rect2.X + (Rect2.Width - Rect2.X) / 2,
-                Y = Rect2.Y + (Rect2.Height - Rect2.Y) / 2
+                X = ownerRect.X + (ownerRect.Width - ownerRect.X) / 2,
+                Y = ownerRect.Y + (ownerRect.Height - ownerRect.Y) / 2
             };
-            Point point2 = new Point(0, 0)
+            Point location = new Point(0, 0)
             {
-                X = point.X - (nWidth / 2),
-                Y = point.Y - (nHeight / 2)
+                X = ownerCenter.X - (nWidth / 2),
+                Y = ownerCenter.Y - (nHeight / 2)
             };
             // Only the left and top are clamped at 0. A box can still extend past the right or
             // bottom of the screen.
-            point2.X = ((point2.X < 0) ? 0 : point2.X);
-            point2.Y = ((point2.Y < 0) ? 0 : point2.Y);
-            MoveWindow(windowHandle, point2.X, point2.Y, nWidth, nHeight, false);
+            location.X = ((location.X < 0) ? 0 : location.X);
+            location.Y = ((location.Y < 0) ? 0 : location.Y);
+            MoveWindow(windowHandle, location.X, location.Y, nWidth, nHeight, false);
         }
 
         [DllImport("user32.dll", EntryPoint = "EndDialog")]
