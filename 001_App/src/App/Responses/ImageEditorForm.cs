@@ -1275,7 +1275,7 @@ namespace App.Responses
 
                 // With nothing selected, the panel is cleared and the label shows whatever rate
                 // the empty panel reports.
-                PicturePanel.SetImage((Image)null);
+                PicturePanel.SetImage(null);
                 PicturePanel.GetZoomLevel();
                 PercentLabel.Text = $"{PicturePanel.GetZoomLevel()}%";
             }
