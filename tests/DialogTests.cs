@@ -92,13 +92,13 @@ namespace Tests
             List<string> inserted = new List<string>();
             bool closed = false;
             SpecialCharForm form = new SpecialCharForm();
-            form.A((action, text) => inserted.Add(action + text));
-            form.A("☆○●◎◇◆□■△▲▽▼→←↑↓↔〓◁★");
-            form.A(() => closed = true);
+            form.SetSelectedHandler((action, text) => inserted.Add(action + text));
+            form.SetRecentChars("☆○●◎◇◆□■△▲▽▼→←↑↓↔〓◁★");
+            form.ShowWithClosedHandler(() => closed = true);
             form.Controls.OfType<Button>().First(b => b.Text == "★").PerformClick();
-            Assert.Equal("★☆○●◎◇◆□■△▲▽▼→←↑↓↔〓◁", form.a());
+            Assert.Equal("★☆○●◎◇◆□■△▲▽▼→←↑↓↔〓◁", form.GetRecentChars());
             form.Controls.OfType<Button>().First(b => b.Text == "※").PerformClick();
-            Assert.Equal("※★☆○●◎◇◆□■△▲▽▼→←↑↓↔〓", form.a());
+            Assert.Equal("※★☆○●◎◇◆□■△▲▽▼→←↑↓↔〓", form.GetRecentChars());
             Assert.Equal(new[] { "A★", "A※" }, inserted);
             form.Close();
             Assert.True(closed);

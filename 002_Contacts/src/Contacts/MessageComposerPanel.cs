@@ -99,9 +99,9 @@ namespace Contacts
 			InitializeComponent();
 			immediateRadio.Checked = true;
 			reserveRadio.Checked = false;
-			this.msgPhonePanel.A(ImageResources.Back_Phone);
+			this.msgPhonePanel.SetFrame(ImageResources.Back_Phone);
 
-			this.msgEditBox.C();
+			this.msgEditBox.InitializeEditor();
 			msgEditBox.PasteImageEvent = this.PasteImage;
 			msgEditBox.PasteUrlEvent = this.PasteImageFromUrl;
 			msgEditBox.PasteTextEvent = this.PasteSanitizedText;
@@ -147,7 +147,7 @@ namespace Contacts
 					// Placeholders for columns missing from the current sheet are dropped, with a
 					// notice.
 					String text = RemoveUnknownAutoReplace(AppState.ClientOptions.SavedMessage);
-					msgEditBox.B(text);
+					msgEditBox.SetText(text);
 				}
 
 				if(AppState.SavedImages.Count > 0)
@@ -233,7 +233,7 @@ namespace Contacts
 
 			Invoke(new Action(delegate
 			{
-				msgEditBox.B(text);
+				msgEditBox.SetText(text);
 			}));
 		}
 
@@ -241,7 +241,7 @@ namespace Contacts
 		{
 			Invoke(new Action(delegate
 			{
-				msgEditBox.A(position);
+				msgEditBox.MoveCaret(position);
 			}));
 		}
 
@@ -416,12 +416,12 @@ namespace Contacts
 		private void OnAllDeleteClick(Object sender, EventArgs e)
 		{
 			ClearImages(false);
-			msgEditBox.B("");
+			msgEditBox.SetText("");
 		}
 
 		private void OnMsgDeleteClick(Object sender, EventArgs e)
 		{
-			msgEditBox.B("");
+			msgEditBox.SetText("");
 		}
 
 		private void OnPictureDeleteClick(Object sender, EventArgs e)
@@ -445,7 +445,7 @@ namespace Contacts
 			if (column != null && column.Number > 0)
 			{
 				// Placeholders are column names in 《》, the form the token scans look for.
-				msgEditBox.a("《" + column.Header + "》");
+				msgEditBox.InsertText("《" + column.Header + "》");
 				// Resetting to the prompt lets the same column be picked again. The reset itself
 				// inserts nothing because Number is 0.
 				autoReplaceComboBox.SelectedIndex = 0;
@@ -488,7 +488,7 @@ namespace Contacts
 			String closeTag = election ? AppState.Guide.ElectionBottom : null;
 			String closeSuffix = null;
 
-			String text = msgEditBox.a();
+			String text = msgEditBox.GetCrLfText();
 			String result = String.Empty;
 
 			// If the text begins with a line break, one more is inserted after the tag.
@@ -736,7 +736,7 @@ namespace Contacts
 				removed = true;
 			}
 
-			msgEditBox.A(text);
+			msgEditBox.InsertPastedText(text);
 			if (removed)
 			{
 				Invoke(new Action(delegate
@@ -925,8 +925,8 @@ namespace Contacts
 				specialCharForm = new SpecialCharForm();
 				specialCharForm.StartPosition = FormStartPosition.Manual;
 				specialCharForm.Location = specialCharButton.PointToScreen(Point.Empty);
-				specialCharForm.A(this.OnSpecialCharSelected);
-				specialCharForm.A(AppState.ClientOptions.RecentSpecialChars);
+				specialCharForm.SetSelectedHandler(this.OnSpecialCharSelected);
+				specialCharForm.SetRecentChars(AppState.ClientOptions.RecentSpecialChars);
 				specialCharForm.CurrentPage = specialCharPage;
 
 				Boolean moved = false;
@@ -949,7 +949,7 @@ namespace Contacts
 					specialCharForm.Location = new Point(x, y);
 				}
 
-				specialCharForm.A(this.OnSpecialCharFormClosed);
+				specialCharForm.ShowWithClosedHandler(this.OnSpecialCharFormClosed);
 			}
 		}
 
@@ -997,7 +997,7 @@ namespace Contacts
 		/// </summary>
 		private async void OnSaveMsgClick(Object sender, EventArgs e)
 		{
-			String text = msgEditBox.A().Trim();
+			String text = msgEditBox.GetText().Trim();
 			if (text.Length == 0 && imageCount == 0)
 			{
 				MessageBox.Show(this, "저장할 내용이 없습니다.", "오류", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -1654,7 +1654,7 @@ namespace Contacts
 					{
 						List<TextHelper.DiffChange> characters = TextHelper.Diff(text);
 						IEnumerable<String> unsupported = characters.Where(c => c.IsInsertion).Select(c => c.Text).Distinct().ToArray();
-						// && binds tighter than ||. The warning shows for any entry with hI set,
+						// && binds tighter than ||. The warning shows for any entry with IsInsertion set,
 						// or for any entry at all unless AllowAllCharacters is on.
 						if (unsupported.Any() || characters.Count > 0 && !AppState.ClientOptions.AllowAllCharacters)
 						{
@@ -1901,7 +1901,7 @@ namespace Contacts
 						if (!String.IsNullOrEmpty(decoded))
 						{
 							decoded = RemoveUnknownAutoReplace(decoded);
-							msgEditBox.B(decoded);
+							msgEditBox.SetText(decoded);
 							msgEditBox.Focus();
 							msgEditBox.Select(text.Length, 0);
 						}
@@ -1940,7 +1940,7 @@ namespace Contacts
 			{
 				Invoke(new Action(delegate
 				{
-					msgEditBox.A(text[0]);
+					msgEditBox.InsertChar(text[0]);
 				}));
 			}
 		}
@@ -2667,7 +2667,7 @@ namespace Contacts
 					// the last change.
 					if (textQueue.TryTake(out String queued, 500))
 					{
-						if (msgEditBox.b(queued))
+						if (msgEditBox.IsStale(queued))
 						{
 							continue;
 						}
@@ -2713,7 +2713,7 @@ namespace Contacts
 		/// </summary>
 		private void OnSpecialCharFormClosed()
 		{
-			AppState.ClientOptions.RecentSpecialChars = specialCharForm.a();
+			AppState.ClientOptions.RecentSpecialChars = specialCharForm.GetRecentChars();
 			specialCharPage = specialCharForm.CurrentPage;
 			specialCharForm = null;
 		}
@@ -2735,7 +2735,7 @@ namespace Contacts
 		}
 
 		/// <summary>
-		/// Only numbers accepted by PhoneNormalizer.A are listed. The lowest Priority is
+		/// Only numbers accepted by PhoneNormalizer.TryNormalize are listed. The lowest Priority is
 		/// preselected and ties keep the first. With priorities 3, 1, 1, the second entry is
 		/// chosen. Priorities of 999 or more are never preselected, so index 0 is used.
 		/// </summary>

@@ -27,7 +27,7 @@ namespace Contacts
         /// Set-up after InitializeComponent: no automatic font or keyboard switching, and drops
         /// come to OnDragDrop instead of the native control.
         /// </summary>
-        internal void C()
+        internal void InitializeEditor()
         {
             LanguageOption = 0;
             AutoWordSelection = false;
@@ -37,7 +37,7 @@ namespace Contacts
         /// <summary>
         /// Replaces the whole text and puts the caret at its end.
         /// </summary>
-        internal void B(string text)
+        internal void SetText(string text)
         {
             Text = text ?? string.Empty;
             Select(TextLength, 0);
@@ -46,7 +46,7 @@ namespace Contacts
         /// <summary>
         /// Moves the caret, kept inside the text.
         /// </summary>
-        internal void A(int position)
+        internal void MoveCaret(int position)
         {
             Select(Math.Max(0, Math.Min(position, TextLength)), 0);
             ScrollToCaret();
@@ -55,7 +55,7 @@ namespace Contacts
         /// <summary>
         /// Inserts text at the caret, replacing the selection.
         /// </summary>
-        internal void a(string text)
+        internal void InsertText(string text)
         {
             SelectedText = TextFormatter.NormalizeLineBreaks(text);
         }
@@ -63,13 +63,13 @@ namespace Contacts
         /// <summary>
         /// Inserts pasted text at the caret, replacing the selection.
         /// </summary>
-        internal void A(string text)
+        internal void InsertPastedText(string text)
         {
             SelectedText = TextFormatter.NormalizeLineBreaks(text);
             ScrollToCaret();
         }
 
-        internal void A(char character)
+        internal void InsertChar(char character)
         {
             SelectedText = character.ToString();
         }
@@ -77,12 +77,12 @@ namespace Contacts
         /// <summary>
         /// The text with CRLF line breaks.
         /// </summary>
-        internal string a()
+        internal string GetCrLfText()
         {
             return TextFormatter.NormalizeLineBreaks(Text).Replace("\n", "\r\n");
         }
 
-        internal string A()
+        internal string GetText()
         {
             return Text;
         }
@@ -91,7 +91,7 @@ namespace Contacts
         /// True when a TextChanged snapshot is stale, because the text has changed again since;
         /// the newer snapshot follows. Safe off the UI thread.
         /// </summary>
-        internal bool b(string snapshot)
+        internal bool IsStale(string snapshot)
         {
             return snapshot != lastText;
         }
@@ -165,7 +165,7 @@ namespace Contacts
             if (PasteTextEvent != null)
                 PasteTextEvent(text);
             else
-                A(text);
+                InsertPastedText(text);
         }
 
         protected override void OnDragEnter(DragEventArgs e)

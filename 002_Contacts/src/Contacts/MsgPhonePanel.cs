@@ -16,7 +16,7 @@ namespace Contacts
         /// <summary>
         /// Sets the frame picture, stretched over the panel.
         /// </summary>
-        internal void A(Image frame)
+        internal void SetFrame(Image frame)
         {
             BackgroundImageLayout = ImageLayout.Stretch;
             BackgroundImage = frame;

@@ -75,7 +75,7 @@ namespace Contacts
             }
         }
 
-        public void A(SpecialCharHandler onSelected)
+        public void SetSelectedHandler(SpecialCharHandler onSelected)
         {
             selectedHandler = onSelected;
         }
@@ -83,18 +83,18 @@ namespace Contacts
         /// <summary>
         /// Recently picked characters, most recent first.
         /// </summary>
-        public void A(string recentChars)
+        public void SetRecentChars(string recentChars)
         {
             recent = recentChars ?? "";
             ShowRecent();
         }
 
-        public string a()
+        public string GetRecentChars()
         {
             return recent;
         }
 
-        public void A(Callback onClosed)
+        public void ShowWithClosedHandler(Callback onClosed)
         {
             closedHandler = onClosed;
             Show(ActiveForm);
