@@ -205,16 +205,14 @@ namespace Contacts
 					text = TextFormatter.RemoveUnprintable(text);
 				}));
 
-				Object locker = textLock;
-				lock(locker)
+				lock(textLock)
 				{
 					currentText = text;
 				}
 			}
 			else
 			{
-				Object locker = textLock;
-				lock(locker)
+				lock(textLock)
 				{
 					text = currentText;
 				}
@@ -1952,9 +1950,8 @@ namespace Contacts
 		/// </summary>
 		internal Boolean HasAutoReplaceTokens(String message)
 		{
-			String text = message;
 			List<String> tokens = new List<String>();
-			String rest = text;
+			String rest = message;
 			while (!String.IsNullOrEmpty(rest))
 			{
 				Int32 open = rest.IndexOf('《');
@@ -2687,12 +2684,12 @@ namespace Contacts
 							currentText = formatted;
 						}
 						CheckCharacters(false);
-						menuActionHandler?.Invoke(MenuAction.@Exit, null);
+						menuActionHandler?.Invoke(MenuAction.Exit, null);
 					}
 					else if (pending != null)
 					{
 						CheckCharacters();
-						menuActionHandler?.Invoke(MenuAction.@Exit, null);
+						menuActionHandler?.Invoke(MenuAction.Exit, null);
 						pending = null;
 					}
 				}
