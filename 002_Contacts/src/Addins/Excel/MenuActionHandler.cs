@@ -1,4 +1,4 @@
 namespace Addins.Excel
 {
-    public delegate void MenuActionHandler(MenuAction _type_, object _info_);
+    public delegate void MenuActionHandler(MenuAction action, object info);
 }

@@ -30,10 +30,10 @@ namespace Addins.Excel
         private readonly TextBox groupNameBox = new TextBox();
         private readonly Label countLabel = new Label();
 
-        public SendMessageForm(Worksheet sheet, AddinState appState, bool isTest, StatusLevel iWhich, bool isUpload)
+        public SendMessageForm(Worksheet sheet, AddinState appState, bool isTest, StatusLevel mode, bool isUpload)
         {
-            mode = iWhich;
-            Text = iWhich == StatusLevel.Warning ? "주소록 등록" : "문자 전송";
+            this.mode = mode;
+            Text = mode == StatusLevel.Warning ? "주소록 등록" : "문자 전송";
             Font = new System.Drawing.Font("굴림", 9F);
             FormBorderStyle = FormBorderStyle.FixedSingle;
             MaximizeBox = false;

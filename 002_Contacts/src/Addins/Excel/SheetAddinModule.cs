@@ -200,7 +200,7 @@ namespace Addins.Excel
             global::App.Client.AppState.LoadOptions(global::App.Client.AppState.LoadSetting<Bririnor.AppOptions>(appState.AppName) ?? new Bririnor.AppOptions());
         }
 
-        void ShowSendMessage(StatusLevel iWhich, bool isUpload)
+        void ShowSendMessage(StatusLevel mode, bool isUpload)
         {
             if (IsExcelBusy())
             {
@@ -222,7 +222,7 @@ namespace Addins.Excel
                         break;
                     // ShowSendForm releases the sheet COM object itself, so a new ActiveSheet
                     // reference is taken on each pass.
-                    loop = ShowSendForm(false, iWhich, isUpload);
+                    loop = ShowSendForm(false, mode, isUpload);
                     global::App.Client.AppState.SaveOptions();
                     global::App.Client.AppState.SaveSetting<Bririnor.AppOptions>(appState.AppName, appOptions);
                 }
@@ -271,9 +271,9 @@ namespace Addins.Excel
                 var result = false;
                 try
                 {
-                    var sf = new LoginForm();
-                    var res = sf.ShowDialog();
-                    sf.Dispose();
+                    var loginForm = new LoginForm();
+                    var res = loginForm.ShowDialog();
+                    loginForm.Dispose();
                     // Any result other than OK, including Abort and Cancel, and any exception from
                     // the form, counts as not logged in.
                     if (res == System.Windows.Forms.DialogResult.Abort)
@@ -296,7 +296,7 @@ namespace Addins.Excel
             return true;
         }
 
-        private bool ShowSendForm(bool isTest, StatusLevel iWhich, bool isUpload)
+        private bool ShowSendForm(bool isTest, StatusLevel mode, bool isUpload)
         {
             var sheet = ExcelApp.ActiveSheet as Worksheet;
             if (sheet != null)
@@ -304,9 +304,9 @@ namespace Addins.Excel
                 var result = false;
                 try
                 {
-                    var sf = new SendMessageForm(sheet, appState, isTest, iWhich, isUpload);
-                    var res = sf.ShowDialog();
-                    sf.Dispose();
+                    var sendForm = new SendMessageForm(sheet, appState, isTest, mode, isUpload);
+                    var res = sendForm.ShowDialog();
+                    sendForm.Dispose();
                     // Every close of the send form counts as user activity for the idle-logout
                     // timer.
                     lastActivityTime = System.DateTime.Now;
@@ -354,9 +354,9 @@ namespace Addins.Excel
                 {
                     // Unlike the send path, this path does no login check; an error from the form
                     // is logged and shown.
-                    using (var sf = new DuplicateRemoverForm(sheet))
+                    using (var form = new DuplicateRemoverForm(sheet))
                     {
-                        sf.ShowDialog();
+                        form.ShowDialog();
                     }
                 }
                 catch (Exception ex)
