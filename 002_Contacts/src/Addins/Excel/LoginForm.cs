@@ -54,12 +54,12 @@ namespace Addins.Excel
         private async void OnLoginClick(object sender, EventArgs e)
         {
             string id = idTextBox.Text.Trim();
-            string pw = pwTextBox.Text;
+            string password = pwTextBox.Text;
             // Disabled while waiting, so the form can be neither closed nor submitted twice.
             Enabled = false;
             try
             {
-                ItemSetting result = await AppState.LoginAsync(id, pw);
+                ItemSetting result = await AppState.LoginAsync(id, password);
                 if (result.Success)
                 {
                     var options = AppState.ClientOptions;
@@ -67,7 +67,7 @@ namespace Addins.Excel
                     {
                         options.IsSavePW = savePwCheck.Checked;
                         options.SavedID = savePwCheck.Checked ? id : null;
-                        options.SavedPassword = savePwCheck.Checked ? pw : null;
+                        options.SavedPassword = savePwCheck.Checked ? password : null;
                         AppState.SaveOptions();
                     }
                     DialogResult = DialogResult.OK;
