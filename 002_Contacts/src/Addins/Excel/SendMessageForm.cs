@@ -326,15 +326,15 @@ namespace Addins.Excel
                 {
                     if (sendTime.Length > 0)
                         AppState.SetSendTime(reserve);
-                    foreach (var batch in calculator.Details.GroupBy(d => d.Kind))
+                    foreach (var batch in calculator.Details.GroupBy(record => record.Kind))
                     {
                         SyncOption kind = batch.Key == MessageKind.Mms ? SyncOption.Forced : batch.Key == MessageKind.Lms ? SyncOption.Enabled : SyncOption.Disabled;
                         HashSet<string> rejects = AppState.LoadRejectPhones(kind);
-                        List<MessageRecord> records = batch.Where(d => !rejects.Contains(d.NormalizedNumber)).ToList();
+                        List<MessageRecord> records = batch.Where(record => !rejects.Contains(record.NormalizedNumber)).ToList();
                         rejected += batch.Count() - records.Count;
                         if (records.Count == 0)
                             continue;
-                        string listFile = WriteListFile(records.Select(d => new XElement("ITEM", new XElement("PHONE", d.NormalizedNumber), new XElement("MSG", d.Text))));
+                        string listFile = WriteListFile(records.Select(record => new XElement("ITEM", new XElement("PHONE", record.NormalizedNumber), new XElement("MSG", record.Text))));
                         var result = AppState.SendSms(kind, listFile, records.Count, sendTime, message, sender, records[0].NormalizedNumber, message,
                             kind == SyncOption.Forced ? composer.GetImageFilePaths() : null);
                         if (result?.Data != null)
