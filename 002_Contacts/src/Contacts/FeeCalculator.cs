@@ -13,11 +13,11 @@ namespace Contacts
         /// <summary>
         /// Excel 테이블명
         /// </summary>
-        internal readonly string Recipient;
+        internal readonly string Text;
         /// <summary>
         /// 메세지 타입 
         /// </summary>
-        internal readonly int MessageType;
+        internal readonly int ImageCount;
         internal List<RequestData> Messages;
 
         #region internal Calc 결과값
@@ -63,13 +63,13 @@ namespace Contacts
         /// Free quota and balance are read once here, so a later login change does not affect this
         /// instance.
         /// </summary>
-        internal FeeCalculator(string Table, int Art, bool InsertMeta, List<RequestData> Lists, RequestCallback Calc)
+        internal FeeCalculator(string text, int imageCount, bool collectDetails, List<RequestData> requests, RequestCallback callback)
         {
-            Recipient = Table;
-            MessageType = Art;
-            Messages = Lists;
-            callback = Calc;
-            collectDetails = InsertMeta;
+            Text = text;
+            ImageCount = imageCount;
+            Messages = requests;
+            this.callback = callback;
+            this.collectDetails = collectDetails;
             FreeQuota = App.Client.AppState.User.LoginData.FreeCount;
             Balance = App.Client.AppState.User.LoginData.SaveMoney;
             if (collectDetails)
@@ -96,9 +96,9 @@ namespace Contacts
                     {
                         //count of select
                         ProcessedCount++;
-                        var results = this.CalculateMessage(item);
-                        if (results != null && Details != null)
-                            Details.Add(results);
+                        var record = this.CalculateMessage(item);
+                        if (record != null && Details != null)
+                            Details.Add(record);
                     }
 
                     //해외 알 수 없는 번호
@@ -109,13 +109,13 @@ namespace Contacts
                 // Free short messages carry no charge; only those beyond the allowance are billed.
                 SmsCharge = ChargedSmsCount * App.Client.AppState.User.LoginData.SmsFee;
                 LmsCharge = LongCount * App.Client.AppState.User.LoginData.LmsFee;
-                // Any MessageType other than 1, 2 or 3 leaves MmsCharge at zero even when MmsCount
+                // Any ImageCount other than 1, 2 or 3 leaves MmsCharge at zero even when MmsCount
                 // is positive.
-                if (MessageType == 1)
+                if (ImageCount == 1)
                     MmsCharge = MmsCount * App.Client.AppState.User.LoginData.MmsFee;
-                else if (MessageType == 2)
+                else if (ImageCount == 2)
                     MmsCharge = MmsCount * App.Client.AppState.User.LoginData.Mms2Fee;
-                else if (MessageType == 3)
+                else if (ImageCount == 3)
                     MmsCharge = MmsCount * App.Client.AppState.User.LoginData.Mms3Fee;
 
                 TotalFee = SmsCharge + LmsCharge + MmsCharge;
@@ -146,7 +146,7 @@ namespace Contacts
             {
                 // The current option3Raised value is passed in, so once one message sets it, every
                 // later callback sees true.
-                converted = callback(Recipient, request, option3Raised);
+                converted = callback(Text, request, option3Raised);
 
                 // A null conversion skips the message entirely: it is not counted in any kind or
                 // fee.
@@ -168,17 +168,17 @@ namespace Contacts
             if (converted.ColumnsReplaced)
                 IsColumnReplace = true;
 
-            var MSG = TextFormatter.NormalizeLineBreaks(converted.Text).TrimEnd();
+            var text = TextFormatter.NormalizeLineBreaks(converted.Text).TrimEnd();
             // The byte round trip makes DecodedText the text as the encoding can represent it;
             // length limits are measured in these bytes, not characters.
-            var bytes = App.Client.AppState.Ksc5601Encoding.GetBytes(MSG);
-            var cutMSG = App.Client.AppState.Ksc5601Encoding.GetString(bytes);
+            var bytes = App.Client.AppState.Ksc5601Encoding.GetBytes(text);
+            var decodedText = App.Client.AppState.Ksc5601Encoding.GetString(bytes);
             var length = bytes.Length;
             MessageKind kind;
 
-            // A nonzero MessageType forces multimedia for every message regardless of length; the
+            // A nonzero ImageCount forces multimedia for every message regardless of length; the
             // 2000-byte limit still only raises a flag.
-            if (MessageType > 0)
+            if (ImageCount > 0)
             {
                 if (length > 2000) //mms
                     result |= OptionFlags.Option2;
@@ -209,8 +209,8 @@ namespace Contacts
             {
                 return new MessageRecord
                 {
-                    Text = MSG,
-                    DecodedText = cutMSG,
+                    Text = text,
+                    DecodedText = decodedText,
                     Bytes = bytes,
                     Number = request.PhoneNumber,
                     NormalizedNumber = request.PhoneNumber.Replace("-", ""),
