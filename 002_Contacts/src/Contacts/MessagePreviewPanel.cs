@@ -142,10 +142,10 @@ namespace Contacts
                     }
                     // 117 puts the viewer 9 px below the picture row (top 38 + height 70 = 108).
                     // With the designer height of 386 this gives 386 - 16 - 117 = 253 px.
-                    int num = 117;
-                    int height = this.viewPanel.ClientRectangle.Height - 16 - num;
+                    int viewerTop = 117;
+                    int height = this.viewPanel.ClientRectangle.Height - 16 - viewerTop;
                     this.messageViewer.Height = height;
-                    this.messageViewer.Top = num;
+                    this.messageViewer.Top = viewerTop;
                     // All three boxes are shown even for one or two images; the unused ones stay
                     // blank.
                     this.pictureBoxes[0].Visible = true;
@@ -160,10 +160,10 @@ namespace Contacts
                     this.pictureBoxes[2].Visible = false;
                     // With no pictures, the viewer moves back to its designer position under the
                     // type label: 386 - 16 - 40 = 330 px.
-                    int num1 = 40;
-                    int height1 = this.viewPanel.ClientRectangle.Height - 16 - num1;
-                    this.messageViewer.Top = num1;
-                    this.messageViewer.Height = height1;
+                    int viewerTop = 40;
+                    int height = this.viewPanel.ClientRectangle.Height - 16 - viewerTop;
+                    this.messageViewer.Top = viewerTop;
+                    this.messageViewer.Height = height;
                 }
                 // Re-render, because the type label and byte limit depend on imageCount.
                 if (this.selection != null && this.selection.Data != null)
@@ -504,18 +504,18 @@ namespace Contacts
             }
             try
             {
-                ConvertedMessage replaceTextData = parent.ConvertMessage(null, data, true);
-                if (replaceTextData != null)
+                ConvertedMessage converted = parent.ConvertMessage(null, data, true);
+                if (converted != null)
                 {
                     // Invoke marshals the label updates onto the UI thread.
                     this.Invoke(new Action(() =>
                     {
-                        this.phoneNumberLabel.Text = replaceTextData.Recipient?.PhoneNumber ?? string.Empty;
-                        string replace = replaceTextData.Text;
+                        this.phoneNumberLabel.Text = converted.Recipient?.PhoneNumber ?? string.Empty;
+                        string text = converted.Text;
                         // CRLF is folded to LF only for counting, so each line break is counted
                         // once. The viewer still gets the original text.
-                        replace = replace.Replace("\r\n", "\n");
-                        int byteCount = App.Client.AppState.Ksc5601Encoding.GetByteCount(replace);
+                        text = text.Replace("\r\n", "\n");
+                        int byteCount = App.Client.AppState.Ksc5601Encoding.GetByteCount(text);
                         // Any picture makes it a picture message with a 2000 limit. Otherwise more
                         // than 90 bytes is a long message (2000 limit), else a short one (90
                         // limit). For example, 91 bytes shows "91/2000".
@@ -536,7 +536,7 @@ namespace Contacts
                         }
                         // Resets the color, since the error paths turn the text red.
                         this.messageViewer.ForeColor = Control.DefaultForeColor;
-                        this.messageViewer.Text = replaceTextData.Text;
+                        this.messageViewer.Text = converted.Text;
                     }));
                     return;
                 }
