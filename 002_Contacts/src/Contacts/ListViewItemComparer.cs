@@ -49,17 +49,17 @@ namespace Contacts
 
         public int Compare(object x, object y)
         {
-            int num;
-            ListViewItem listViewItem = (ListViewItem)x;
-            ListViewItem listViewItem1 = (ListViewItem)y;
-            num = this.comparer.Compare(listViewItem.SubItems[this.sortColumn].Text, listViewItem1.SubItems[this.sortColumn].Text);
+            int result;
+            ListViewItem itemX = (ListViewItem)x;
+            ListViewItem itemY = (ListViewItem)y;
+            result = this.comparer.Compare(itemX.SubItems[this.sortColumn].Text, itemY.SubItems[this.sortColumn].Text);
             if (this.order == SortOrder.Ascending)
             {
-                return num;
+                return result;
             }
             if (this.order == SortOrder.Descending)
             {
-                return -num;
+                return -result;
             }
             // SortOrder.None makes all rows compare equal, so the list keeps no particular order.
             return 0;
