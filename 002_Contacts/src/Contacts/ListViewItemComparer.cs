@@ -49,10 +49,9 @@ namespace Contacts
 
         public int Compare(object x, object y)
         {
-            int result;
             ListViewItem itemX = (ListViewItem)x;
             ListViewItem itemY = (ListViewItem)y;
-            result = this.comparer.Compare(itemX.SubItems[this.sortColumn].Text, itemY.SubItems[this.sortColumn].Text);
+            int result = this.comparer.Compare(itemX.SubItems[this.sortColumn].Text, itemY.SubItems[this.sortColumn].Text);
             if (this.order == SortOrder.Ascending)
             {
                 return result;
