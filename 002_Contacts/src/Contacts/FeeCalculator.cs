@@ -180,14 +180,14 @@ namespace Contacts
             // 2000-byte limit still only raises a flag.
             if (ImageCount > 0)
             {
-                if (length > 2000) //mms
+                if (length > MessageComposerPanel.LongMessageLimit) //mms
                     result |= OptionFlags.Option2;
                 MmsCount++;
                 kind = MessageKind.Mms;
             }
-            else if (length > 90) //lms
+            else if (length > MessageComposerPanel.ShortMessageLimit) //lms
             {
-                if (length > 2000) //mms
+                if (length > MessageComposerPanel.LongMessageLimit) //mms
                     result |= OptionFlags.Option2;
                 LongCount++;
                 kind = MessageKind.Lms;

@@ -522,17 +522,17 @@ namespace Contacts
                         if (this.imageCount > 0)
                         {
                             this.typeLabel.Text = string.Format("그림({0})", this.imageCount);
-                            this.infoLabel.Text = string.Format("{0}/{1}", byteCount, 2000);
+                            this.infoLabel.Text = string.Format("{0}/{1}", byteCount, MessageComposerPanel.LongMessageLimit);
                         }
-                        else if (byteCount > 90)
+                        else if (byteCount > MessageComposerPanel.ShortMessageLimit)
                         {
                             this.typeLabel.Text = "장문";
-                            this.infoLabel.Text = string.Format("{0}/{1}", byteCount, 2000);
+                            this.infoLabel.Text = string.Format("{0}/{1}", byteCount, MessageComposerPanel.LongMessageLimit);
                         }
                         else
                         {
                             this.typeLabel.Text = "단문";
-                            this.infoLabel.Text = string.Format("{0}/{1}", byteCount, 90);
+                            this.infoLabel.Text = string.Format("{0}/{1}", byteCount, MessageComposerPanel.ShortMessageLimit);
                         }
                         // Resets the color, since the error paths turn the text red.
                         this.messageViewer.ForeColor = Control.DefaultForeColor;
