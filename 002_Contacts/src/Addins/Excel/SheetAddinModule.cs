@@ -49,7 +49,7 @@ namespace Addins.Excel
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             // Accepts a server certificate only when there are no policy errors at all. This
             // callback is process-wide and affects every HTTP call made by the add-in.
-            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)((obj, x509, chain, errors) => errors == SslPolicyErrors.None);
+            ServicePointManager.ServerCertificateValidationCallback = (obj, x509, chain, errors) => errors == SslPolicyErrors.None;
 
             System.Windows.Forms.Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(Application_ThreadException);
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
