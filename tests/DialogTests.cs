@@ -99,7 +99,7 @@ namespace Tests
             Assert.Equal("★☆○●◎◇◆□■△▲▽▼→←↑↓↔〓◁", form.GetRecentChars());
             form.Controls.OfType<Button>().First(b => b.Text == "※").PerformClick();
             Assert.Equal("※★☆○●◎◇◆□■△▲▽▼→←↑↓↔〓", form.GetRecentChars());
-            Assert.Equal(new[] { "A★", "A※" }, inserted);
+            Assert.Equal(new[] { "Insert★", "Insert※" }, inserted);
             form.Close();
             Assert.True(closed);
         }

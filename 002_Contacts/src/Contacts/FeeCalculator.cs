@@ -11,11 +11,11 @@ namespace Contacts
     class FeeCalculator
     {
         /// <summary>
-        /// Excel 테이블명
+        /// The message text, handed to the converter for each row.
         /// </summary>
         internal readonly string Text;
         /// <summary>
-        /// 메세지 타입 
+        /// Number of pictures; 1 to 3 pick the picture fee.
         /// </summary>
         internal readonly int ImageCount;
         internal List<RequestData> Messages;
@@ -135,7 +135,7 @@ namespace Contacts
         }
 
         /// <summary>
-        /// CutMSG
+        /// One row's message, its decoded text and its kind.
         /// </summary>
         /// <param name="request" />
         private MessageRecord CalculateMessage(RequestData request)

@@ -1930,11 +1930,11 @@ namespace Contacts
 		}
 
 		/// <summary>
-		/// Only the first character is inserted, and only for PasteAction.A.
+		/// Only the first character is inserted, and only for PasteAction.Insert.
 		/// </summary>
 		private void OnSpecialCharSelected(PasteAction action, String text)
 		{
-			if (action == PasteAction.A && !String.IsNullOrEmpty(text))
+			if (action == PasteAction.Insert && !String.IsNullOrEmpty(text))
 			{
 				Invoke(new Action(delegate
 				{

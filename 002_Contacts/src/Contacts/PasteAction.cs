@@ -1,10 +1,10 @@
 namespace Contacts
 {
     /// <summary>
-    /// What SpecialCharForm asks for the chosen characters: A inserts them into the message.
+    /// What SpecialCharForm asks for the chosen characters: Insert puts them into the message.
     /// </summary>
     public enum PasteAction
     {
-        A
+        Insert
     }
 }

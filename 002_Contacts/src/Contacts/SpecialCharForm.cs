@@ -145,7 +145,7 @@ namespace Contacts
                 recent = recent.Substring(0, MaxRecent);
             }
             ShowRecent();
-            selectedHandler?.Invoke(PasteAction.A, text);
+            selectedHandler?.Invoke(PasteAction.Insert, text);
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)

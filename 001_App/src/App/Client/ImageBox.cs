@@ -15,9 +15,9 @@ namespace App.Client
     {
         public enum ImageBoxPart
         {
-            ga,
-            gb,
-            gC,
+            Press,
+            Move,
+            Release,
         }
 
         private static Cursor cropCursor;
@@ -32,7 +32,7 @@ namespace App.Client
             this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint, true);
         }
 
-        /// <summary>Sets the mouse relay: ga = press, gb = move, gC = release.</summary>
+        /// <summary>Sets the mouse relay for press, move and release.</summary>
         internal void SetMouseRelay(Action<ImageBoxPart, MouseEventArgs> relay)
         {
             this.mouseRelay = relay;
@@ -115,7 +115,7 @@ namespace App.Client
             base.OnMouseDown(e);
             if (this.regionHandler == null)
             {
-                this.mouseRelay?.Invoke(ImageBoxPart.ga, e);
+                this.mouseRelay?.Invoke(ImageBoxPart.Press, e);
             }
             else if (e.Button == MouseButtons.Left)
             {
@@ -129,7 +129,7 @@ namespace App.Client
             base.OnMouseMove(e);
             if (this.regionHandler == null)
             {
-                this.mouseRelay?.Invoke(ImageBoxPart.gb, e);
+                this.mouseRelay?.Invoke(ImageBoxPart.Move, e);
             }
             else if (this.bandStart.HasValue)
             {
@@ -144,7 +144,7 @@ namespace App.Client
             RegionHandler handler = this.regionHandler;
             if (handler == null)
             {
-                this.mouseRelay?.Invoke(ImageBoxPart.gC, e);
+                this.mouseRelay?.Invoke(ImageBoxPart.Release, e);
             }
             else if (this.bandStart.HasValue)
             {

@@ -587,11 +587,11 @@ namespace App.Client
         /// </summary>
         private void OnImageBoxMouse(ImageBox.ImageBoxPart part, MouseEventArgs e)
         {
-            if (part == ImageBox.ImageBoxPart.ga)
+            if (part == ImageBox.ImageBoxPart.Press)
                 BeginPan(e);
-            else if (part == ImageBox.ImageBoxPart.gb)
+            else if (part == ImageBox.ImageBoxPart.Move)
                 Pan(e);
-            else if (part == ImageBox.ImageBoxPart.gC)
+            else if (part == ImageBox.ImageBoxPart.Release)
                 EndPan();
         }
     }
