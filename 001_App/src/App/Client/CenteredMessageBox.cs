@@ -29,9 +29,9 @@ namespace App.Client
         [StructLayout(LayoutKind.Sequential)]
         public struct CbtHookInfo
         {
-            public IntPtr Param1;
-            public IntPtr Param2;
-            public IntPtr Param3;
+            public IntPtr Result;
+            public IntPtr LParam;
+            public IntPtr WParam;
             public uint Code;
             public IntPtr WindowHandle;
         }

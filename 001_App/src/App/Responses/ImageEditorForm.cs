@@ -886,7 +886,7 @@ namespace App.Responses
             DeleteImageAfter();
         }
 
-        private void ButtonOk_Click_1(object sender, EventArgs e)
+        private void OKBtn_Click(object sender, EventArgs e)
         {
             StopEditing();
 
@@ -1612,7 +1612,7 @@ namespace App.Responses
             OKBtn.TabIndex = 17;
             OKBtn.Text = "완 료";
             OKBtn.UseVisualStyleBackColor = false;
-            OKBtn.Click += ButtonOk_Click_1;
+            OKBtn.Click += OKBtn_Click;
             // 
             // CancelBtn
             // 
