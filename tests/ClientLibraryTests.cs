@@ -35,7 +35,7 @@ namespace Tests
             public string FindIDUrl => "";
             public string FindPWUrl => "";
             public string GetHostAddress() => "";
-            public void SetPort(int p) { }
+            public void SetPort(int portIndex) { }
             public string GetStatus() => "";
         }
 

@@ -29,7 +29,7 @@ namespace App.Client
 
         string GetHostAddress();
 
-        void SetPort(int p);
+        void SetPort(int portIndex);
 
         string GetStatus();
     }

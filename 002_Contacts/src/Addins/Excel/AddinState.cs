@@ -58,14 +58,14 @@ namespace Addins.Excel
             return host == null ? null : (string.IsNullOrEmpty(host.Url) ? "https://" + host.Host : host.Url);
         }
 
-        public void SetPort(int p)
+        public void SetPort(int portIndex)
         {
             // A host named by the setting keeps its own port.
-            if (fromSetting || p < 0 || p >= DebugPorts.Length) return;
+            if (fromSetting || portIndex < 0 || portIndex >= DebugPorts.Length) return;
             HostList = new List<HostEntry>();
             foreach (string host in ServiceHosts)
             {
-                HostList.Add(new HostEntry { IsActive = true, Host = p == 0 ? host : host + ":" + (int)DebugPorts[p] });
+                HostList.Add(new HostEntry { IsActive = true, Host = portIndex == 0 ? host : host + ":" + (int)DebugPorts[portIndex] });
             }
         }
 
