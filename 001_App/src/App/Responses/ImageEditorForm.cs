@@ -958,9 +958,9 @@ namespace App.Responses
         /// reorder buttons also require the panel's HasImage() check and enough pictures.
         /// DeleteButtonEnabled may override the reorder buttons afterwards.
         /// </summary>
-        private void SetUIBusy(bool flag)
+        private void SetUIBusy(bool busy)
         {
-            var enabled = !flag;
+            var enabled = !busy;
 
             OKBtn.Enabled = enabled;
             CancelBtn.Enabled = enabled;
