@@ -419,9 +419,14 @@ namespace Tests
 			}), settings =>
 			{
 				Field<ComboBox>(settings, "fontSizeCombo").SelectedIndex = 2;
+				Field<CheckBox>(settings, "toolTipCheck").Checked = false;
 				Click(All(settings).OfType<Button>().First(b => b.Text == "확인"));
 				return Task.CompletedTask;
-			}, Send((form, composer) => Assert.Equal(14.25F, Field<MsgEditBox>(composer, "msgEditBox").Font.Size)));
+			}, Send((form, composer) =>
+			{
+				Assert.Equal(14.25F, Field<MsgEditBox>(composer, "msgEditBox").Font.Size);
+				Assert.False(Field<ToolTip>(Field<SideMenuPanel>(form, "sideMenu"), "ToolTips").Active);
+			}));
 		}
 
 		[Fact]

@@ -93,6 +93,7 @@ namespace Addins.Excel
         {
             base.OnShown(e);
             sideMenu.RefreshUserInfo();
+            sideMenu.ApplyToolTipSettings();
             if (mode != StatusLevel.Warning)
             {
                 composer.ApplyColumnSource(repository);
